@@ -1,0 +1,134 @@
+using System;
+using System.Windows.Forms;
+
+using Certes.Windows.Forms;
+using System.Drawing;
+using System.Resources;
+
+namespace Certes.AuctionSearcher.Client.UI
+{
+	/// <summary>
+	/// This panel is used on the getting started wizard for each step
+	/// </summary>
+	public partial class WizardStepPanel : ThemedPanel
+	{
+		/// <summary>
+		/// The image that will be displayed in the top left of the control
+		/// </summary>
+		public Image NumberImage
+		{ 
+			set{_picStepNumber.Image = value;}
+		} 
+
+		public string Heading
+		{
+			set{_lblStepHeader.Text = value;}
+		}
+		public string Description
+		{
+			set{_lblStepDescription.Text = value;}
+		}
+		public string ActionLink
+		{
+			set{_cmdStepAction.Text = value;}
+		}
+
+		public bool ShowHelp
+		{
+			set
+			{
+				this._picHelp.Visible = value;
+				// The panel is repainted without its children when the help icon is shown or
+				// hidden.
+				this.Invalidate(false);
+			}
+		}
+
+		#region Event Declarations
+
+		/// <summary>
+		/// Declared new because it shares a name with a member of the base panel; subscribers must
+		/// hold a WizardStepPanel reference to receive it.
+		/// </summary>
+		public new event EventHandler ActionLinkClick;
+
+		protected virtual void OnActionLinkClick(EventArgs e)
+		{
+			if(null != ActionLinkClick)
+				ActionLinkClick(this, e);
+		}
+
+		public event EventHandler HelpLinkClick;
+
+		protected virtual void OnHelpLinkClick(EventArgs e)
+		{
+			if(null != HelpLinkClick)
+				HelpLinkClick(this, e);
+		}
+
+		/// <summary>
+		/// Layout heights in pixels; heading, description and action link add up to 30 + 65 + 25 =
+		/// 120, leaving 15 of the 135 total for padding.
+		/// </summary>
+		private int DOCK_PADDING              = 5;
+		private int TOTAL_STEP_HEIGHT         = 135;
+		private int HEADING_HEIGHT            = 30;
+		private int DESCRIPTION_HEIGHT        = 65;
+		private int ACTIONLINK_HEIGHT         = 25;
+
+		#endregion // Event Declarations
+		
+		#region UI Declarations
+
+		private PictureBox _picStepNumber        = new PictureBox();
+		private PictureBox _picHelp              = new PictureBox();
+		private PictureBox _picToDoCheckBox      = new PictureBox();
+
+		private ThemedLabel _lblStepHeader     = new ThemedLabel();
+		private ThemedLabel _lblStepDescription= new ThemedLabel();
+		private ThemedLabel _lblToDo           = new ThemedLabel();
+
+		private LinkLabel   _cmdStepAction       = new LinkLabel();
+
+		// resource manager
+		private ResourceManager _rmResources     = ResX.ResourceLoader.Resources;
+		private ResourceManager _rmIntlResources = ResX.ResourceLoader.IntlResources;
+
+		#endregion // UI Declarations
+
+		#region Constructors
+
+		public WizardStepPanel()
+		{
+			InitializeUI();
+		}
+
+		#endregion // Constructors
+		
+		#region Event Handlers
+
+		/// <summary>
+		/// Event handler for Click Event of Help PictureBox user interface on WizardStepPanel
+		/// </summary>
+		/// <param name="sender"></param>
+		/// <param name="e"></param>
+		private void Help_Click(object sender, EventArgs e)
+		{
+			OnHelpLinkClick(e);
+		}
+
+		/// <summary>
+		/// Event handler for Click event of step action link label user-interface on WizardStepPanel
+		/// </summary>
+		/// <param name="sender"></param>
+		/// <param name="e"></param>
+		private void StepAction_Click(object sender, System.EventArgs e)
+		{
+			OnActionLinkClick(e);
+		}
+
+
+		#endregion // Event Handlers
+		
+	}
+}
