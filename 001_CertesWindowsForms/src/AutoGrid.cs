@@ -282,6 +282,8 @@ namespace Certes.Windows.Forms
 						if (!this.TableStyles.Contains(listName))
 						{
 							DataGridTableStyle tableStyle = new DataGridTableStyle(manager);
+							// Mono's constructor leaves the mapping name empty; the lookup below needs it.
+							tableStyle.MappingName = listName;
 							this.TableStyles.Add(tableStyle);
 						}
 						// Looked up by list name again, so the name must match what GetListName

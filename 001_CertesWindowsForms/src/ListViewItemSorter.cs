@@ -58,7 +58,7 @@ namespace Certes.Windows.Forms
 				_dataType = value;
 
 				// determine comparator
-				if (_dataType == typeof(double))
+				if (_dataType == typeof(double) || _dataType == typeof(int))
 					_comparer = new DoubleComparer();
 				else if (_dataType == typeof(DateTime))
 					_comparer = new DateTimeComparer();
