@@ -1,3 +1,5 @@
+using System.Drawing;
+
 namespace Certes.Windows.Forms
 {
 	/// <summary>
@@ -13,6 +15,17 @@ namespace Certes.Windows.Forms
 		{
 			ScriptErrorsSuppressed = scriptErrorsSuppressed;
 			IsWebBrowserContextMenuEnabled = contextMenuEnabled;
+		}
+
+		private Color _backColor = SystemColors.Window;
+
+		/// <summary>
+		/// The page paints the browser's background; the color set here (Transparent too) is only kept.
+		/// </summary>
+		public override Color BackColor
+		{
+			get { return _backColor; }
+			set { _backColor = value; }
 		}
 
 		/// <summary>

@@ -1720,9 +1720,8 @@ namespace Certes.Diagnostics
 						// Write one event at a time
 						
 						// NOTE:
-						// Logger's child loggers must be logged to **outside** the monitor scope
-						// to avoid cross-locking, an Install effect that locks the
-						// first logger and a child logger to be locked in **different order** by different threads.
+						// Child loggers are logged to while this monitor is held; every thread locks
+						// a logger before its children, so the locking order is always the same.
 						//
 						try
 						{
@@ -1738,9 +1737,7 @@ namespace Certes.Diagnostics
 						{
 							lock (childMonitor)
 							{
-								// Note that we first exit lock ( monitor ) and then
-								// enter lock ( childMonitor ).
-								System.Threading.Monitor.Exit(monitor);
+								// The monitor stays held: children are always locked after their parent.
 									for (int j = 0; j < childCount; j++)
 									{
                                         children[j].Log(_event);
@@ -2156,7 +2153,6 @@ namespace Certes.Diagnostics
 					tempBuffer = null;
 					
 					// Write content, then clear the buffer
-					System.Threading.Monitor.Exit(monitor);
 					{
 						// Generate new event ids
 						Event _event;
@@ -2263,9 +2259,7 @@ namespace Certes.Diagnostics
 						{
 							lock (childMonitor)
 							{
-								// Note that we first exit lock ( monitor ) and then
-								// enter lock ( childMonitor ).
-								System.Threading.Monitor.Exit(monitor);
+								// The monitor stays held: children are always locked after their parent.
 								{
 									for (int j = 0; j < childCount; j++)
 									{
@@ -2534,9 +2528,7 @@ namespace Certes.Diagnostics
 					// Log a list of children
 					lock (childMonitor)
 					{
-						// Note that we first exit lock ( monitor ) and then
-						// enter lock ( childMonitor ).
-						System.Threading.Monitor.Exit(monitor);
+						// The monitor stays held: children are always locked after their parent.
 						{
 							for (int j = 0; j < childCount; j++)
 							{
@@ -2569,6 +2561,7 @@ namespace Certes.Diagnostics
 				
 				// Start the thread running in the background
 				thread = new System.Threading.Thread(new System.Threading.ThreadStart(this.Run));
+				thread.IsBackground = true;
 				// The thread starts at once and runs until Stop is called, even while the buffer
 				// is empty.
 				thread.Start();

@@ -277,7 +277,8 @@ namespace Certes.Diagnostics
 		{
 			lock (monitor) 
 			{
-				IEnumerator allLoggers = loggers.Values.GetEnumerator() ;
+				// A copy is walked, because each closing logger deregisters itself from this table.
+				IEnumerator allLoggers = new ArrayList (loggers.Values).GetEnumerator() ;
 				while (allLoggers.MoveNext()) 
 				{
 					Logger l = (Logger) allLoggers.Current ;

@@ -182,8 +182,8 @@ namespace Certes.Diagnostics.Exceptions
 				//Logger tag with indent
 				sb.Append(NEW_LINE_INDENTATION);
 				sb.Append(loggerStartTag);
-				// Type of Logger
-				sb.Append(typeAttribute).Append(e.Logger.GetType().FullName);
+				// Type of Logger, skipping the quote that closes a previous attribute
+				sb.Append(typeAttribute, 1, typeAttribute.Length - 1).Append(e.Logger.GetType().FullName);
 				// close of Logger tag
 				sb.Append(LOGGER_START_TAG_END);
 
@@ -247,8 +247,8 @@ namespace Certes.Diagnostics.Exceptions
 			{
 				//Logger tag without indent
 				sb.Append(loggerStartTag);
-				// Type of Logger
-				sb.Append(typeAttribute).Append(e.Logger.GetType().FullName);
+				// Type of Logger, skipping the quote that closes a previous attribute
+				sb.Append(typeAttribute, 1, typeAttribute.Length - 1).Append(e.Logger.GetType().FullName);
 
 				// close of Logger tag
 				sb.Append(LOGGER_START_TAG_END);

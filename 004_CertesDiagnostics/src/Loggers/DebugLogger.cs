@@ -40,8 +40,11 @@ namespace Certes.Diagnostics.Loggers
 			} 
 		}
 		protected override void Write(Event _event) {
-			if (_event.Category != null) return;
-			if (defaultCategory != null) return;
+			// An event's own category wins over the default; with neither, no category is written.
+			if (_event.Category != null) System.Diagnostics.Debug.WriteLine(eventFormatter.Format(_event), _event.Category);
+			else if (defaultCategory != null) System.Diagnostics.Debug.WriteLine(eventFormatter.Format(_event), defaultCategory);
+			else System.Diagnostics.Debug.WriteLine(eventFormatter.Format(_event));
+			System.Diagnostics.Debug.Flush();
 		}
 
 		protected override void Write(Event[] events, int length) {
@@ -49,15 +52,19 @@ namespace Certes.Diagnostics.Loggers
 				for (int i = 0; i < length; i++) {
 					Event e = events[i];
 					string category = e.Category;
+					if (category != null) System.Diagnostics.Debug.WriteLine(eventFormatter.Format(e), category);
+					else System.Diagnostics.Debug.WriteLine(eventFormatter.Format(e));
 				}
 			}
 			else {
 				for (int i = 0; i < length; i++) {
 					Event e = events[i];
 					string category = e.Category;
+					System.Diagnostics.Debug.WriteLine(eventFormatter.Format(e), category != null ? category : defaultCategory);
 				}
 
 			}
+			System.Diagnostics.Debug.Flush();
 		}
     }
 }

@@ -12,6 +12,11 @@ namespace Certes.Diagnostics.XML
 		Hyphen = 0, 
 	
 		/// <summary>
+		/// Hyphen, the name XMLFormatOptions reads
+		/// </summary>
+		HyphenSeparator = Hyphen, 
+	
+		/// <summary>
 		/// None (i.e. testseparator)
 		/// </summary>
 		None = 1, 

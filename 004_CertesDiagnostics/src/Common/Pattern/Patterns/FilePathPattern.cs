@@ -64,10 +64,10 @@ namespace Certes.Diagnostics.Common.Pattern.Patterns {
 
 				switch (token.Type) {
 					case TokenType.Text:
-						//Any static text will have either '\' or non-leading '/', which, as best
+						//Any static text holding '\' or '/' (also a lone "/" between two properties), as best
 						//as we can tell at this point, could only mean
 						//that the pattern string has an actual path.
-						if (token.Text.IndexOf(BACKSLASH_CHAR) >= 0 || token.Text.IndexOf(FORWARD_SLASH_CHAR) > 0)
+						if (token.Text.IndexOf(BACKSLASH_CHAR) >= 0 || token.Text.IndexOf(FORWARD_SLASH_CHAR) >= 0)
 							hasPath = true;
 
 						// The first token is left as written, so a leading drive colon as in
