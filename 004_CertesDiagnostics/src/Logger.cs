@@ -2604,10 +2604,10 @@ namespace Certes.Diagnostics
 				}
 			}
 			
-			/// <summary> Determines if the thread is running.</summary>
+			/// <summary> Determines if the thread is running; a thread ended by the runtime at exit is not.</summary>
 			public bool IsRunning()
 			{
-				return running;
+				return running && thread.IsAlive;
 			}
 			
 			/// <summary> Awakens the flusher thread if the flushing interval is a large
