@@ -29,6 +29,20 @@ namespace Certes.Windows.Forms
 		}
 
 		/// <summary>
+		/// Repaints; where the runtime has no browser engine (Mono on Linux) there is nothing to reload.
+		/// </summary>
+		public override void Refresh()
+		{
+			try
+			{
+				base.Refresh();
+			}
+			catch (System.NullReferenceException)
+			{
+			}
+		}
+
+		/// <summary>
 		/// Navigates to the URL held in the first argument.
 		/// </summary>
 		public void Navigate(object[] args)

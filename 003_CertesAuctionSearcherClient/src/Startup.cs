@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Diagnostics;
 using System.IO;
 using System.Resources;
@@ -42,7 +43,7 @@ namespace Certes.AuctionSearcher.Client
 
                     // Stops every other process with the same name, including copies started from
                     // other folders.
-                    Process[] processes = Process.GetProcessesByName(fi.Name.Replace(fi.Extension, string.Empty));
+                    Process[] processes = GetApplicationProcesses(fi);
 
                     for (int i = 0; i < processes.Length; i++)
                     {
@@ -124,7 +125,7 @@ namespace Certes.AuctionSearcher.Client
             
             FileInfo fi = new FileInfo(Application.ExecutablePath);
 
-            Process[] processes = Process.GetProcessesByName(fi.Name.Replace(fi.Extension, string.Empty));
+            Process[] processes = GetApplicationProcesses(fi);
 
             if (processes.Length > 1)
             {
@@ -132,6 +133,31 @@ namespace Certes.AuctionSearcher.Client
             }
 
             return running;
+        }
+
+        /// <summary>
+        /// The processes with this executable's name. Under Mono another copy is named after the
+        /// runtime, so a process whose command line names this executable counts too.
+        /// </summary>
+        private static Process[] GetApplicationProcesses(FileInfo fi)
+        {
+            string name = fi.Name.Replace(fi.Extension, string.Empty);
+            ArrayList processes = new ArrayList(Process.GetProcessesByName(name));
+
+            if (Type.GetType("Mono.Runtime") != null)
+            {
+                foreach (Process p in Process.GetProcesses())
+                {
+                    string cmdline = "/proc/" + p.Id + "/cmdline";
+                    if (p.ProcessName != name && File.Exists(cmdline)
+                        && Array.Exists(File.ReadAllText(cmdline).Split('\0'), arg => string.Compare(Path.GetFileName(arg), fi.Name, true) == 0))
+                    {
+                        processes.Add(p);
+                    }
+                }
+            }
+
+            return (Process[])processes.ToArray(typeof(Process));
         }
 
         /// <summary>

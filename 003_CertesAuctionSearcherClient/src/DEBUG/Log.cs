@@ -22,7 +22,7 @@ namespace Certes.AuctionSearcher.Client.DEBUG
             
             CompositeLogger log = Logger.CreateCompositeLogger(flog, tlog);
             // The level is read once at creation; later option changes do not affect this logger.
-            log.Level = ToolsOptions.DebuggingOptions.LoggingLevel;
+            log.Level = UI.ToolsOptions.DebuggingOptions.LoggingLevel;
 
             log.Open();
             // Registered under the name XmlDataManager looks up, so this must run before the

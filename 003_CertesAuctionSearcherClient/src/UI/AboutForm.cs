@@ -25,6 +25,42 @@ namespace Certes.AuctionSearcher.Client.UI
 		}
 		#endregion Constructors
 
+		#region Private Methods
+		private void InitializeUI()
+		{
+			_picSubscribeLogo.Image = (System.Drawing.Image)_rmResources.GetObject("AboutForm.SubscribeLogo");
+			_picSubscribeLogo.Location = new System.Drawing.Point(10, 10);
+			_picSubscribeLogo.Size = new System.Drawing.Size(100, 100);
+
+			Label[] labels = new Label[] { _lblRegisteredUser, _lblRegistrationId, _lblRegisteredDate };
+			for (int i = 0; i < labels.Length; i++)
+			{
+				labels[i].Location = new System.Drawing.Point(120, 15 + i * 25);
+				labels[i].Size = new System.Drawing.Size(300, 20);
+			}
+			_lblRegisteredUser.Text   = _rmIntlResources.GetString( "AboutForm.RegisteredUser" );
+			_lblRegistrationId.Text   = _rmIntlResources.GetString( "AboutForm.RegisteredRegistrationKey" );
+			_lblRegisteredDate.Text   = _rmIntlResources.GetString( "AboutForm.RegisteredDate" );
+
+			_cmdRegister.Text = _rmIntlResources.GetString("AboutForm.Register");
+			_cmdRegister.Location = new System.Drawing.Point(420 - Constants.BUTTON_NORMAL_WIDTH, 90);
+			_cmdRegister.Width = Constants.BUTTON_NORMAL_WIDTH;
+			_cmdRegister.Click += new EventHandler(Register_Click);
+
+			this.Text = string.Format(_rmIntlResources.GetString("AboutForm.Text"), Application.ProductVersion);
+			this.Icon = (System.Drawing.Icon)_rmResources.GetObject("MainForm.Icon");
+			this.FormBorderStyle = FormBorderStyle.FixedDialog;
+			this.MaximizeBox = false;
+			this.MinimizeBox = false;
+			this.ShowInTaskbar = false;
+			this.StartPosition = FormStartPosition.CenterParent;
+			this.ClientSize = new System.Drawing.Size(430, 125);
+			this.Controls.AddRange(new Control[] { _picSubscribeLogo, _lblRegisteredUser, _lblRegistrationId, _lblRegisteredDate, _cmdRegister });
+
+			this.LoadData();
+		}
+		#endregion
+
 		#region Data Methods
 		private void LoadData()
 		{

@@ -7,7 +7,6 @@ using Certes.AuctionSearcher.Client.ResX;
 
 namespace Certes.AuctionSearcher.Client.UI
 {	
-	public delegate void ListViewContentChangedEventHandler(object sender, ListViewContentChangedEventArgs e);
 	public class ListViewContentChangedEventArgs : EventArgs
 	{
 		private readonly ListViewContentUpdateType _type;
@@ -120,6 +119,14 @@ namespace Certes.AuctionSearcher.Client.UI
 					foreach (ListViewItem item in base.SelectedItems)
 					{
 						string itemNumber                = item.SubItems[this.Columns.IndexOf( this._colItemNumber )].Text;
+						foreach (DataRow row in this.Data.Select())
+						{
+							if (row[SearchCommand.DATATABLE_ITEMNUMBER].ToString() == itemNumber)
+							{
+								this.Data.Rows.Remove(row);
+								updated              = true;
+							}
+						}
 
 						if (updated) 
 						{

@@ -6,7 +6,7 @@ using System.Windows.Forms;
 using Certes.Windows.Forms;
 using Certes.AuctionSearcher.Common;
 using Certes.AuctionSearcher.Client.Net.eBay;
-using Certes.AuctionSearcher.Client.Startup;
+using static Certes.AuctionSearcher.Client.Startup;
 using Certes.AuctionSearcher.Client.ResX;
 
 namespace Certes.AuctionSearcher.Client.UI

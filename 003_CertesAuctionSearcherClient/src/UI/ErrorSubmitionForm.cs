@@ -57,6 +57,70 @@ namespace Certes.AuctionSearcher.Client.UI
 		}
 		#endregion //Properties
 		
+		#region Private Methods
+
+		private void InitializeUI()
+		{
+			_picError.Image = (System.Drawing.Image)_rmResources.GetObject("ErrorSubmitionForm.Error.Image");
+			_picError.Location = new System.Drawing.Point(10, 10);
+			_picError.Size = new System.Drawing.Size(32, 32);
+
+			_lblDescription.Text = _rmIntlResources.GetString("ErrorSubmitionForm.Description");
+			_lblDescription.Location = new System.Drawing.Point(50, 10);
+			_lblDescription.Size = new System.Drawing.Size(420, 60);
+
+			_txtNotes.Multiline = true;
+			_txtNotes.Dock = DockStyle.Fill;
+			_txtNotes.Text = _rmIntlResources.GetString("ErrorSubmissionForm.PleaseIncludeEmail");
+			_txtNotes.GotFocus += new EventHandler(Notes_GotFocus);
+			_txtNotes.Leave += new EventHandler(Notes_Leave);
+			_tabNotes.Text = _rmIntlResources.GetString("ErrorSubmitionForm.NotesTab");
+			_tabNotes.Controls.Add(_txtNotes);
+
+			_txtError.Multiline = true;
+			_txtError.ReadOnly = true;
+			_txtError.ScrollBars = ScrollBars.Both;
+			_txtError.WordWrap = false;
+			_txtError.Dock = DockStyle.Fill;
+			_tabError.Text = _rmIntlResources.GetString("ErrorSubmitionForm.ErrorTab");
+			_tabError.Controls.Add(_txtError);
+
+			_tabCtrl.Location = new System.Drawing.Point(10, 75);
+			_tabCtrl.Size = new System.Drawing.Size(460, 200);
+			_tabCtrl.TabPages.AddRange(new TabPage[] { _tabNotes, _tabError });
+
+			_lblProgress.Location = new System.Drawing.Point(0, 8);
+			_lblProgress.Size = new System.Drawing.Size(460 - 3 * Constants.BUTTON_SMALL_WIDTH - 15, 20);
+
+			Button[] buttons = new Button[] { _cmdSend, _cmdNo, _cmdClose };
+			for (int i = 0; i < buttons.Length; i++)
+			{
+				buttons[i].Width = Constants.BUTTON_SMALL_WIDTH;
+				buttons[i].Location = new System.Drawing.Point(460 - (3 - i) * (Constants.BUTTON_SMALL_WIDTH + 5) + 5, 5);
+			}
+			_cmdSend.Text = _rmIntlResources.GetString("ErrorSubmitionForm.Send");
+			_cmdSend.Click += new EventHandler(Send_Click);
+			_cmdNo.Text = _rmIntlResources.GetString("ErrorSubmitionForm.DontSend");
+			_cmdNo.Click += new EventHandler(DontSend_Click);
+			_cmdClose.Text = _rmIntlResources.GetString("ErrorSubmitionForm.Close");
+			_cmdClose.Enabled = false;
+			_cmdClose.Click += new EventHandler(Close_Click);
+
+			_buttonPanel.Location = new System.Drawing.Point(10, 280);
+			_buttonPanel.Size = new System.Drawing.Size(460, 35);
+			_buttonPanel.Controls.AddRange(new Control[] { _lblProgress, _cmdSend, _cmdNo, _cmdClose });
+
+			this.Text = _rmIntlResources.GetString("ErrorSubmitionForm.Text");
+			this.FormBorderStyle = FormBorderStyle.FixedDialog;
+			this.MaximizeBox = false;
+			this.MinimizeBox = false;
+			this.StartPosition = FormStartPosition.CenterScreen;
+			this.ClientSize = new System.Drawing.Size(480, 320);
+			this.Controls.AddRange(new Control[] { _picError, _lblDescription, _tabCtrl, _buttonPanel });
+		}
+
+		#endregion //Private Methods
+
 		#region Event Handlers
 		
 		/// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Windows.Forms;
 
 using Certes.Windows.Forms;
@@ -168,6 +169,7 @@ namespace Certes.AuctionSearcher.Client.UI
 							// search file format; the step is then marked incomplete.
 							_dataManager.Open();
 							_step2.StepCompleted = true;
+							DataConfigComplete = true;
 						}
 						catch (XmlDataManagerException)
 						{
@@ -224,6 +226,64 @@ namespace Certes.AuctionSearcher.Client.UI
 		#endregion //Event Handlers
 
 		#region Private methods
+
+		private void InitializeUI()
+		{
+			_step1 = new WizardStepPanel();
+			_step2 = new WizardStepPanel();
+			_step3 = new WizardStepPanel();
+			foreach(WizardStepPanel step in new WizardStepPanel[] { _step1, _step2, _step3 })
+			{
+				step.Dock = DockStyle.Top;
+				step.ActionLinkClick += new EventHandler(ActionLink_Click);
+				step.HelpLinkClick += new EventHandler(HelpLink_Click);
+			}
+
+			_step1.NumberImage = (Image)_rmResources.GetObject("GettingStartedWizard.Step1.Image");
+			_step1.Heading = _rmIntlResources.GetString("GettingStartedWizard.Step1.Heading");
+			_step1.Description = _rmIntlResources.GetString("GettingStartedWizard.Step1.Description");
+			_step1.ActionLink = _rmIntlResources.GetString("GettingStartedWizard.Step1.ActionLink");
+
+			_step2.NumberImage = (Image)_rmResources.GetObject("GettingStartedWizard.Step2.Image");
+			_step2.Heading = _rmIntlResources.GetString("GettingStartedWizard.Step2.Heading");
+			_step2.Description = _rmIntlResources.GetString("GettingStartedWizard.Step2.Description");
+			_step2.ActionLink = _rmIntlResources.GetString("GettingStartedWizard.Step2.ActionLink");
+
+			_step3.NumberImage = (Image)_rmResources.GetObject("GettingStartedWizard.Step3.Image");
+			_step3.Heading = _rmIntlResources.GetString("GettingStartedWizard.Step3.Heading");
+			_step3.Description = _rmIntlResources.GetString("GettingStartedWizard.Step3.Description");
+			_step3.ActionLink = _rmIntlResources.GetString("GettingStartedWizard.Step3.ActionLink");
+			_step3.ShowHelp = false;
+
+			_cbxDontShow = new ThemedCheckBox(ToolsOptions.StartupOptions.EnableThemeing);
+			_cbxDontShow.Text = _rmIntlResources.GetString("GettingStartedWizard.DontShow");
+			_cbxDontShow.Location = new Point(10, 5);
+			_cbxDontShow.Size = new Size(280, 23);
+			_cbxDontShow.CheckedChanged += new EventHandler(DontShow_CheckChanged);
+
+			LinkLabel lnkAskQuestion = new LinkLabel();
+			lnkAskQuestion.Text = _rmIntlResources.GetString("GettingStartedWizard.AskQuestion");
+			lnkAskQuestion.Location = new Point(330, 10);
+			lnkAskQuestion.Size = new Size(130, 20);
+			lnkAskQuestion.Click += new EventHandler(AskQuestion_Click);
+
+			ThemedPanel pnlBottom = new ThemedPanel();
+			pnlBottom.Dock = DockStyle.Bottom;
+			pnlBottom.Height = 33;
+			pnlBottom.Controls.AddRange(new Control[] { _cbxDontShow, lnkAskQuestion });
+
+			this.Text = _rmIntlResources.GetString("GettingStartedWizard.Text");
+			this.Icon = (Icon)_rmResources.GetObject("MainForm.Icon");
+			this.FormBorderStyle = FormBorderStyle.FixedDialog;
+			this.MaximizeBox = false;
+			this.MinimizeBox = false;
+			this.ClientSize = new Size(470, 3 * 135 + 33);
+			// docked controls are laid out in reverse order: bottom to top
+			this.Controls.AddRange(new Control[] { pnlBottom, _step3, _step2, _step1 });
+
+			_step1.StepCompleted = CheckForRegistrationInfo();
+			_step2.StepCompleted = CheckForDataInfo();
+		}
 
 		/// <summary>
 		/// Checks if registration or data info has been configured.  If one method returns true

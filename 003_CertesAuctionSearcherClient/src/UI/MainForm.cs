@@ -570,7 +570,12 @@ namespace Certes.AuctionSearcher.Client.UI
 						{
 							GetActiveContol(child);
 						}
+						break;
 					}
+				}
+				else
+				{
+					break;
 				}
 			}
 			return topControl;
@@ -879,6 +884,11 @@ namespace Certes.AuctionSearcher.Client.UI
 				{
 					MessageBox.Show(this, _rmIntlResources.GetString("MainForm.ManualConfigFileUpdateSuccess"), _rmIntlResources.GetString("ApplicationName"), MessageBoxButtons.OK , MessageBoxIcon.Information);
 				}
+				else
+				{
+					// PerformConfigFileUpdate catches the network failure itself and answers false.
+					MessageBox.Show(this, string.Format(_rmIntlResources.GetString("MainForm.SilentConfigFileUpdateFailureNoNetwork"), "http://www.vendor.example/"), _rmIntlResources.GetString("ApplicationName"), MessageBoxButtons.OK , MessageBoxIcon.Information);
+				}
 			}
 			catch(Exception)
 			{
@@ -944,7 +954,9 @@ namespace Certes.AuctionSearcher.Client.UI
 									filename = row["Filename"].ToString();
 									url = Certes.AuctionSearcher.Common.CommonConstants.GetRedirectUrl(_rmResources.GetString("RedirectId.ConfigFileUpdateUrl"), null, filename, null, null, null);
 									System.Net.HttpWebRequest req = (System.Net.HttpWebRequest)System.Net.WebRequest.Create(url); 
-									resp = new System.IO.StreamReader(req.GetResponse().GetResponseStream()).ReadToEnd();
+									// The response is closed once read, so its connection is released.
+									using (System.Net.WebResponse response = req.GetResponse())
+										resp = new System.IO.StreamReader(response.GetResponseStream()).ReadToEnd();
 									this.SaveConfigfile(filename, resp);
 									retVal = true;
 									_logger.Log(Level.Info, string.Format(_rmResources.GetString("Logging.UpdateConfigFile"), filename, bool.TrueString, serverVersion.ToString()));
@@ -1098,7 +1110,7 @@ namespace Certes.AuctionSearcher.Client.UI
 				{
 					this.FileNewDatafile_Click(this, new EventArgs());
 				}
-				else
+				else if(_dataManager.State != DataManagerState.Open)
 				{
 					try
 					{

@@ -1,5 +1,3 @@
-using Certes.AuctionSearcher.Client.Diagnostics;
-
 namespace Certes.AuctionSearcher.Client.UI {
 	/// <summary>
 	/// Describes each menu contained in the Main Form's menu toolstrip.

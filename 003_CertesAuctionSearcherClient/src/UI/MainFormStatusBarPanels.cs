@@ -1,5 +1,3 @@
-using Certes.AuctionSearcher.Client.Diagnostics;
-
 namespace Certes.AuctionSearcher.Client.UI {
 	/// <summary>
 	/// Describes the different panels contained in the MainForm UI's status bar.

@@ -1,5 +1,3 @@
-using Certes.AuctionSearcher.Client.Diagnostics;
-
 namespace Certes.AuctionSearcher.Client.UI {
 	/// <summary>
 	/// Describes the index of the tabpages declared on the auction search form.

@@ -31,6 +31,20 @@ namespace Certes.AuctionSearcher.Client.UI
 		private System.Resources.ResourceManager	_rmResources = ResourceLoader.Resources;
 		private System.Resources.ResourceManager	_rmIntlResources = ResourceLoader.IntlResources;
 
+		public SearchListView(XmlDataManager dm)
+		{
+			_dataManager = dm;
+			_dataManager.SearchUpdated += new SearchUpdatedEventHandler(DataManager_SearchUpdated);
+
+			this.View = View.Details;
+			this.LabelEdit = true;
+			this.FullRowSelect = true;
+			this.HideSelection = false;
+			this.SmallImageList = new ImageList();
+			this.SmallImageList.Images.Add((System.Drawing.Image)_rmResources.GetObject("SearchListView.Search.Image"));
+
+			this.CreateColumns();
+		}
 
 		/// <summary>
 		/// Sorting is created lazily on first click; each click toggles the order, so clicking a

@@ -33,6 +33,18 @@ namespace Certes.AuctionSearcher.Client.UI
 			set{_cmdStepAction.Text = value;}
 		}
 
+		/// <summary>
+		/// Marks the step as done or still to do
+		/// </summary>
+		public bool StepCompleted
+		{
+			set
+			{
+				_picToDoCheckBox.Image = (Image)(value ? _rmResources.GetObject("WizardStepPanel.Done.Image") : _rmResources.GetObject("WizardStepPanel.ToDo.Image"));
+				_lblToDo.Text = value ? _rmIntlResources.GetString("WizardStepPanel.Done") : _rmIntlResources.GetString("WizardStepPanel.ToDo");
+			}
+		}
+
 		public bool ShowHelp
 		{
 			set
@@ -104,6 +116,49 @@ namespace Certes.AuctionSearcher.Client.UI
 		}
 
 		#endregion // Constructors
+
+		#region Private Methods
+
+		private void InitializeUI()
+		{
+			int left = DOCK_PADDING + 40;
+			int width = 470;
+
+			_picStepNumber.Location = new Point(DOCK_PADDING, DOCK_PADDING);
+			_picStepNumber.Size = new Size(32, 32);
+			_picStepNumber.SizeMode = PictureBoxSizeMode.CenterImage;
+
+			_lblStepHeader.Location = new Point(left, DOCK_PADDING);
+			_lblStepHeader.Size = new Size(width - left - 110, HEADING_HEIGHT);
+			_lblStepHeader.Font = new Font(this.Font, FontStyle.Bold);
+			_lblStepHeader.TextAlign = ContentAlignment.MiddleLeft;
+
+			_picToDoCheckBox.Location = new Point(width - 105, DOCK_PADDING + 7);
+			_picToDoCheckBox.Size = new Size(16, 16);
+			_lblToDo.Location = new Point(width - 85, DOCK_PADDING);
+			_lblToDo.Size = new Size(55, HEADING_HEIGHT);
+			_lblToDo.TextAlign = ContentAlignment.MiddleLeft;
+
+			_picHelp.Image = (Image)_rmResources.GetObject("Help.Image");
+			_picHelp.Location = new Point(width - 25, DOCK_PADDING + 7);
+			_picHelp.Size = new Size(16, 16);
+			_picHelp.Cursor = Cursors.Hand;
+			_picHelp.Click += new EventHandler(Help_Click);
+
+			_lblStepDescription.Location = new Point(left, DOCK_PADDING + HEADING_HEIGHT);
+			_lblStepDescription.Size = new Size(width - left - DOCK_PADDING, DESCRIPTION_HEIGHT);
+
+			_cmdStepAction.Location = new Point(left, DOCK_PADDING + HEADING_HEIGHT + DESCRIPTION_HEIGHT);
+			_cmdStepAction.Size = new Size(width - left - DOCK_PADDING, ACTIONLINK_HEIGHT);
+			_cmdStepAction.Click += new EventHandler(StepAction_Click);
+
+			StepCompleted = false;
+
+			this.Size = new Size(width, TOTAL_STEP_HEIGHT);
+			this.Controls.AddRange(new Control[] { _picStepNumber, _lblStepHeader, _picToDoCheckBox, _lblToDo, _picHelp, _lblStepDescription, _cmdStepAction });
+		}
+
+		#endregion // Private Methods
 		
 		#region Event Handlers
 

@@ -7,5 +7,7 @@ namespace Certes.AuctionSearcher.Client.Net.eBay {
 		NoResponse,
 		BadResponse,
 		AccessDenied,
+		WEB_EXCEPTION_OCCURRED,
+		SCRAPER_EXCEPTION_OCCURRED,
 	}
 }

@@ -8,26 +8,6 @@ using Certes.AuctionSearcher.Common;
 namespace Certes.AuctionSearcher.Client.Net.eBay
 {
 	/// <summary>
-	/// Settings for a check that a value is present. NamedCapture, CaptureValue and
-	/// CaptureValueShouldExist are parallel lists read from the settings file.
-	/// </summary>
-	public struct MethodConfigValueExists
-	{ 
-		public Regex RegEx;
-		public string[] NamedCapture;
-		public string[] CaptureValue;
-		public bool[] CaptureValueShouldExist;
-	}
-	/// <summary>
-	/// Settings for pulling out a value: one pattern and the names of the groups to read from it.
-	/// </summary>
-	public struct MethodConfigValue
-	{ 
-		public Regex RegEx;
-		public string[] NamedCapture;
-	}
-
-	/// <summary>
 	/// One regional settings file, either search or cookie, with its patterns loaded by service id
 	/// and its meta items loaded by name.
 	/// </summary>

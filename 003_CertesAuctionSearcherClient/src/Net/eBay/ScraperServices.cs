@@ -1,4 +1,3 @@
-using Certes.AuctionSearcher.Client.Diagnostics;
 using Certes.AuctionSearcher.Client.Net;
 
 namespace Certes.AuctionSearcher.Client.Net.eBay {

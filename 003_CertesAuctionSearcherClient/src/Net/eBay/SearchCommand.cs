@@ -472,11 +472,11 @@ namespace Certes.AuctionSearcher.Client.Net.eBay
                 try
                 {
                     HttpWebRequest request = (HttpWebRequest)ar.AsyncState;
-                    request.EndGetResponse(ar);
-                    // The text is read from a second GetResponse call, not from the response
-                    // EndGetResponse returned, which is discarded.
-                    StreamReader s = new StreamReader(request.GetResponse().GetResponseStream());
+                    // The response is closed once read, so its connection is released.
+                    WebResponse response = request.EndGetResponse(ar);
+                    StreamReader s = new StreamReader(response.GetResponseStream());
                     _content = s.ReadToEnd();
+                    response.Close();
                     validKeyWasFound = true;
                     if (validKeyWasFound)
                     {

@@ -74,6 +74,12 @@ namespace Certes.AuctionSearcher.Client.Net.eBay
 			}
 		}
 
+		public SearchParameter this[SearchProperty property]
+		{
+			get { return (SearchParameter) base[property]; }
+			set { base[property] = value; }
+		}
+
 		public override void Add(object key, object val)
 		{
 			// Hashtable.Add throws on a duplicate key, so adding a property already present fails

@@ -7,6 +7,7 @@ namespace Certes.AuctionSearcher.Client.Net.eBay {
 	/// http://pages.ebay.com/help/search/advanced_search.html
 	/// </summary>
 	public enum SearchProperty {
+		NA = 0,
 		/// <summary>
 		/// Members follow the order of values in the SearchCommand array, so inserting or
 		/// reordering members shifts every later index.

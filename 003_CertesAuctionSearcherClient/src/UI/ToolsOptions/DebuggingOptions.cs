@@ -2,7 +2,6 @@ using System;
 using System.Resources;
 using Microsoft.Win32;
 
-using Certes.Common.Win32;
 using Certes.Diagnostics;
 using Certes.Windows.Forms;
 

@@ -1,5 +1,3 @@
-using Certes.AuctionSearcher.Client.Diagnostics;
-
 namespace Certes.AuctionSearcher.Client.UI.ToolsOptions {
     /// <summary>
     /// Contract for one page of the tools options dialog.

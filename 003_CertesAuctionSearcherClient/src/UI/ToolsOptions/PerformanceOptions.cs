@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using System.Resources;
 using Microsoft.Win32;
 
-using Certes.Common.Win32;
 using Certes.Diagnostics;
 using Certes.Util;
 using Certes.Windows.Forms;

@@ -5,7 +5,6 @@ using System.Resources;
 using Microsoft.Win32;
 
 using Certes.AuctionSearcher.Common;
-using Certes.Common.Win32;
 using Certes.Diagnostics;
 using Certes.Util;
 using Certes.Windows.Forms;

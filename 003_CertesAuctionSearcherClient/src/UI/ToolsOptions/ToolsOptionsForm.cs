@@ -48,6 +48,46 @@ namespace Certes.AuctionSearcher.Client.UI.ToolsOptions
 			this.TabControl_SelectedIndexChanged(this._tabControl, new EventArgs());
 		}
 
+		private void InitializeUI()
+		{
+			this._tabControl.Dock = DockStyle.Fill;
+			this._tabControl.SelectedIndexChanged += new EventHandler(this.TabControl_SelectedIndexChanged);
+			this._pnlMain.Dock = DockStyle.Fill;
+			this._pnlMain.DockPadding.All = 5;
+			this._pnlMain.Controls.Add(this._tabControl);
+
+			this._picHelp.Image = (System.Drawing.Image)this._rmResources.GetObject("Help.Image");
+			this._picHelp.Location = new System.Drawing.Point(10, 10);
+			this._picHelp.Size = new System.Drawing.Size(16, 16);
+			this._picHelp.Cursor = Cursors.Hand;
+			this._picHelp.Click += new EventHandler(this.HelpImage_Click);
+
+			this._cmdOK.Text = this._rmIntlResources.GetString("ToolsOptions.OK");
+			this._cmdOK.Width = Constants.BUTTON_SMALL_WIDTH;
+			this._cmdOK.Location = new System.Drawing.Point(420 - 2 * Constants.BUTTON_SMALL_WIDTH - 5, 5);
+			this._cmdOK.Click += new EventHandler(this.OK_Click);
+
+			this._cmdCancel.Text = this._rmIntlResources.GetString("ToolsOptions.Cancel");
+			this._cmdCancel.Width = Constants.BUTTON_SMALL_WIDTH;
+			this._cmdCancel.Location = new System.Drawing.Point(420 - Constants.BUTTON_SMALL_WIDTH, 5);
+			this._cmdCancel.Click += new EventHandler(this.Cancel_Click);
+
+			this._pnlButtons.Dock = DockStyle.Bottom;
+			this._pnlButtons.Height = 35;
+			this._pnlButtons.Controls.AddRange(new Control[] { this._picHelp, this._cmdOK, this._cmdCancel });
+
+			this.Text = this._rmIntlResources.GetString("ToolsOptions.Text");
+			this.FormBorderStyle = FormBorderStyle.FixedDialog;
+			this.MaximizeBox = false;
+			this.MinimizeBox = false;
+			this.ShowInTaskbar = false;
+			this.StartPosition = FormStartPosition.CenterParent;
+			this.ClientSize = new System.Drawing.Size(430, 250);
+			this.AcceptButton = this._cmdOK;
+			this.CancelButton = this._cmdCancel;
+			this.Controls.AddRange(new Control[] { this._pnlMain, this._pnlButtons });
+		}
+
 		private void Cancel_Click(object sender, System.EventArgs e)
 		{
 			this.Close();
