@@ -37,7 +37,7 @@ namespace Certes.AuctionSearcher.Client.UI
 		TypedColumnHeader _colTitle             = new TypedColumnHeader( _rmIntlResources.GetString( "AuctionListView.ColumnText.Title" ), -2, HorizontalAlignment.Left, typeof(string) );
 		TypedColumnHeader _colHighBid           = new TypedColumnHeader( _rmIntlResources.GetString( "AuctionListView.ColumnText.HighBid" ), -2, HorizontalAlignment.Right, typeof(double) );
 		TypedColumnHeader _colBids              = new TypedColumnHeader( _rmIntlResources.GetString( "AuctionListView.ColumnText.Bids" ), -2, HorizontalAlignment.Right, typeof(int) );
-		TypedColumnHeader _colEndDate           = new TypedColumnHeader( _rmIntlResources.GetString( "AuctionListView.ColumnText.EndDate" ), -2, HorizontalAlignment.Left, typeof(string) );
+		TypedColumnHeader _colEndDate           = new TypedColumnHeader( _rmIntlResources.GetString( "AuctionListView.ColumnText.EndDate" ), -2, HorizontalAlignment.Left, typeof(DateTime) );
         TypedColumnHeader _colSubTitle          = new TypedColumnHeader( _rmIntlResources.GetString( "AuctionListView.ColumnText.SubTitle" ), -2, HorizontalAlignment.Left, typeof(string) );
         TypedColumnHeader _colHasGalleryPicture = new TypedColumnHeader( _rmIntlResources.GetString( "AuctionListView.ColumnText.HasGalleryPicture" ), -2, HorizontalAlignment.Left, typeof(string) );
 		TypedColumnHeader _colHasPicture        = new TypedColumnHeader( _rmIntlResources.GetString( "AuctionListView.ColumnText.HasPicture" ), -2, HorizontalAlignment.Left, typeof(string) );

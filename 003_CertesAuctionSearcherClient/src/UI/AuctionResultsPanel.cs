@@ -55,6 +55,7 @@ namespace Certes.AuctionSearcher.Client.UI
 			ThemedPanel pnlButtons		= new ThemedPanel();
 			pnlButtons.Width			= 150;
 			pnlButtons.Dock				= DockStyle.Right;
+			pnlButtons.Height			= _cmdViewItem.Height;
 			pnlButtons.Controls.AddRange(new Control[] { 
 														 _cmdViewItem,
 														 _cmdRefreshData

@@ -527,6 +527,8 @@ namespace Certes.AuctionSearcher.Client.UI
 		public void BeginRunSearch(AuthenticationInfo ai, SearchLocation location)
 		{
 			bool searchBeginSuccess = false;
+			// A form run again starts from 0 before its search thread adds progress; OnSearchBegin resets it too late.
+			PercentComplete = 0;
 			try
 			{
 				// Raised asynchronously on the UI thread. It only runs after this method returns,

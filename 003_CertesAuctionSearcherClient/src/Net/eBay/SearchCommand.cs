@@ -399,7 +399,7 @@ namespace Certes.AuctionSearcher.Client.Net.eBay
 
 		/// <summary>
 		/// Runs on the search thread for page 0 and on thread-pool callbacks for the other pages,
-		/// so rows can be added to the list and table from several threads at once.
+		/// so AddSearchResult locks the list and table.
 		/// </summary>
 		private void ScrapeContent(SearchPage page)
 		{
@@ -865,10 +865,11 @@ namespace Certes.AuctionSearcher.Client.Net.eBay
 		{
 			// Item numbers are the de-duplication key across all pages and base URLs. A repeated
 			// number keeps its first row and later copies are dropped.
+			lock (_slSearchResults)
 			if (!_slSearchResults.Contains(itemnumber))
 			{
-                // The count is read before the add, so with 201 entries already stored one more is
-                // still accepted; unregistered users end with at most 202 rows.
+                // The count is read before the add, so with 200 entries already stored one more is
+                // still accepted; unregistered users end with at most 201 rows.
                 if (Startup.MainApplicationForm.CheckAlreadyAuthenticated() || _slSearchResults.Count <= 200)
                 {
                     _slSearchResults.Add(itemnumber, null);
