@@ -142,6 +142,9 @@ namespace Certes.Windows.Forms
 				iHeight=(int)key.GetValue("Height",m_frmForm.Height);
 				fwsTemp=(FormWindowState) key.GetValue("WindowState",(int)m_frmForm.WindowState);
 
+				// Manual, so that a start position such as CenterScreen, which Mono applies
+				// after Load, does not move the form away from its saved place.
+				m_frmForm.StartPosition=FormStartPosition.Manual;
 				m_frmForm.Location=new System.Drawing.Point(iX,iY);
 				m_frmForm.Size=new System.Drawing.Size(iWidth,iHeight);
 				// State is applied after location and size so those become the restore bounds.

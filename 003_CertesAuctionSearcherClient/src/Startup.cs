@@ -149,10 +149,17 @@ namespace Certes.AuctionSearcher.Client
                 foreach (Process p in Process.GetProcesses())
                 {
                     string cmdline = "/proc/" + p.Id + "/cmdline";
-                    if (p.ProcessName != name && File.Exists(cmdline)
-                        && Array.Exists(File.ReadAllText(cmdline).Split('\0'), arg => string.Compare(Path.GetFileName(arg), fi.Name, true) == 0))
+                    try
                     {
-                        processes.Add(p);
+                        if (p.ProcessName != name && File.Exists(cmdline)
+                            && Array.Exists(File.ReadAllText(cmdline).Split('\0'), arg => string.Compare(Path.GetFileName(arg), fi.Name, true) == 0))
+                        {
+                            processes.Add(p);
+                        }
+                    }
+                    catch (Exception)
+                    {
+                        // The process ended while it was read: it is not counted.
                     }
                 }
             }

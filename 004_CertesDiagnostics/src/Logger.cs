@@ -1557,6 +1557,17 @@ namespace Certes.Diagnostics
 					return ;
 				}
 				
+				// Attach context to the event where needed
+				if (isContextEnabled == true)
+				{
+					// Context is copied only when the event has none, so an event passed on to
+					// children keeps the context captured by the first logger.
+					if ( _event.Context == null)
+					{
+						_event.Context = Context.CurrentContext.Copy();
+					}
+				}
+				
 				// Locally filtered events
 				if (filter != null)
 				{
@@ -1569,17 +1580,6 @@ namespace Certes.Diagnostics
 					}
 					catch (System.Exception)
 					{
-					}
-				}
-				
-				// Attach context to the event where needed
-				if (isContextEnabled == true)
-				{
-					// Context is copied only when the event has none, so an event passed on to
-					// children keeps the context captured by the first logger.
-					if ( _event.Context == null)
-					{
-						_event.Context = Context.CurrentContext.Copy();
 					}
 				}
 				
@@ -1868,12 +1868,13 @@ namespace Certes.Diagnostics
                 
                 if (isBufferingEnabled)
                 {
-                    // We busy-wait until flush thread has flushed.
+                    // We wait until flush thread has flushed; the wait releases the monitor, so a
+                    // flush the thread has already begun can take it and end.
                     while (flushingThread.IsRunning())
                     {
                         try
                         {
-                            System.Threading.Thread.Sleep(10);
+                            System.Threading.Monitor.Wait(monitor, 10);
                         }
                         catch (Exception)
                         {

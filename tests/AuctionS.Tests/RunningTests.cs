@@ -138,6 +138,18 @@ namespace Certes.AuctionSearcher.Client.Tests
 			Assert.Equal(expected, ran());
 		}
 
+		/// <summary>The second-copy check, while short-lived processes come and go, counts no process that ended meanwhile.</summary>
+		[Fact]
+		public void SecondCopyCheck_SkipsProcessesThatEndWhileTheyAreRead()
+		{
+			MethodInfo check = typeof(Startup).GetMethod("ApplicationAlreadyRunning", Static);
+			bool done = false;
+			Thread churn = new Thread(() => { while (!done) System.Diagnostics.Process.Start("true").WaitForExit(); });
+			churn.Start();
+			try { for (int i = 0; i < 30; i++) check.Invoke(null, null); }   // other test hosts may count; a read of an ended process throws
+			finally { done = true; churn.Join(); }
+		}
+
 		[Fact]
 		public void Authenticate_ShowsTheServersRefusalOrThatThereIsNoNetwork()
 		{

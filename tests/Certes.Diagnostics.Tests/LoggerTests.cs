@@ -188,6 +188,47 @@ namespace Certes.Diagnostics.Tests
 			Assert.True(flusher.Join(5000));
 		}
 
+		/// <summary>A buffering logger whose writes take long, so a flush holds the logger across a tick.</summary>
+		sealed class SlowLogger : Logger
+		{
+			protected override void Write(Event _event) { Thread.Sleep(600); }
+		}
+
+		[Fact]
+		public void CloseQueuedBeforeAFlushTickAlwaysReturns()
+		{
+			var closers = new Thread[5];
+			for (int i = 0; i < closers.Length; i++)
+			{
+				var slow = new SlowLogger { IsBufferingEnabled = true, AutoFlushInterval = 1000, EventFormatter = new EventFormatters.XMLEventFormatter() };
+				slow.Open();
+				slow.Log("x");
+				closers[i] = new Thread(() =>
+				{
+					Thread.Sleep(600);
+					new Thread(slow.Flush).Start();   // holds the logger until after the tick
+					Thread.Sleep(100);
+					slow.Close();
+				}) { IsBackground = true };
+				closers[i].Start();
+			}
+			Assert.Equal(0, Array.FindAll(closers, t => !t.Join(10000)).Length);
+		}
+
+		[Fact]
+		public void ApplicationNameFilterReadsTheContextTheLoggerAttaches()
+		{
+			string own = Context.CurrentContext.ApplicationName, path = PathOf("app.log");
+			FileLogger f = new FileLogger(path, "{msg}") { IsBufferingEnabled = false, IsContextEnabled = true };
+			f.Filter = new Filters.ApplicationNameFilter(own);
+			f.Open();
+			f.Log("own");
+			f.Filter = new Filters.ApplicationNameFilter(own + "-other");
+			f.Log("other");
+			f.Close();
+			Assert.Equal("own\r\n", Read(path));
+		}
+
 		[Fact]
 		public void StreamExceptionHandlerWritesTheFailureAsXml()
 		{

@@ -73,7 +73,7 @@ namespace Certes.Libraries.Tests
 		private Form Show(bool allowMinimized, Action<Form> setup)
 		{
 			Form form = new Form();
-			form.StartPosition = FormStartPosition.Manual;
+			form.StartPosition = FormStartPosition.CenterScreen;
 			new PersistWindowState(form, _path).AllowSaveMinimized = allowMinimized;
 			setup(form);
 			form.Show();
@@ -84,7 +84,9 @@ namespace Certes.Libraries.Tests
 		[Fact]
 		public void SavesBoundsWhenClosingAndRestoresThemWhenLoading()
 		{
-			Show(false, f => f.Bounds = new Rectangle(40, 50, 320, 210)).Close();
+			Form first = Show(false, f => { });
+			first.Bounds = new Rectangle(40, 50, 320, 210);
+			first.Close();
 			using (RegistryKey key = Registry.CurrentUser.OpenSubKey(_path))
 				Assert.Equal(320, (int)key.GetValue("Width"));
 
