@@ -136,6 +136,20 @@ public class ClientTests : IDisposable
 	private static AuctionSearchPanel Panel(SearchForm f) { return App.Field<AuctionSearchPanel>(f, "_searchPanel"); }
 	private static string[] Names(XmlDataManager dm) { return dm.GetSearchCommands().Cast<SearchCommand>().Select(s => s.Id + ":" + s.Name).ToArray(); }
 
+	/// <summary>
+	/// The item as the window's menu bar shows it, its menu opened (under Mono, while a search form is
+	/// maximized, a copy of the main menu is shown).
+	/// </summary>
+	private static MenuItem Shown(MainForm f, MainFormMenuMenuBar bar, string id)
+	{
+		Menu shown = (Menu)typeof(Form).GetProperty("ActiveMenu", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f);
+		MenuItem top = shown.MenuItems.Cast<MenuItem>().Single(m => m.Text == f.MainMenu.GetTopMenuItem(bar).Text);
+		App.Call(top, "PerformPopup");
+		MenuItem item = top.MenuItems.Cast<MenuItem>().Single(m => m.Text == f.MainMenu.GetMenuItem(App.R(id)).Text);
+		Assert.NotSame(f.MainMenu.GetMenuItem(App.R(id)), item);
+		return item;
+	}
+
 	[Fact]
 	public void Start_MainWindowShowsMenusToolBarSearchListAndStatusBar()
 	{
@@ -288,10 +302,18 @@ public class ClientTests : IDisposable
 		MenuItem runMenu = f.MainMenu.GetMenuItem(App.R("MainForm.Menu.Data.RunSearch.Id"));
 		Assert.False(runEnabled());
 		Assert.False(runMenu.Enabled);
-		f.ShowNewSearchDialog(dm.GetSearch(1));
+		SearchForm search = f.ShowNewSearchDialog(dm.GetSearch(1));
 		Application.DoEvents();
 		Assert.True(runEnabled());
 		Assert.True(runMenu.Enabled);
+		Assert.True(Shown(f, MainFormMenuMenuBar.DATA, "MainForm.Menu.Data.RunSearch.Id").Enabled);
+		Assert.True(Shown(f, MainFormMenuMenuBar.FILE, "MainFormMenu.FileClose.Id").Enabled);
+
+		// The last search form closed: nothing left to run, save or preview.
+		search.Close();
+		Application.DoEvents();
+		Assert.False(runEnabled());
+		Assert.False(runMenu.Enabled);
 
 		Assert.Equal(new[] { "FileNew", "FileOpen", "FileClose", null, "FileExit" }.Select(m => m == null ? "-" : App.I("MainFormMenu." + m)),
 			f.MainMenu.GetTopMenuItem(MainFormMenuMenuBar.FILE).MenuItems.Cast<MenuItem>().Select(m => m.Text));
@@ -304,7 +326,7 @@ public class ClientTests : IDisposable
 		SearchForm first = f.ShowNewSearchDialog(dm.GetSearch(1));
 		SearchForm second = f.ShowNewSearchDialog(dm.GetSearch(2));
 		Application.DoEvents();
-		f.MainMenu.GetMenuItem(App.R("MainForm.Menu.View.SearchFormTabData.Id")).PerformClick();
+		Shown(f, MainFormMenuMenuBar.VIEW, "MainForm.Menu.View.SearchFormTabData.Id").PerformClick();
 		Assert.Equal(2, App.Field<TabControl>(f.ActiveMdiChild, "_tabCtrl").SelectedIndex);
 
 		f.MainMenu.GetMenuItem(App.R("MainForm.Menu.View.NavBar.Id")).PerformClick();
@@ -312,8 +334,7 @@ public class ClientTests : IDisposable
 		for (DateTime end = DateTime.Now.AddSeconds(5); nav.Visible && DateTime.Now < end; ) Application.DoEvents();
 		Assert.False(nav.Visible);
 
-		first.WindowState = second.WindowState = FormWindowState.Normal;
-		f.MainMenu.GetMenuItem(App.R("MainForm.Menu.Window.TileV.Id")).PerformClick();
+		Shown(f, MainFormMenuMenuBar.WINDOW, "MainForm.Menu.Window.TileV.Id").PerformClick();
 		Assert.Equal(first.Top, second.Top);
 		Assert.NotEqual(first.Left, second.Left);
 	}

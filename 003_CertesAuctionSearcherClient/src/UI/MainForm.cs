@@ -783,15 +783,15 @@ namespace Certes.AuctionSearcher.Client.UI
 			{
 				SearchFormTabs tabSelected = SearchFormTabs.UNINITIALIZED;
 				MenuItem menuItem = (MenuItem)sender;
-				if(menuItem == this.MainMenu.GetMenuItem(_rmResources.GetString("MainForm.Menu.View.SearchFormTabParameters.Id")))
+				if(menuItem.Text == this.MainMenu.GetMenuItem(_rmResources.GetString("MainForm.Menu.View.SearchFormTabParameters.Id")).Text)
 				{
 					tabSelected = SearchFormTabs.SearchParameters;
 				}
-				else if (menuItem == this.MainMenu.GetMenuItem(_rmResources.GetString("MainForm.Menu.View.SearchFormTabPreview.Id")))
+				else if (menuItem.Text == this.MainMenu.GetMenuItem(_rmResources.GetString("MainForm.Menu.View.SearchFormTabPreview.Id")).Text)
 				{
 					tabSelected = SearchFormTabs.Preview;
 				}
-				else if (menuItem == this.MainMenu.GetMenuItem(_rmResources.GetString("MainForm.Menu.View.SearchFormTabData.Id")))
+				else if (menuItem.Text == this.MainMenu.GetMenuItem(_rmResources.GetString("MainForm.Menu.View.SearchFormTabData.Id")).Text)
 				{
 					tabSelected = SearchFormTabs.Results;
 				}
@@ -1036,15 +1036,15 @@ namespace Certes.AuctionSearcher.Client.UI
 		private void Window_LayoutMdi(object sender, EventArgs eventArgs)
 		{
 			MenuItem menuItem = (MenuItem)sender;
-			if(menuItem.Equals(MainMenu.GetMenuItem(_rmResources.GetString("MainForm.Menu.Window.TileV.Id"))))
+			if(menuItem.Text.Equals(MainMenu.GetMenuItem(_rmResources.GetString("MainForm.Menu.Window.TileV.Id")).Text))
 			{
 				this.LayoutMdi(System.Windows.Forms.MdiLayout.TileVertical);
 			}
-			else if(menuItem.Equals(MainMenu.GetMenuItem(_rmResources.GetString("MainForm.Menu.Window.TileH.Id"))))
+			else if(menuItem.Text.Equals(MainMenu.GetMenuItem(_rmResources.GetString("MainForm.Menu.Window.TileH.Id")).Text))
 			{
 				this.LayoutMdi(System.Windows.Forms.MdiLayout.TileHorizontal);		
 			}
-			else if(menuItem.Equals(MainMenu.GetMenuItem(_rmResources.GetString("MainForm.Menu.Window.Cascade.Id"))))
+			else if(menuItem.Text.Equals(MainMenu.GetMenuItem(_rmResources.GetString("MainForm.Menu.Window.Cascade.Id")).Text))
 			{
 				this.LayoutMdi(System.Windows.Forms.MdiLayout.Cascade);		
 			}
@@ -1399,6 +1399,7 @@ namespace Certes.AuctionSearcher.Client.UI
 			searchForm.SearchBegin += new SearchRetrievalBeginEventHandler(SearchForm_SearchRetrievalBegin);
 			searchForm.SearchProgress += new SearchRetrievalProgressEventHandler(SearchForm_SearchRetrievalProgress);
 			searchForm.SearchComplete += new SearchRetrievalCompleteEventHandler(SearchForm_SearchRetrievalComplete);
+			searchForm.Closed += new EventHandler(SearchForm_Closed);
 			if(searchCommand != null)
 			{
 				searchForm.Command = searchCommand;
@@ -1407,6 +1408,14 @@ namespace Certes.AuctionSearcher.Client.UI
 			return searchForm;
 		}
 		
+		/// <summary>
+		/// Mono raises no MDI child activation when the last MDI child closes.
+		/// </summary>
+		private void SearchForm_Closed(object sender, EventArgs e)
+		{
+			this.UpdateToolBar();
+		}
+
 		private void SearchForm_SearchRetrievalBegin(object sender, SearchRetrievalEventArgs e)
 		{
 			SearchRunning = true;

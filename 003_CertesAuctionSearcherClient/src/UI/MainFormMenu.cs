@@ -20,8 +20,26 @@ namespace Certes.AuctionSearcher.Client.UI
 		{
 			foreach (string bar in new string[] { "File", "Edit", "View", "Data", "Tools", "Window", "Help" })
 			{
-				MenuItems.Add(new MenuItem(_rmIntlResources.GetString("MainFormMenu." + bar)));
+				MenuItem top = new MenuItem(_rmIntlResources.GetString("MainFormMenu." + bar));
+				KeepCopiesInStep(top);
+				MenuItems.Add(top);
 			}
+		}
+
+		/// <summary>
+		/// Mono shows a copy of this menu while an MDI child is maximized; the copy keeps the Popup handlers
+		/// but not later Enabled changes, so a copied submenu takes the Enabled state of this one as it opens.
+		/// </summary>
+		private void KeepCopiesInStep(MenuItem item)
+		{
+			item.Popup += delegate(object sender, System.EventArgs e)
+			{
+				Menu.MenuItemCollection shown = ((MenuItem)sender).MenuItems;
+				for (int index = 0; index < item.MenuItems.Count && index < shown.Count; index++)
+				{
+					shown[index].Enabled = item.MenuItems[index].Enabled;
+				}
+			};
 		}
 
 		/// <summary>
@@ -37,6 +55,7 @@ namespace Certes.AuctionSearcher.Client.UI
 			}
 			items.Add(index, item);
 			_positions[item] = position;
+			KeepCopiesInStep(item);
 			_items[id] = item;
 		}
 
