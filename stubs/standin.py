@@ -233,12 +233,14 @@ class Handler(BaseHTTPRequestHandler):
 
     def answer(self, status, body, ctype='text/html; charset=utf-8'):
         data = body.encode('utf-8') if isinstance(body, str) else body
+        # Kept open when the client asks, as a web server or proxy does: a client of a proxy asks
+        # with Proxy-Connection, which http.server does not read.
+        if 'keep-alive' in self.headers.get('Proxy-Connection', '').lower():
+            self.close_connection = False
         self.send_response(status)
         self.send_header('Content-Type', ctype)
         self.send_header('Content-Length', str(len(data)))
-        self.send_header('Connection', 'close')
         self.end_headers()
-        self.close_connection = True
         self.wfile.write(data)
 
     def do_GET(self):

@@ -197,6 +197,18 @@ namespace Certes.AuctionSearcher.Client.Tests
 		}
 
 		[Fact]
+		public void SearchesInARow_EachGetAllTheirPages()
+		{
+			using (new StandIn())
+			{
+				// Each search's first page is fetched on its own; none may keep a connection open.
+				Assert.Equal(3, Run(SearchType.Seller, EbaySite.US, "Seller", "timepiece_traders").Rows.Count);
+				Assert.Equal(41, Run(SearchType.Seller, EbaySite.US, "Seller", "brick_box").Rows.Count);
+				Assert.Equal(2, Run(SearchType.Seller, EbaySite.US, "Seller", "coin_cabinet").Rows.Count);
+			}
+		}
+
+		[Fact]
 		public void SearchMatchingNothing_ResultsListSaysThereIsNoData()
 		{
 			using (new StandIn())

@@ -89,8 +89,8 @@ namespace Certes.AuctionSearcher.Client.UI
 			_tabCtrl.Size = new System.Drawing.Size(460, 200);
 			_tabCtrl.TabPages.AddRange(new TabPage[] { _tabNotes, _tabError });
 
-			_lblProgress.Location = new System.Drawing.Point(0, 8);
-			_lblProgress.Size = new System.Drawing.Size(460 - 3 * Constants.BUTTON_SMALL_WIDTH - 15, 20);
+			_lblProgress.Location = new System.Drawing.Point(0, 3);
+			_lblProgress.Size = new System.Drawing.Size(460 - 3 * Constants.BUTTON_SMALL_WIDTH - 15, 32);
 
 			Button[] buttons = new Button[] { _cmdSend, _cmdNo, _cmdClose };
 			for (int i = 0; i < buttons.Length; i++)

@@ -504,8 +504,8 @@ namespace Certes.AuctionSearcher.Client.Net.eBay
                 try
                 {
                     HttpWebRequest request = Scraper.CreateHttpWebRequest(this._config.Site, Url);
-                    StreamReader s = new StreamReader(request.GetResponse().GetResponseStream());
-                    _content = s.ReadToEnd();
+                    using (WebResponse response = request.GetResponse())
+                        _content = new StreamReader(response.GetResponseStream()).ReadToEnd();
                     retVal = true;
                     if (retVal)
                     {
