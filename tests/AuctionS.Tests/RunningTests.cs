@@ -124,6 +124,20 @@ namespace Certes.AuctionSearcher.Client.Tests
 			Assert.False(f.Visible);
 		}
 
+		/// <summary>File > Exit asks each changed search once, then closes every window.</summary>
+		[Fact]
+		public void FileExit_WithTwoSearchesOneChangedAnsweredNo_AsksOnceAndExitsWithoutSaving()
+		{
+			Start("lego");
+			f.ShowNewSearchDialog(dm.GetSearch(1));
+			SearchForm changed = f.ShowNewSearchDialog(null);
+			App.Field<TextBox>(App.Field<AuctionSearchPanel>(changed, "_searchPanel"), "_txtTitle").Text = "watch";
+			List<string> shown = Pump(f.MainMenu.GetMenuItem(App.R("MainFormMenu.FileExit.Id")).PerformClick, () => f.IsDisposed, DialogResult.No);
+			Assert.Equal(new[] { App.I("SearchForm.PromptToSaveChangedSearchOnClose") }, shown);
+			Assert.True(f.IsDisposed);
+			Assert.Equal(new[] { "lego" }, dm.GetSearchCommands().Cast<Net.eBay.SearchCommand>().Select(s => s.Name));
+		}
+
 		/// <summary>Startup keeps /run:ID as the id, /runall as -1, and hands it to the main form once its searches are loaded.</summary>
 		[Theory]
 		[InlineData(2, new[] { "watch" })]

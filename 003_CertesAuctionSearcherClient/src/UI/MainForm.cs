@@ -611,7 +611,7 @@ namespace Certes.AuctionSearcher.Client.UI
 
 		private void FileExit_Click(object sender, EventArgs e)
 		{
-			Application.Exit();
+			this.Close();
 		}
 
 		private void FileClose_Click(object sender, EventArgs eventArgs)
