@@ -3,6 +3,7 @@ using System.ComponentModel;
 using System.Windows.Forms;
 using System.Drawing;
 using System.Collections;
+using Certes.Util;
 
 namespace Certes.Windows.Forms
 {
@@ -97,7 +98,7 @@ namespace Certes.Windows.Forms
 					try
 					{
 						// if undefined as a data binding context, this fails with an index-out-of-range
-						m_ToolTip.SetToolTip(this, this[m_HitRow, m_HitCol].ToString());
+						m_ToolTip.SetToolTip(this, Convert.ToString(this[m_HitRow, m_HitCol]));
 						m_ToolTip.Active = true;
 					}
 					catch (IndexOutOfRangeException ioorex)
@@ -120,14 +121,13 @@ namespace Certes.Windows.Forms
 			System.Windows.Forms.DataGrid.HitTestInfo hit = HitTest(new Point(e.X, e.Y));
 			if (hit.Type == HitTestType.Cell)
 			{
-				// Selects the row last recorded by mouse move, not hit.Row.
-				Select(m_HitRow);
+				Select(hit.Row);
 				DataGridColumnStyle column = GetCurrentTableStyle().GridColumnStyles[hit.Column];
 				// Boolean cells toggle on a single press; only an exact DataGridBoolColumn
-				// qualifies, not subclasses.
+				// qualifies, not subclasses. A null value reads as unchecked.
 				if (column.GetType() == typeof(DataGridBoolColumn))
 				{
-					this[hit.Row, hit.Column] = !(bool)this[hit.Row, hit.Column];
+					this[hit.Row, hit.Column] = !ConvertEx.SafeToBoolean(this[hit.Row, hit.Column]);
 				}
 			}
 		}
@@ -223,8 +223,16 @@ namespace Certes.Windows.Forms
 			get { return base.DataSource; }
 			set
 			{
-				// The style is created before binding so layout finds it by list name.
-				EnsureTableStyleExists(value, this.DataMember);
+				// The style is created before binding so layout finds it by list name. The base
+				// drops a data member that the new source lacks, so the style is then made without it.
+				try
+				{
+					EnsureTableStyleExists(value, this.DataMember);
+				}
+				catch (ArgumentException)
+				{
+					EnsureTableStyleExists(value, string.Empty);
+				}
 				base.DataSource = value;
 			}
 		}
@@ -250,6 +258,7 @@ namespace Certes.Windows.Forms
 			if (disposing)
 			{
 				Navigate -= OnNavigate;
+				m_ToolTip.Dispose();
 			}
 			base.Dispose(disposing);
 		}

@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Drawing;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Certes.Windows.Forms;
 using Microsoft.Win32;
@@ -146,6 +147,60 @@ namespace Certes.Libraries.Tests
 
 				grid.MinimumColumnWidth = 150;
 				Assert.Equal(new[] { 300, 150, 150 }, Widths(grid));
+			}
+		}
+
+		/// <summary>Moves the pointer onto the cell and presses there, as a click does.</summary>
+		private static void Click(AutoGrid grid, int row, int column)
+		{
+			Rectangle cell = grid.GetCellBounds(row, column);
+			MouseEventArgs e = new MouseEventArgs(MouseButtons.Left, 1, cell.X + 2, cell.Y + 2, 0);
+			foreach (string handler in new[] { "OnMouseMove", "OnMouseDown" })
+				typeof(AutoGrid).GetMethod(handler, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(grid, new object[] { e });
+		}
+
+		[Fact]
+		public void ClickOnACheckBoxCellTogglesItAndANullValueReadsAsUnchecked()
+		{
+			using (Form form = new Form())
+			{
+				DataTable table = new DataTable("Items");
+				table.Columns.Add("C0", typeof(bool));
+				table.Rows.Add(DBNull.Value);
+				table.Rows.Add(true);
+				table.Rows.Add(DBNull.Value);
+				AutoGrid grid = new AutoGrid();
+				form.Controls.Add(grid);
+				grid.DataSource = table;
+				form.Show();
+				Click(grid, 0, 0);
+				Click(grid, 1, 0);
+				Assert.Equal(new object[] { true, false }, new[] { table.Rows[0][0], table.Rows[1][0] });
+
+				// Mono's cell edit turns a null into false before the grid's handler reads it; a
+				// read-only grid starts no edit, so the handler gets the null itself.
+				grid.ReadOnly = true;
+				Click(grid, 2, 0);
+			}
+		}
+
+		[Fact]
+		public void ANewDataSourceWithoutTheDataMemberBindsItsOwnList()
+		{
+			using (Form form = new Form())
+			{
+				DataSet first = new DataSet();
+				first.Tables.Add("Items").Columns.Add("C0");
+				DataTable second = new DataTable("Other");
+				second.Columns.Add("C1");
+				second.Rows.Add("x");
+				AutoGrid grid = new AutoGrid();
+				form.Controls.Add(grid);
+				grid.SetDataBinding(first, "Items");
+				form.Show();
+				grid.DataSource = second;
+				Assert.Equal("x", grid[0, 0]);
+				Assert.True(grid.TableStyles.Contains("Other"));
 			}
 		}
 
