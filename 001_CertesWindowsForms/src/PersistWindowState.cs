@@ -118,6 +118,7 @@ namespace Certes.Windows.Forms
 				m_fwsState=FormWindowState.Normal;
 			}
 			key.SetValue("WindowState",(int) m_fwsState);
+			key.Close();
 		}
 
 		// Event for handling the Load event of the form.
@@ -149,6 +150,7 @@ namespace Certes.Windows.Forms
 				m_frmForm.Size=new System.Drawing.Size(iWidth,iHeight);
 				// State is applied after location and size so those become the restore bounds.
 				m_frmForm.WindowState=fwsTemp;
+				key.Close();
 			}
 
 		}

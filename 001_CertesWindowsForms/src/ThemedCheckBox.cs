@@ -276,7 +276,8 @@ namespace Certes.Windows.Forms
 				graphics.ReleaseHdc(h);
 			}
 
-			graphics.DrawString(this.Text, this.Font, new SolidBrush(TextColor), 14, (this.Height - text_height) / 2);
+			using (SolidBrush brush = new SolidBrush(TextColor))
+				graphics.DrawString(this.Text, this.Font, brush, 14, (this.Height - text_height) / 2);
 			if (this.Focused)
 			{
 				// The focus rectangle starts one pixel after the glyph and pads the text by one

@@ -96,7 +96,7 @@ namespace Certes.Windows.Forms
 		protected override void WndProc(ref Message message)
 		{
 			// Reapplies the theme mode when message 0x31a arrives.
-			if (UseTheme && message.Msg == 0x31a)
+			if (_useTheme && message.Msg == 0x31a)
 				UpdateThemeMode();
 			base.WndProc(ref message);
 		}
@@ -161,7 +161,8 @@ namespace Certes.Windows.Forms
 			} finally {
 				graphics.ReleaseHdc(h);
 			}
-			graphics.DrawString(this.Text, this.Font, new SolidBrush(this.TextColor), 7, 0);
+			using (SolidBrush brush = new SolidBrush(this.TextColor))
+				graphics.DrawString(this.Text, this.Font, brush, 7, 0);
 		}
 
 		private int GetCaptionWidth(Graphics graphics)
