@@ -600,9 +600,9 @@ namespace Certes.Diagnostics
 			public override void ClearProperties()
 			{
 				properties.Clear() ;
-				// Only the first propertyCount slots are cleared, which holds every valid name
-				// when the cache is current.
-				Array.Clear(propertyNames, 0, propertyCount) ;
+				// The whole array is cleared, because a stale cache may hold fewer slots than
+				// propertyCount.
+				Array.Clear(propertyNames, 0, propertyNames.Length) ;
 				propertyCount = 0 ;
 				// With no properties left there is nothing to rebuild, so the flag is reset.
 				arePropertyNamesChanged = false ;

@@ -1507,7 +1507,7 @@ namespace Certes.Diagnostics
                 {
                     try
                     {
-                        this.Log(e.Event);
+                        this.Log(e.Exceptions[k].Event);
                     }
                     catch (LoggerException ex)
                     {

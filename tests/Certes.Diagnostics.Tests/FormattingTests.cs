@@ -90,6 +90,19 @@ namespace Certes.Diagnostics.Tests
 			Event e = new Event(When, Level.Warning, "hello world", new object[] { 1, "a" }, "net", null);
 			Assert.Equal("WARNING|  4096|   hello world|hello...|hel|  net  |NET|2020-03-04 05:06:07.089|{x}|[1, a]\r\n",
 				formatter.Format(e));
+			// Line ends already written as "\r\n" stay as they are.
+			Assert.Equal("hello world\r\n-\r\n", new PatternEventFormatter("{msg}\r\n-\n").Format(e));
+		}
+
+		[Fact]
+		public void ContextClearsMoreThanFiftyProperties()
+		{
+			Context context = Context.CurrentContext;
+			for (int i = 0; i < 60; i++)
+				context.SetProperty("p" + i, "v");
+			context.ClearProperties();
+			Assert.Equal(0, context.PropertyCount);
+			Assert.Empty(context.PropertyNames);
 		}
 
 		[Fact]

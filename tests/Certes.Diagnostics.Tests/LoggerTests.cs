@@ -104,15 +104,18 @@ namespace Certes.Diagnostics.Tests
 		public void FileLoggerPathIsAPattern()
 		{
 			// Category and year: one file per category, written through the buffered batch path.
+			// A category whose folder cannot be made (a file holds its name) fails alone.
+			File.WriteAllText(PathOf("busy"), "");
 			FileLogger f = new FileLogger(Path.Combine(dir, "{cat}", "{yyyy}.log"), "{msg}");
 			f.Open();
 			f.Log("one", "net");
-			f.Log("two", "a/b:c");
+			f.Log("lost", "busy");
+			f.Log("two", "a/b:c>");
 			f.Log("three", "net");
 			f.Close();
 			string year = DateTime.Now.Year + ".log";
 			Assert.Equal(new[] { "one", "three" }, File.ReadAllLines(Path.Combine(dir, "net", year)));
-			Assert.Equal(new[] { "two" }, File.ReadAllLines(Path.Combine(dir, "a_b_c", year)));
+			Assert.Equal(new[] { "two" }, File.ReadAllLines(Path.Combine(dir, "a_b_c_", year)));
 
 			// The event id changes with every event: each one is written on its own.
 			FileLogger g = new FileLogger(PathOf("{id}.txt"), "{msg}");
@@ -186,6 +189,15 @@ namespace Certes.Diagnostics.Tests
 			Assert.Equal("timed\r\nclosing\r\n", Read(p2));
 			Assert.All(c.Children, child => Assert.False(child.IsOpen));
 			Assert.True(flusher.Join(5000));
+
+			// Without buffering, the children get each event at once, also an exception flushed on its own.
+			string p3 = PathOf("3.log");
+			var now = new CompositeLogger(new FileLogger(p3, "{msg}") { IsBufferingEnabled = false })
+				{ IsBufferingEnabled = false, IsExceptionAutoFlushEnabled = true };
+			now.Open();
+			now.Log(new InvalidOperationException("now"));
+			now.Close();
+			Assert.StartsWith("System.InvalidOperationException: now", Read(p3));
 		}
 
 		/// <summary>A buffering logger whose writes take long, so a flush holds the logger across a tick.</summary>
@@ -251,6 +263,20 @@ namespace Certes.Diagnostics.Tests
 		}
 
 		[Fact]
+		public void ExceptionFormatterWritesAnUnthrownExceptionWithAndWithoutIndentation()
+		{
+			var failure = new LoggerException(new ConsoleLogger(), null, new InvalidOperationException("a < b"));
+			foreach (bool indented in new[] { false, true })
+			{
+				var formatter = new XMLExceptionFormatter(new XML.XMLFormatOptions(XML.Case.HeadsDownCamel, XML.Separator.None, indented));
+				XElement root = XElement.Parse(formatter.Format(failure));
+				Assert.Equal(typeof(ConsoleLogger).FullName, (string)root.Element("logger").Attribute("type"));
+				Assert.Equal("a < b", root.Element("text").Value);
+				Assert.Equal("", root.Element("trace").Value);
+			}
+		}
+
+		[Fact]
 		public void RegistryRegistersLooksUpDeregistersAndCloses()
 		{
 			ConsoleLogger a = Logger.CreateConsoleLogger(), b = Logger.CreateConsoleLogger();
@@ -276,6 +302,11 @@ namespace Certes.Diagnostics.Tests
 			var smtp = new SmtpListener(2);
 			try
 			{
+				// A pattern set before any template is taken by the template set later.
+				var bare = new EmailLogger { EventFormatter = new EventFormatters.PatternEventFormatter("{msg}") };
+				bare.DefaultEmailTemplate = new EmailTemplate("a@example.com", "b@example.com", null, null, null, "x");
+				Assert.Equal("{msg}", bare.DefaultEmailTemplate.Body);
+
 				var mail = new EmailLogger("127.0.0.1", "log@example.com", "ops@example.com");
 				mail.AddEmailTemplate(new EmailTemplate("log@example.com", "{cat}@example.com", null, null, "down", "{msg}"),
 					new Filters.LevelFilter(Level.Exception));

@@ -219,7 +219,7 @@ namespace Certes.Diagnostics.Exceptions
 				}
 				// StackTrace and close tag
 			
-				lineBuffer = e.Exception.StackTrace;
+				lineBuffer = e.Exception.StackTrace == null ? "" : e.Exception.StackTrace;
 
 				// manually encode the message for XML
 				if ( lineBuffer.IndexOf("&") >= 0)
@@ -233,8 +233,7 @@ namespace Certes.Diagnostics.Exceptions
 				if ( lineBuffer.IndexOf("\"") >= 0)
 					lineBuffer = lineBuffer.Replace("\"", QUOTE_ESCAPE);
 
-				// StackTrace is read without a null check, so an exception that was never thrown
-				// would fail here.
+				// An exception that was never thrown has no stack trace and gets an empty element.
 				sb.Append(NEW_LINE_INDENTATION).Append(stackTraceStartTag).Append(lineBuffer);		
 
 				sb.Append(stackTraceEndTag);
@@ -276,7 +275,7 @@ namespace Certes.Diagnostics.Exceptions
 					sb.Append(messageEmptyTag);
 				}
 				// StackTrace and close tag
-				lineBuffer = e.Exception.StackTrace;
+				lineBuffer = e.Exception.StackTrace == null ? "" : e.Exception.StackTrace;
 				// manually encode the message for XML
 				if ( lineBuffer.IndexOf("&") >= 0)
 					lineBuffer = lineBuffer.Replace("&", AMPERSAND_ESCAPE);

@@ -157,8 +157,8 @@ namespace Certes.Diagnostics.Loggers {
             // string.
             if(_eventFormatter == null || !(_eventFormatter is PatternEventFormatter)) return false;
             // The default template's body is set to the new formatter's pattern so it stays in
-            // step with the formatter.
-            lock(monitor) { defaultTemplate.Body = ((PatternEventFormatter)_eventFormatter).Pattern; }
+            // step with the formatter; a template set later takes the pattern in its setter.
+            lock(monitor) { if(defaultTemplate != null) defaultTemplate.Body = ((PatternEventFormatter)_eventFormatter).Pattern; }
             return true;
         }
 

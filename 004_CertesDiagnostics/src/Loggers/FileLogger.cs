@@ -556,13 +556,15 @@ namespace Certes.Diagnostics.Loggers
                     
                     if( !fileStreamAlreadyOpen )
                     {
-						if( !this.pattern.IsDirectoryPathStatic )
-						{
-							this.ValidateDirectory( filePath );
-						}
-						
                         try
                         {
+							// A folder that cannot be made fails this event alone; the cached
+							// writers are still closed below.
+							if( !this.pattern.IsDirectoryPathStatic )
+							{
+								this.ValidateDirectory( filePath );
+							}
+							
                             // The batch path uses an 8 KB buffer against 4 KB for single writes,
                             // since the writer is reused for several events.
                             _out = new StreamWriter( filePath, true, this.encoding, 8192 );

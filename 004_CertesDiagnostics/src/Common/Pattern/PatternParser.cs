@@ -438,9 +438,9 @@ namespace Certes.Diagnostics.Common.Pattern
 				};
 			}
 
-			// Bare "\n" is turned into "\r\n"; an existing "\r\n" also matches this, so it becomes
-			// "\r\r\n".
-			text = text.Replace(NEW_LINE_CHAR, NEW_LINE);
+			// Bare "\n" is turned into "\r\n"; an existing "\r\n" is first made bare, so it stays
+			// "\r\n".
+			text = text.Replace(NEW_LINE, NEW_LINE_CHAR).Replace(NEW_LINE_CHAR, NEW_LINE);
 			int length = text.Length;
 			if (length == 0)
 			{

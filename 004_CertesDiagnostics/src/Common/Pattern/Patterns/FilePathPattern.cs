@@ -321,7 +321,7 @@ namespace Certes.Diagnostics.Common.Pattern.Patterns {
 
 		/// <summary>
 		/// Escapes certain characters from tokens in a file path
-		/// pattern. Converts ':', '*', '?', '"', '<', '|', '/' and '\'
+		/// pattern. Converts ':', '*', '?', '"', '<', '>', '|', '/' and '\'
 		/// into '_'.
 		/// </summary>
 		static string EscapeToken(string s) {
@@ -337,6 +337,8 @@ namespace Certes.Diagnostics.Common.Pattern.Patterns {
 				s = s.Replace(QUOTE_CHAR, UNDERSCORE_CHAR);
 			if (s.IndexOf(LESS_THAN_CHAR) >= 0)
 				s = s.Replace(LESS_THAN_CHAR, UNDERSCORE_CHAR);
+			if (s.IndexOf(GREATER_THAN_CHAR) >= 0)
+				s = s.Replace(GREATER_THAN_CHAR, UNDERSCORE_CHAR);
 			if (s.IndexOf(PIPE_CHAR) >= 0)
 				s = s.Replace(PIPE_CHAR, UNDERSCORE_CHAR);
 			if (s.IndexOf(BACKSLASH_CHAR) >= 0)
