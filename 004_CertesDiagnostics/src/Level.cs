@@ -182,9 +182,9 @@ namespace Certes.Diagnostics
 		/// <returns>Level with the specified name, or <c>null</c> if none is specified</returns>
 		public static Level GetLevel(string name) 
 		{
-			// Names are stored in lower case, so the lookup ignores case; a null name throws when
-			// ToLower is called.
-			return (Level) levelNamesMap [name.ToLower ()] ;
+			// Names are stored in invariant lower case, so the lookup ignores case under any
+			// culture; a null name throws when ToLower is called.
+			return (Level) levelNamesMap [name.ToLower (System.Globalization.CultureInfo.InvariantCulture)] ;
 		}
 	
 		/// <summary>
@@ -491,7 +491,7 @@ namespace Certes.Diagnostics
 			Priority = _priority;
 			PriorityString = _priority.ToString ();
 			Name = _name;
-			NameLowerCase = Name.ToLower () ;
+			NameLowerCase = Name.ToLower (System.Globalization.CultureInfo.InvariantCulture) ;
 			NameUpperCase = Name.ToUpper () ;
 			IsPredefined = false ;
 		
@@ -539,7 +539,7 @@ namespace Certes.Diagnostics
 			Priority = _priority;
 			PriorityString = _priority.ToString ();
 			Name = _name;
-			NameLowerCase = Name.ToLower ();
+			NameLowerCase = Name.ToLower (System.Globalization.CultureInfo.InvariantCulture);
 			NameUpperCase = Name.ToUpper ();
 			IsPredefined = false ;
 		

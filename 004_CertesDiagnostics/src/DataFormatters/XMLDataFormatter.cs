@@ -216,8 +216,11 @@ public sealed class XMLDataFormatter : DataFormatter
    public override void Format( Object o, System.Text.StringBuilder sb )
    {
       // Top-level data starts at depth 1, so it gets a newline and one indentation when indenting
-      // is on.
-      FormatData( o, sb, 1, dataStartTag, dataEndTag );
+      // is on. The monitor keeps new options from changing the tags halfway.
+      lock( monitor )
+      {
+         FormatData( o, sb, 1, dataStartTag, dataEndTag );
+      }
    }
    
    
@@ -400,6 +403,13 @@ public sealed class XMLDataFormatter : DataFormatter
          {
             // A char is reported as a string value.
             sb.Append( startTag ).Append( typeAttribute ).Append( stringTypeDescriptor ).Append( START_TAG_END );
+            sb.Append( Escape( data.ToString() ) );
+            sb.Append( endTag );   
+         }
+         else
+         {
+            // The pointer-sized IntPtr and UIntPtr are reported as integers.
+            sb.Append( startTag ).Append( typeAttribute ).Append( integerTypeDescriptor ).Append( START_TAG_END );
             sb.Append( Escape( data.ToString() ) );
             sb.Append( endTag );   
          }

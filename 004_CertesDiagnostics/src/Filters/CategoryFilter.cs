@@ -312,23 +312,28 @@ namespace Certes.Diagnostics.Filters
 		///<returns>true if the Event matches, false if it does not.</returns>
 		protected override bool Matches(Event _event) 
 		{
-			// Are we only a single category
-			if ( isSingleCategory )
+			// Read under the monitor, so a match running during AddCategory or RemoveCategory
+			// sees either the old or the new set.
+			lock (monitor)
 			{
-				// Ordinal string equality is used; a null single category matches only events
-				// whose category is null.
-				return (singleCategory == _event.Category); // short-circuit test for perf
-			}
+				// Are we only a single category
+				if ( isSingleCategory )
+				{
+					// Ordinal string equality is used; a null single category matches only events
+					// whose category is null.
+					return (singleCategory == _event.Category); // short-circuit test for perf
+				}
 
-			// Handle null sent back
-			if (_event.Category == null)
-			{
-				// Search for a null entry
-				return(categoriesMap.ContainsKey(NULL));
-			}
+				// Handle null sent back
+				if (_event.Category == null)
+				{
+					// Search for a null entry
+					return(categoriesMap.ContainsKey(NULL));
+				}
 
-			// Only accept a particular categroy
-			return(categoriesMap.ContainsKey(_event.Category)); // yes, we do contain it
+				// Only accept a particular categroy
+				return(categoriesMap.ContainsKey(_event.Category)); // yes, we do contain it
+			}
 		} // Matches method
 
 		// An array of one or more Categories to accept.  Used when we have more than one category

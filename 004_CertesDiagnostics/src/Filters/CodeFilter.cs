@@ -326,18 +326,21 @@ namespace Certes.Diagnostics.Filters
 
 		protected override bool Matches(Event _event)
 		{
-			// isSingleCode and the map are read without taking the monitor, so a match running
-			// during AddCode or RemoveCode may see either the old or the new set.
-			if (isSingleCode)
-				return singleCode == _event.Code;
-			else
+			// isSingleCode, singleCode and the map are read under the monitor, so a match running
+			// during AddCode or RemoveCode sees either the old or the new set.
+			lock(monitor)
 			{
-				// A null event code is looked up through the sentinel, matching how null codes
-				// were stored.
-				if (_event.Code == null)
-					return codesMap.ContainsKey(NULL);
+				if (isSingleCode)
+					return singleCode == _event.Code;
 				else
-					return codesMap.ContainsKey(_event.Code);
+				{
+					// A null event code is looked up through the sentinel, matching how null codes
+					// were stored.
+					if (_event.Code == null)
+						return codesMap.ContainsKey(NULL);
+					else
+						return codesMap.ContainsKey(_event.Code);
+				}
 			}
 		}
 

@@ -360,8 +360,10 @@ namespace Certes.Diagnostics.Filters
 			{
 				// A fresh copy is returned so callers cannot reorder or replace the filter's
 				// levels.
-				Level[] ret = new Level[unchecked(levelsArray.Length)];
-				Array.Copy(levelsArray, 0, ret, 0, levelsArray.Length);
+				// The field is read once, so an AddLevel in between cannot change the length.
+				Level[] levelsArrayCopy = levelsArray;
+				Level[] ret = new Level[unchecked(levelsArrayCopy.Length)];
+				Array.Copy(levelsArrayCopy, 0, ret, 0, levelsArrayCopy.Length);
 				return ret;
 			}
 		}

@@ -12,6 +12,8 @@ namespace Certes.Diagnostics.Loggers {
     /// </summary>
     public class EmailLogger : Logger {
         private static Filter[] EMPTY_FILTER_ARRAY = new Filter[0];
+        // SmtpMail's server is process-wide; each logger sets its own address under this lock.
+        private static object smtpMonitor = new object();
 
         private EmailTemplate defaultTemplate = null;
         private ArrayList filtersList = new ArrayList();
@@ -315,11 +317,17 @@ namespace Certes.Diagnostics.Loggers {
                 Filter filter = filtersArray[i];
                 if(filter.Accepts(_event)) {
                     template = (EmailTemplate)filterTemplateMap[filter];
-                    break;
+                    // A filter removed since the snapshot maps to nothing, and the next ones are tried.
+                    if(template != null) break;
+                    template = defaultTemplate;
                 }
             }
-            // The mail is sent synchronously on the thread that writes the event.
-            SmtpMail.Send(template.CreateMessage(_event, eventFormatter));
+            // The mail is sent synchronously on the thread that writes the event, through this
+            // logger's server.
+            lock(smtpMonitor) {
+                SmtpMail.SmtpServer = serverAddress;
+                SmtpMail.Send(template.CreateMessage(_event, eventFormatter));
+            }
         }
     }
 }

@@ -177,9 +177,10 @@ namespace Certes.Diagnostics.Loggers {
                 if(value == null) throw new ArgumentNullException();
                 lock(monitor) {
                     // A new formatter is built each time the body is set, and it keeps the current
-                    // data formatter.
-                    bodyPattern = new PatternEventFormatter(value);
-                    bodyPattern.DataFormatter = dataFormatter;
+                    // data formatter; it is used only once that is set.
+                    PatternEventFormatter pattern = new PatternEventFormatter(value);
+                    pattern.DataFormatter = dataFormatter;
+                    bodyPattern = pattern;
                     body = value;
                 }
             }

@@ -342,7 +342,10 @@ namespace Certes.Diagnostics.Loggers
 		
 		protected override void ReleaseResources()
         {
-            validDirectories.Clear();
+            lock( validDirectories )
+            {
+                validDirectories.Clear();
+            }
 		}
 		
 		/// <summary>
@@ -433,10 +436,15 @@ namespace Certes.Diagnostics.Loggers
 			{
 				string directoryPath = directory.FullName;
 				
-				if( !FileLogger.validDirectories.ContainsKey( directoryPath ) )
+				// The table is shared by every FileLogger, so the check and the add are made under
+				// its lock.
+				lock( FileLogger.validDirectories )
 				{
-					directory.Create();
-                    FileLogger.validDirectories.Add( directoryPath, directoryPath );
+					if( !FileLogger.validDirectories.ContainsKey( directoryPath ) )
+					{
+						directory.Create();
+						FileLogger.validDirectories.Add( directoryPath, directoryPath );
+					}
 				}
 			}
 		}
@@ -456,9 +464,16 @@ namespace Certes.Diagnostics.Loggers
 			
 			StreamWriter _out = new StreamWriter( filePath, true, this.encoding, 4096 );
 			
-            _out.Write( this.eventFormatter.Format( _event ) );
-            _out.Write( FileLogger.NEW_LINE );
-            _out.Close();
+			// The writer is closed even when formatting or writing fails.
+			try
+			{
+				_out.Write( this.eventFormatter.Format( _event ) );
+				_out.Write( FileLogger.NEW_LINE );
+			}
+			finally
+			{
+				_out.Close();
+			}
 			
 			if( this.isArchivingEnabled )
 			{
