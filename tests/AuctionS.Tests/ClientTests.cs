@@ -295,6 +295,18 @@ public class ClientTests : IDisposable
 	}
 
 	[Fact]
+	public void SearchList_DoubleClickOpensTheFocusedSearch_NothingWhenNoItemHasFocus()
+	{
+		f = App.Main(out dm, "a", "b");
+		SearchListView list = List(f);
+		App.Call(list, "OnDoubleClick", EventArgs.Empty);
+		Assert.Empty(f.MdiChildren);
+		list.Items[1].Focused = true;
+		App.Call(list, "OnDoubleClick", EventArgs.Empty);
+		Assert.Equal(new[] { 2 }, f.MdiChildren.Cast<SearchForm>().Select(s => s.Command.Id));
+	}
+
+	[Fact]
 	public void MenuItemsAndToolBarButtons_AreEnabledByIdWhileASearchFormIsActive()
 	{
 		f = App.Main(out dm, "a");

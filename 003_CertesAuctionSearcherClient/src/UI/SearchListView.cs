@@ -157,8 +157,8 @@ namespace Certes.AuctionSearcher.Client.UI
 		}
 
 		/// <summary>
-		/// Keeps the list in step with the data manager. Change and Remove assume an item with that
-		/// id is shown; GetSearchListItem returns null otherwise.
+		/// Keeps the list in step with the data manager. Folders get no item, and a Change or Remove
+		/// for a search that is not shown leaves the list as it is.
 		/// </summary>
 		private void DataManager_SearchUpdated(object sender, SearchUpdatedEventArgs e)
 		{
@@ -169,12 +169,14 @@ namespace Certes.AuctionSearcher.Client.UI
 			{
 				case DataUpdateType.Add:
 					sli = this.CreateSearchItem( e.UpdatedSearch );
-					this.Items.Add( sli );
+					if (sli != null)
+						this.Items.Add( sli );
 
 					break;
 				case DataUpdateType.Change:
 					sli = this.GetSearchListItem( e.UpdatedSearch.Id );
-					sli.SearchCommand = e.UpdatedSearch;
+					if (sli != null)
+						sli.SearchCommand = e.UpdatedSearch;
 
 					break;
 				case DataUpdateType.Remove:
@@ -227,9 +229,9 @@ namespace Certes.AuctionSearcher.Client.UI
 			foreach (SearchCommand sc in searches)
 			{
 				sli = this.CreateSearchItem( sc );
-				// CreateSearchItem returns null for folders and null commands, and that null is
-				// passed to Items.Add here.
-				this.Items.Add( sli );
+				// CreateSearchItem returns null for folders and null commands; they get no item.
+				if (sli != null)
+					this.Items.Add( sli );
 			}
 		}
 
@@ -257,11 +259,10 @@ namespace Certes.AuctionSearcher.Client.UI
 
 		protected override void OnDoubleClick(EventArgs e)
 		{
-			// FocusedItem can be null when nothing has focus; the cast and the ItemType check
-			// assume an item is present.
+			// FocusedItem is null when no item has focus; then nothing is opened.
 			SearchListItem	sli = (SearchListItem)this.FocusedItem;
 
-			if (sli.ItemType == SearchListViewItemType.Search)
+			if (sli != null && sli.ItemType == SearchListViewItemType.Search)
 			{
 				((MainForm)this.FindForm()).ShowNewSearchDialog( sli.SearchCommand );
 			}
