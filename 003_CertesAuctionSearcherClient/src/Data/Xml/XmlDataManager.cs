@@ -176,11 +176,13 @@ namespace Certes.AuctionSearcher.Client.Data.Xml
                 // changes in the registry are not picked up.
                 if (_fileName == null)
                 {
-                    RegistryKey rk = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(Constants.CLIENT_REGISTRY_DATA__ROOT);
-                    // A missing key leaves the name null, so File.Exists in Open returns false and
-                    // Open throws FileNotFoundException.
-                    if (rk != null)
-                        _fileName = (string)rk.GetValue(Constants.CLIENT_REGISTRY_DATA_SEARCHFILENAME);
+                    using (RegistryKey rk = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(Constants.CLIENT_REGISTRY_DATA__ROOT))
+                    {
+                        // A missing key leaves the name null, so File.Exists in Open returns false and
+                        // Open throws FileNotFoundException.
+                        if (rk != null)
+                            _fileName = (string)rk.GetValue(Constants.CLIENT_REGISTRY_DATA_SEARCHFILENAME);
+                    }
                 }
                 return _fileName;
             }
@@ -190,8 +192,8 @@ namespace Certes.AuctionSearcher.Client.Data.Xml
                 // the next run reopens the same file.
                 _fileName = value;
                 // Write the filename to the registry
-                RegistryKey rk = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(Constants.CLIENT_REGISTRY_DATA__ROOT);
-                rk.SetValue(Constants.CLIENT_REGISTRY_DATA_SEARCHFILENAME, _fileName);
+                using (RegistryKey rk = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(Constants.CLIENT_REGISTRY_DATA__ROOT))
+                    rk.SetValue(Constants.CLIENT_REGISTRY_DATA_SEARCHFILENAME, _fileName);
             }
         }
         #endregion
@@ -217,8 +219,9 @@ namespace Certes.AuctionSearcher.Client.Data.Xml
                     // half of a new file merged into the old one.
                     _dataFile = new XmlDocument();
                     _dataFile.Load(Filename);
-                    // Searches are appended to the existing list; a second Open without Close
-                    // would hit duplicate Ids and fail in SortedList.Add.
+                    // The list is emptied as well, so a second Open, or one after a failed load,
+                    // does not meet the Ids already loaded.
+                    _data = new SortedList();
                     LoadSearchCommands();
                     OnAfterOpen(new EventArgs());
                 }
@@ -398,10 +401,6 @@ namespace Certes.AuctionSearcher.Client.Data.Xml
         private int LoadSearchCommands()
         {
             // Reference the configuration DOM
-            string id=null, name=null, type=null, title=null, seller=null, maxResults=null, category=null, minPrice=null, maxPrice=null, eBaySite=null, titleAndDescr=null;
-            
-            // These locals are declared once, outside the loop, so a search that lacks an element
-            // inherits the previous search's value for it.
             Certes.AuctionSearcher.Client.Net.eBay.SearchCommand cmd = null;
             SearchParameterCollection parameters = null;
 
@@ -410,6 +409,9 @@ namespace Certes.AuctionSearcher.Client.Data.Xml
             XmlNodeList searches = _dataFile.DocumentElement.SelectNodes(string.Format("//{0}", CONFIG_SEARCH));
             foreach (XmlNode oneSearch in searches)
             {
+                // Declared for each search, so a search that lacks an element gets null for it.
+                string id=null, name=null, type=null, title=null, seller=null, maxResults=null, category=null, minPrice=null, maxPrice=null, eBaySite=null, titleAndDescr=null;
+
                 foreach (XmlNode oneSetting in oneSearch.ChildNodes)
                 {
                     switch (oneSetting.Name)
@@ -572,8 +574,8 @@ namespace Certes.AuctionSearcher.Client.Data.Xml
         private bool RemoveSearch(int searchId, bool fireRemoveEvent)
         {
             bool retVal = false;
-            // Null when the Id is unknown; removal still runs, but logging the null command then
-            // throws.
+            // Null when the Id is unknown; the file is still saved, and false is returned with no
+            // Remove event.
             SearchCommand command = (SearchCommand) _data[searchId];
 
             // Remove it from the DOM
@@ -590,7 +592,7 @@ namespace Certes.AuctionSearcher.Client.Data.Xml
             _dataFile.Save(_fileName);
 
             // Return status of operation
-            retVal = true;
+            retVal = (command != null);
             if (retVal)
             {
 				if (fireRemoveEvent)
