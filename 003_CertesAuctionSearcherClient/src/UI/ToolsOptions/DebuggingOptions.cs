@@ -43,10 +43,11 @@ namespace Certes.AuctionSearcher.Client.UI.ToolsOptions
 				// default initialization
 				Level level = Level.GetLevel(DebuggingOptions.DEFAULT_LOGGING_LEVEL);
 
-				RegistryKey key = Registry.CurrentUser.OpenSubKey(Client.Constants.CLIENT_REGISTRY_OPTIONS__ROOT);
-
-				if (key != null)
-					level = Level.GetLevel(Convert.ToString(key.GetValue(Client.Constants.CLIENT_REGISTRY_OPTIONS_LOGGING_LEVEL, DebuggingOptions.DEFAULT_LOGGING_LEVEL)));
+				using (RegistryKey key = Registry.CurrentUser.OpenSubKey(Client.Constants.CLIENT_REGISTRY_OPTIONS__ROOT))
+				{
+					if (key != null)
+						level = Level.GetLevel(Convert.ToString(key.GetValue(Client.Constants.CLIENT_REGISTRY_OPTIONS_LOGGING_LEVEL, DebuggingOptions.DEFAULT_LOGGING_LEVEL)));
+				}
 
 				return level;
 			}

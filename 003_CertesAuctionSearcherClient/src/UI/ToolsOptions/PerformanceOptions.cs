@@ -49,10 +49,11 @@ namespace Certes.AuctionSearcher.Client.UI.ToolsOptions
 				// default initialization
 				int cncrntReqs = ConvertEx.SafeToInt32(PerformanceOptions.DEFAULT_CONCURRENT_REQUESTS);
 
-				RegistryKey key = Registry.CurrentUser.OpenSubKey(Client.Constants.CLIENT_REGISTRY_OPTIONS__ROOT);
-
-				if (key != null)
-					cncrntReqs = ConvertEx.SafeToInt32(key.GetValue(Client.Constants.CLIENT_REGISTRY_OPTIONS_CONCURRENT_REQUESTS, PerformanceOptions.DEFAULT_CONCURRENT_REQUESTS));
+				using (RegistryKey key = Registry.CurrentUser.OpenSubKey(Client.Constants.CLIENT_REGISTRY_OPTIONS__ROOT))
+				{
+					if (key != null)
+						cncrntReqs = ConvertEx.SafeToInt32(key.GetValue(Client.Constants.CLIENT_REGISTRY_OPTIONS_CONCURRENT_REQUESTS, PerformanceOptions.DEFAULT_CONCURRENT_REQUESTS));
+				}
 
 				return cncrntReqs;
 			}
@@ -75,9 +76,10 @@ namespace Certes.AuctionSearcher.Client.UI.ToolsOptions
 
 			try
 			{
-				RegistryKey key = Registry.CurrentUser.CreateSubKey(Client.Constants.CLIENT_REGISTRY_OPTIONS__ROOT);
-
-				key.SetValue(Client.Constants.CLIENT_REGISTRY_OPTIONS_CONCURRENT_REQUESTS, this._cmbRequests.Text);
+				using (RegistryKey key = Registry.CurrentUser.CreateSubKey(Client.Constants.CLIENT_REGISTRY_OPTIONS__ROOT))
+				{
+					key.SetValue(Client.Constants.CLIENT_REGISTRY_OPTIONS_CONCURRENT_REQUESTS, this._cmbRequests.Text);
+				}
 
 				retVal = true;
 			}
@@ -101,13 +103,14 @@ namespace Certes.AuctionSearcher.Client.UI.ToolsOptions
 			bool retVal = false;
 			this._isLoading = true;
 
-			RegistryKey key = Registry.CurrentUser.OpenSubKey(Client.Constants.CLIENT_REGISTRY_OPTIONS__ROOT);
-
-			if (key != null)
+			using (RegistryKey key = Registry.CurrentUser.OpenSubKey(Client.Constants.CLIENT_REGISTRY_OPTIONS__ROOT))
 			{
-				// With DropDownList style, setting Text only takes effect when it matches an item;
-				// otherwise the previous value stays.
-				this._cmbRequests.Text = (string) key.GetValue(Client.Constants.CLIENT_REGISTRY_OPTIONS_CONCURRENT_REQUESTS, PerformanceOptions.DEFAULT_CONCURRENT_REQUESTS);
+				if (key != null)
+				{
+					// With DropDownList style, setting Text only takes effect when it matches an item;
+					// otherwise the previous value stays.
+					this._cmbRequests.Text = (string) key.GetValue(Client.Constants.CLIENT_REGISTRY_OPTIONS_CONCURRENT_REQUESTS, PerformanceOptions.DEFAULT_CONCURRENT_REQUESTS);
+				}
 			}
 
 			this._isLoading = false;

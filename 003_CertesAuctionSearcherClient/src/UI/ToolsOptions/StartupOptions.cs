@@ -54,11 +54,12 @@ namespace Certes.AuctionSearcher.Client.UI.ToolsOptions
 				// default initialization
 				bool hideAtStartup = System.Convert.ToBoolean(StartupOptions.DEFAULT_HIDE_GETTING_STARTED_WIZARD);
 
-				RegistryKey key = Registry.CurrentUser.OpenSubKey(Client.Constants.CLIENT_REGISTRY_OPTIONS__ROOT);
-
-				if (key != null)
-					hideAtStartup = ConvertEx.SafeToBoolean(key.GetValue(Client.Constants.CLIENT_REGISTRY_OPTIONS_GETTING_STARTED_WIZARD_DO_NOT_SHOW,
-																		 StartupOptions.DEFAULT_HIDE_GETTING_STARTED_WIZARD));
+				using (RegistryKey key = Registry.CurrentUser.OpenSubKey(Client.Constants.CLIENT_REGISTRY_OPTIONS__ROOT))
+				{
+					if (key != null)
+						hideAtStartup = ConvertEx.SafeToBoolean(key.GetValue(Client.Constants.CLIENT_REGISTRY_OPTIONS_GETTING_STARTED_WIZARD_DO_NOT_SHOW,
+																			 StartupOptions.DEFAULT_HIDE_GETTING_STARTED_WIZARD));
+				}
 
 				return hideAtStartup;
 			}
@@ -66,9 +67,10 @@ namespace Certes.AuctionSearcher.Client.UI.ToolsOptions
 			// "False".
 			set
 			{
-				RegistryKey key = Registry.CurrentUser.CreateSubKey(Client.Constants.CLIENT_REGISTRY_OPTIONS__ROOT);
-
-				key.SetValue(Client.Constants.CLIENT_REGISTRY_OPTIONS_GETTING_STARTED_WIZARD_DO_NOT_SHOW, value.ToString());
+				using (RegistryKey key = Registry.CurrentUser.CreateSubKey(Client.Constants.CLIENT_REGISTRY_OPTIONS__ROOT))
+				{
+					key.SetValue(Client.Constants.CLIENT_REGISTRY_OPTIONS_GETTING_STARTED_WIZARD_DO_NOT_SHOW, value.ToString());
+				}
 			}
 		}
 
@@ -79,11 +81,12 @@ namespace Certes.AuctionSearcher.Client.UI.ToolsOptions
 				// default initialization
 				bool hideAtStartup = System.Convert.ToBoolean(StartupOptions.DEFAULT_HIDE_LATEST_NEWS);
 
-				RegistryKey key = Registry.CurrentUser.OpenSubKey(Client.Constants.CLIENT_REGISTRY_OPTIONS__ROOT);
-
-				if (key != null)
-					hideAtStartup = ConvertEx.SafeToBoolean(key.GetValue(Client.Constants.CLIENT_REGISTRY_OPTIONS_NEWS_AT_STARTUP_DO_NOT_SHOW,
-																		 StartupOptions.DEFAULT_HIDE_LATEST_NEWS));
+				using (RegistryKey key = Registry.CurrentUser.OpenSubKey(Client.Constants.CLIENT_REGISTRY_OPTIONS__ROOT))
+				{
+					if (key != null)
+						hideAtStartup = ConvertEx.SafeToBoolean(key.GetValue(Client.Constants.CLIENT_REGISTRY_OPTIONS_NEWS_AT_STARTUP_DO_NOT_SHOW,
+																			 StartupOptions.DEFAULT_HIDE_LATEST_NEWS));
+				}
 
 				return hideAtStartup;
 			}
@@ -96,11 +99,12 @@ namespace Certes.AuctionSearcher.Client.UI.ToolsOptions
 				// default initialization
 				bool enableTheme = System.Convert.ToBoolean(StartupOptions.DEFAULT_ENABLE_THEMEING);
 
-				RegistryKey key = Registry.CurrentUser.OpenSubKey(Client.Constants.CLIENT_REGISTRY_OPTIONS__ROOT);
-
-				if (key != null)
-					enableTheme = ConvertEx.SafeToBoolean(key.GetValue(Client.Constants.CLIENT_REGISTRY_OPTIONS_ENABLE_THEMEING,
-																		StartupOptions.DEFAULT_ENABLE_THEMEING));
+				using (RegistryKey key = Registry.CurrentUser.OpenSubKey(Client.Constants.CLIENT_REGISTRY_OPTIONS__ROOT))
+				{
+					if (key != null)
+						enableTheme = ConvertEx.SafeToBoolean(key.GetValue(Client.Constants.CLIENT_REGISTRY_OPTIONS_ENABLE_THEMEING,
+																			StartupOptions.DEFAULT_ENABLE_THEMEING));
+				}
 
 				return enableTheme;
 			}
@@ -117,11 +121,12 @@ namespace Certes.AuctionSearcher.Client.UI.ToolsOptions
 				// default initialization
 				EbaySite ebaySiteID = StartupOptions.DEFAULT_EBAY_SITE_ID;
 
-				RegistryKey key = Registry.CurrentUser.OpenSubKey(Client.Constants.CLIENT_REGISTRY_OPTIONS__ROOT);
-
-				if (key != null)
-					ebaySiteID = (EbaySite) key.GetValue(Client.Constants.CLIENT_REGISTRY_OPTIONS_DEFAULT_EBAY_SITE_ID,
-															StartupOptions.DEFAULT_EBAY_SITE_ID);
+				using (RegistryKey key = Registry.CurrentUser.OpenSubKey(Client.Constants.CLIENT_REGISTRY_OPTIONS__ROOT))
+				{
+					if (key != null)
+						ebaySiteID = (EbaySite) key.GetValue(Client.Constants.CLIENT_REGISTRY_OPTIONS_DEFAULT_EBAY_SITE_ID,
+																StartupOptions.DEFAULT_EBAY_SITE_ID);
+				}
 				
 				return ebaySiteID;
 			}
@@ -141,19 +146,20 @@ namespace Certes.AuctionSearcher.Client.UI.ToolsOptions
 
 			try
 			{
-				RegistryKey key = Registry.CurrentUser.CreateSubKey(Client.Constants.CLIENT_REGISTRY_OPTIONS__ROOT);
+				using (RegistryKey key = Registry.CurrentUser.CreateSubKey(Client.Constants.CLIENT_REGISTRY_OPTIONS__ROOT))
+				{
+					key.SetValue(Client.Constants.CLIENT_REGISTRY_OPTIONS_GETTING_STARTED_WIZARD_DO_NOT_SHOW,
+										this._cbxGettingStartedWizard.Checked.ToString());
 
-				key.SetValue(Client.Constants.CLIENT_REGISTRY_OPTIONS_GETTING_STARTED_WIZARD_DO_NOT_SHOW,
-									this._cbxGettingStartedWizard.Checked.ToString());
+					key.SetValue(Client.Constants.CLIENT_REGISTRY_OPTIONS_NEWS_AT_STARTUP_DO_NOT_SHOW,
+										this._cbxLatestNews.Checked.ToString());
 
-				key.SetValue(Client.Constants.CLIENT_REGISTRY_OPTIONS_NEWS_AT_STARTUP_DO_NOT_SHOW,
-									this._cbxLatestNews.Checked.ToString());
+					key.SetValue(Client.Constants.CLIENT_REGISTRY_OPTIONS_ENABLE_THEMEING,
+										this._cbxEnableTheme.Checked.ToString());
 
-				key.SetValue(Client.Constants.CLIENT_REGISTRY_OPTIONS_ENABLE_THEMEING,
-									this._cbxEnableTheme.Checked.ToString());
-
-				key.SetValue(Client.Constants.CLIENT_REGISTRY_OPTIONS_DEFAULT_EBAY_SITE_ID,
-									(int) CommonConstants.ConvertToEbaySiteEnum(this._cmbDefaultSite.Text));
+					key.SetValue(Client.Constants.CLIENT_REGISTRY_OPTIONS_DEFAULT_EBAY_SITE_ID,
+										(int) CommonConstants.ConvertToEbaySiteEnum(this._cmbDefaultSite.Text));
+				}
 
 				retVal = true;
 			}
@@ -177,23 +183,24 @@ namespace Certes.AuctionSearcher.Client.UI.ToolsOptions
 			bool retVal = false;
 			this._isLoading = true;
 
-			RegistryKey key = Registry.CurrentUser.OpenSubKey(Client.Constants.CLIENT_REGISTRY_OPTIONS__ROOT);
-
-			if (key != null)
+			using (RegistryKey key = Registry.CurrentUser.OpenSubKey(Client.Constants.CLIENT_REGISTRY_OPTIONS__ROOT))
 			{
-				this._cbxGettingStartedWizard.Checked = ConvertEx.SafeToBoolean(key.GetValue(Constants.CLIENT_REGISTRY_OPTIONS_GETTING_STARTED_WIZARD_DO_NOT_SHOW,
-																								StartupOptions.DEFAULT_HIDE_GETTING_STARTED_WIZARD));
+				if (key != null)
+				{
+					this._cbxGettingStartedWizard.Checked = ConvertEx.SafeToBoolean(key.GetValue(Constants.CLIENT_REGISTRY_OPTIONS_GETTING_STARTED_WIZARD_DO_NOT_SHOW,
+																									StartupOptions.DEFAULT_HIDE_GETTING_STARTED_WIZARD));
 
-				this._cbxLatestNews.Checked = ConvertEx.SafeToBoolean(key.GetValue(Client.Constants.CLIENT_REGISTRY_OPTIONS_NEWS_AT_STARTUP_DO_NOT_SHOW,
-																						StartupOptions.DEFAULT_HIDE_LATEST_NEWS));
+					this._cbxLatestNews.Checked = ConvertEx.SafeToBoolean(key.GetValue(Client.Constants.CLIENT_REGISTRY_OPTIONS_NEWS_AT_STARTUP_DO_NOT_SHOW,
+																							StartupOptions.DEFAULT_HIDE_LATEST_NEWS));
 
-				this._cbxEnableTheme.Checked = ConvertEx.SafeToBoolean(key.GetValue(Client.Constants.CLIENT_REGISTRY_OPTIONS_ENABLE_THEMEING,
-																						StartupOptions.DEFAULT_ENABLE_THEMEING));
+					this._cbxEnableTheme.Checked = ConvertEx.SafeToBoolean(key.GetValue(Client.Constants.CLIENT_REGISTRY_OPTIONS_ENABLE_THEMEING,
+																							StartupOptions.DEFAULT_ENABLE_THEMEING));
 
-				// The stored integer is turned back into the display string, which must match an
-				// entry from GetEbaySiteList for the selection to show.
-				this._cmbDefaultSite.Text = CommonConstants.ConvertToEbaySiteString((EbaySite) ConvertEx.SafeToInt32(key.GetValue(Client.Constants.CLIENT_REGISTRY_OPTIONS_DEFAULT_EBAY_SITE_ID,
-																																StartupOptions.DEFAULT_EBAY_SITE_ID)));
+					// The stored integer is turned back into the display string, which must match an
+					// entry from GetEbaySiteList for the selection to show.
+					this._cmbDefaultSite.Text = CommonConstants.ConvertToEbaySiteString((EbaySite) ConvertEx.SafeToInt32(key.GetValue(Client.Constants.CLIENT_REGISTRY_OPTIONS_DEFAULT_EBAY_SITE_ID,
+																																	StartupOptions.DEFAULT_EBAY_SITE_ID)));
+				}
 			}
 
 			this._isLoading = false;
