@@ -159,6 +159,7 @@ namespace Certes.AuctionSearcher.Client
 			try
 			{
 				System.Drawing.Font	f = new System.Drawing.Font("Verdana", 9, FontStyle.Bold, GraphicsUnit.Point, 0);
+				f.Dispose();
 			} 
 			catch 
 			{

@@ -235,7 +235,7 @@ public class DialogsTests : IDisposable
 				Assert.Equal(App.I("ErrorSubmissionForm.PleaseIncludeEmail"), notes.Text);
 
 				App.Field<Button>(form, "_cmdSend").PerformClick();
-				Assert.Equal(App.I("ErrorSubmitionForm.Progress.Submitting"), App.Field<Label>(form, "_lblProgress").Text);
+				Assert.Equal(App.I("ErrorSubmitionForm.Progress.SubmitCompleteFailure"), App.Field<Label>(form, "_lblProgress").Text);
 				Assert.Equal(new[] { false, false, true }, new[] { "_cmdSend", "_cmdNo", "_cmdClose" }.Select(b => App.Field<Button>(form, b).Enabled));
 			}
 		}

@@ -19,13 +19,14 @@ namespace Certes.AuctionSearcher.Client.DEBUG
         public static void LogToExistingFile(string filename, string message)
         {
             // Append mode creates the file if it is absent; any I/O error is ignored so logging
-            // never disturbs the caller.
+            // never disturbs the caller, and the file is closed either way.
             try
             {
-                StreamWriter sw=new StreamWriter(new FileStream(filename, FileMode.Append, FileAccess.Write));
-                sw.WriteLine(message);
-                sw.Flush();
-                sw.Close();
+                using (StreamWriter sw=new StreamWriter(new FileStream(filename, FileMode.Append, FileAccess.Write)))
+                {
+                    sw.WriteLine(message);
+                    sw.Flush();
+                }
             }
             catch
             {}
@@ -37,10 +38,11 @@ namespace Certes.AuctionSearcher.Client.DEBUG
             try
             {
                 // FileMode.Create truncates an existing file, so only the latest message remains.
-                StreamWriter sw=new StreamWriter(new FileStream(filename, FileMode.Create, FileAccess.Write));
-                sw.WriteLine(message);
-                sw.Flush();
-                sw.Close();
+                using (StreamWriter sw=new StreamWriter(new FileStream(filename, FileMode.Create, FileAccess.Write)))
+                {
+                    sw.WriteLine(message);
+                    sw.Flush();
+                }
             }
             catch
             {}

@@ -149,8 +149,8 @@ namespace Certes.AuctionSearcher.Client.UI
 			svrReport.Url = "http://www.vendor.example/AuctionSearcher/services.asmx";
 			try
 			{
-                // Network or service errors are swallowed, which leaves the "submitting" progress
-                // text in place; the cursor and Close button are restored either way.
+                // Network or service errors show as a failed submission; the cursor and Close
+                // button are restored either way.
                 bool result = svrReport.SubmitErrorReport(this.ErrorMessage, _txtNotes.Text);
 				if(result == true)
 				{
@@ -163,7 +163,10 @@ namespace Certes.AuctionSearcher.Client.UI
               
 
 			}
-			catch { }
+			catch
+			{
+				_lblProgress.Text = _rmIntlResources.GetString("ErrorSubmitionForm.Progress.SubmitCompleteFailure");
+			}
 
 			this.Cursor = Cursors.Default;
 			_cmdClose.Enabled = true;
