@@ -219,9 +219,8 @@ namespace Certes.AuctionSearcher.Client.Data.Xml
                     // half of a new file merged into the old one.
                     _dataFile = new XmlDocument();
                     _dataFile.Load(Filename);
-                    // The list is emptied as well, so a second Open, or one after a failed load,
-                    // does not meet the Ids already loaded.
-                    _data = new SortedList();
+                    // Searches are appended to the existing list; a second Open without Close
+                    // would hit duplicate Ids and fail in SortedList.Add.
                     LoadSearchCommands();
                     OnAfterOpen(new EventArgs());
                 }
