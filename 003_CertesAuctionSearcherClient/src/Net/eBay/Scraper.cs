@@ -162,9 +162,9 @@ namespace Certes.AuctionSearcher.Client.Net.eBay
 							}
 							else
 							{
-								// A failed number parse gives a boxed int 0, not a double, so the
-								// boxed type depends on whether parsing worked.
-								returnValue = 0;
+								// A failed number parse gives a boxed double 0, the same type as a
+								// parsed number.
+								returnValue = 0.0;
 							}
 							break;
 
