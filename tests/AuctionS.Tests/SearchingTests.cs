@@ -182,6 +182,31 @@ namespace Certes.AuctionSearcher.Client.Tests
 		}
 
 		[Fact]
+		public void TwoBaseUrls_TheSecondSearchesWithWhatTheFirstLeftOfTheLimit()
+		{
+			using (new StandIn())
+			{
+				// Every auction setting is given twice; the second base URL also searches descriptions.
+				ScraperConfig config = new ScraperConfig(ScraperType.Search, EbaySite.US);
+				foreach (string key in config.MetaConfigs.Keys.Cast<string>().Where(k => k.StartsWith("AUCTION_")).ToList())
+				{
+					MetaConfig meta = (MetaConfig)config.MetaConfigs[key];
+					meta.Value = new[] { meta.Value[0], meta.Value[0] + (key == "AUCTION_SEARCH_BASE_URL" ? "&fts=2" : "") };
+					config.MetaConfigs[key] = meta;
+				}
+				StandIn.MainForm();
+				SearchCommand command = Command(SearchType.Auction, EbaySite.US, "Title", "swiss");
+				ManualResetEvent done = new ManualResetEvent(false);
+				command.ContentRetrievalComplete += delegate { done.Set(); };
+				command.BeginScrapeContent(config);
+				Assert.True(done.WaitOne(60000));
+
+				// "swiss" is in no title, so the first URL finds nothing; the second finds the two descriptions.
+				Assert.Equal(2, command.SearchResultsTable.Rows.Count);
+			}
+		}
+
+		[Fact]
 		public void SellerSearch_ReadsTheScriptLayout()
 		{
 			using (new StandIn())
@@ -295,8 +320,9 @@ namespace Certes.AuctionSearcher.Client.Tests
 				bids = Value(config, ScraperServices.SearchGetBidsHtml), left = Value(config, ScraperServices.SearchGetEndsDateHtml);
 			Assert.Equal("Tom &amp; Jerry", Scraper.GetValue(item, typeof(string), title.RegEx, title.NamedCapture[0], null, EbaySite.US));
 			Assert.Equal(1234.5, Scraper.GetValue(item, typeof(double), price.RegEx, price.NamedCapture[0], null, EbaySite.US));
-			// Text that is no number gives a boxed int 0, not a double.
-			Assert.Equal(0, Scraper.GetValue(item, typeof(int), bids.RegEx, bids.NamedCapture[0], null, EbaySite.US));
+			// Text that is no number gives a boxed double 0, as a number does, so it unboxes as double.
+			Assert.Equal(0.0, (double)Scraper.GetValue(item, typeof(int), bids.RegEx, bids.NamedCapture[0], null, EbaySite.US));
+			Assert.Equal(0.0, (double)Scraper.GetValue(item, typeof(double), bids.RegEx, bids.NamedCapture[0], null, EbaySite.US));
 			Assert.Equal("1d 2h 3m", Scraper.GetValue(item, typeof(string), left.RegEx, left.NamedCapture[0], null, EbaySite.US));
 
 			MethodConfigValueExists isJs = Exists(config, ScraperServices.SearchResultsGetIsJs), gift = Exists(config, ScraperServices.SearchGetIsGiftHtml),

@@ -55,6 +55,7 @@ namespace Certes.AuctionSearcher.Client.Net.eBay
 		private DataTable _dtSearchResults = new DataTable();
 
 		private int _activeRequests = 0;
+		private ContentRetrievalFailure _failureReason = ContentRetrievalFailure.UNINITIALIZED;
         private ScraperConfig _config = null;
 		private XmlDataManager _dataManager = null;
 
@@ -68,6 +69,7 @@ namespace Certes.AuctionSearcher.Client.Net.eBay
 		public void BeginScrapeContent(ScraperConfig config)
 		{
 			this._config = config;
+			_failureReason = ContentRetrievalFailure.UNINITIALIZED;
 			InitializeSearchResults();
 
 			Thread thread = null;
@@ -171,14 +173,14 @@ namespace Certes.AuctionSearcher.Client.Net.eBay
 
                     sp.ConnectionLimit -= increment;
 
-                    // Carries the unused allowance to the next base URL: the lower of the limit
-                    // and this source's total, minus what was requested here, floored at zero.
-                    // Example: limit 300, total 120, 3 pages of 50 requested: 120 - 150 is
-                    // negative, so 0 and later URLs are skipped.
-                    maxResults = Math.Max(0, Math.Min(maxResults, totalResults) - maxPages * ItemsPerPage(i));
+                    // Carries the unused allowance to the next base URL: the limit minus what this
+                    // source could give (the lower of its total and what was requested here),
+                    // floored at zero. Example: limit 300, total 120, 3 pages of 50 requested:
+                    // 300 - 120 leaves 180 for the next URL.
+                    maxResults = Math.Max(0, maxResults - Math.Min(totalResults, maxPages * ItemsPerPage(i)));
                 }
             }
-            OnContentRetrievalComplete(new eBay.ContentRetrievalEventArgs(true, _dtSearchResults, eBay.ContentRetrievalFailure.UNINITIALIZED));
+            OnContentRetrievalComplete(new eBay.ContentRetrievalEventArgs(_failureReason == eBay.ContentRetrievalFailure.UNINITIALIZED, _dtSearchResults, _failureReason));
             return;
         }
 
@@ -394,6 +396,9 @@ namespace Certes.AuctionSearcher.Client.Net.eBay
 	
 		private void EndScrapeSearchPage(object sender, ContentRetrievalEventArgs e)
 		{
+			// A page that failed makes the whole retrieval report that failure.
+			if (!e.RetreivalSuccess)
+				_failureReason = e.FailureReason;
 			ScrapeContent((SearchPage)sender);
 		}
 
