@@ -97,7 +97,6 @@ namespace Certes.AuctionSearcher.Client
                     // Text that isn't a number gives whatever SafeToInt32 returns; 0 runs no
                     // search.
                     _searchIdToRun = ConvertEx.SafeToInt32(commandLineArgs[Constants.CMDLINE_ARG_RUN]);
-                    MessageBox.Show(commandLineArgs[Constants.CMDLINE_ARG_RUN]);
                     StartApp();
                 }
                 else

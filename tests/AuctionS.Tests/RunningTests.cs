@@ -89,7 +89,9 @@ namespace Certes.AuctionSearcher.Client.Tests
 		{
 			List<int> completed = new List<int>();
 			List<string> begun = null;
-			Pump(() => begun = RunAll(completed), () => completed.Count == 2 && !Running);
+			List<string> shown = Pump(() => begun = RunAll(completed), () => completed.Count == 2 && !Running);
+			// The second search starts in the same form without an error.
+			Assert.Empty(shown);
 			Assert.Equal(new[] { "lego", "watch" }, begun);
 			Assert.Equal(new[] { 41, 7 }, List().Items.Cast<SearchListItem>().Take(2).Select(i => i.SearchCommand.SearchResultsTable.Rows.Count));
 			Assert.Equal(App.I("MainForm.StatusDone"), Status(2));
@@ -150,6 +152,17 @@ namespace Certes.AuctionSearcher.Client.Tests
 			Pump(() => typeof(Startup).GetMethod("MainForm_AfterLoad", Static).Invoke(null, new object[] { f, EventArgs.Empty }),
 				() => ran().Length == expected.Length && !Running && Status(2) == App.I("MainForm.StatusDone"));
 			Assert.Equal(expected, ran());
+		}
+
+		/// <summary>A /run:ID that names no search in the list runs nothing.</summary>
+		[Fact]
+		public void CommandLine_RunWithAnIdNotInTheList_RunsNothing()
+		{
+			Start("lego", "watch");
+			typeof(Startup).GetField("_searchIdToRun", Static).SetValue(null, 3);
+			Pump(() => typeof(Startup).GetMethod("MainForm_AfterLoad", Static).Invoke(null, new object[] { f, EventArgs.Empty }), () => true);
+			Assert.Empty(f.MdiChildren.OfType<SearchForm>());
+			Assert.False(Running);
 		}
 
 		/// <summary>The second-copy check, while short-lived processes come and go, counts no process that ended meanwhile.</summary>

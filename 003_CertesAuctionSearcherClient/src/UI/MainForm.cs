@@ -430,17 +430,19 @@ namespace Certes.AuctionSearcher.Client.UI
 				default:
 					_searchView.Select();
 					_searchView.Focus();
+					SearchListItem retSearchItem = null;
 					foreach(ListViewItem listViewItem in _searchView.Items)
 					{
 						if(((SearchListItem)listViewItem).SearchCommand.Id == searchId)
 						{
 							listViewItem.Selected = true;
 							listViewItem.Focused = true;
+							retSearchItem = (SearchListItem)listViewItem;
 							break;
 						}
 					}
-					SearchListItem retSearchItem = (SearchListItem)_searchView.FocusedItem;
-					if(retSearchItem.ItemType == SearchListViewItemType.Search)
+					// An id that is not in the list runs nothing.
+					if(retSearchItem != null && retSearchItem.ItemType == SearchListViewItemType.Search)
 					{
 						((MainForm)this.FindForm()).ShowNewSearchDialog(retSearchItem.SearchCommand);
 						this.RunActiveMdiChildSearch(this, new EventArgs());
