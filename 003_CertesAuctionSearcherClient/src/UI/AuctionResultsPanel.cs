@@ -148,6 +148,7 @@ namespace Certes.AuctionSearcher.Client.UI
 				StringFormat sf        = new StringFormat(StringFormatFlags.NoWrap);
 				sf.LineAlignment       = StringAlignment.Center;
 				e.Graphics.DrawString( e.Panel.Text, e.Font, Brushes.Blue, e.Bounds, sf );
+				sf.Dispose();
 			}
 		}
 
@@ -203,8 +204,9 @@ namespace Certes.AuctionSearcher.Client.UI
 					string url   = Constants.GetRedirectUrl( _rmResources.GetString( "RedirectId.IndividualItem" ), this._searchSite, id, null, null, null );
 					System.Diagnostics.Process.Start(url);
 				}
-				catch
+				catch(Exception ex)
 				{
+					MessageBox.Show(this, ex.Message, _rmIntlResources.GetString("ApplicationName"), MessageBoxButtons.OK, MessageBoxIcon.Warning);
 				}
 			}
 		}

@@ -68,9 +68,8 @@ namespace Certes.AuctionSearcher.Client.UI
 
 
 			
-			// Maximized is set before Size; the 250 by 50 size only applies once the window is
-			// restored.
-			this.WindowState = FormWindowState.Maximized;
+			// A normal window, so it opens at the 250 by 50 size set below.
+			this.WindowState = FormWindowState.Normal;
 			this.Text = _rmIntlResources.GetString("MainForm.StoppingSearches");
 			this.FormBorderStyle = FormBorderStyle.FixedToolWindow;
 			this.Size = new Size(250, 50);
