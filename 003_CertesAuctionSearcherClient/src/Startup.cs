@@ -136,7 +136,8 @@ namespace Certes.AuctionSearcher.Client
 
         /// <summary>
         /// The processes with this executable's name. Under Mono another copy is named after the
-        /// runtime, so a process whose command line names this executable counts too.
+        /// runtime, so a runtime process whose command line names this executable counts too
+        /// (a wrapper such as xvfb-run that names it does not).
         /// </summary>
         private static Process[] GetApplicationProcesses(FileInfo fi)
         {
@@ -145,12 +146,13 @@ namespace Certes.AuctionSearcher.Client
 
             if (Type.GetType("Mono.Runtime") != null)
             {
+                string runtime = Path.GetFileNameWithoutExtension(Process.GetCurrentProcess().MainModule.FileName);
                 foreach (Process p in Process.GetProcesses())
                 {
                     string cmdline = "/proc/" + p.Id + "/cmdline";
                     try
                     {
-                        if (p.ProcessName != name && File.Exists(cmdline)
+                        if (p.ProcessName == runtime && File.Exists(cmdline)
                             && Array.Exists(File.ReadAllText(cmdline).Split('\0'), arg => string.Compare(Path.GetFileName(arg), fi.Name, true) == 0))
                         {
                             processes.Add(p);
