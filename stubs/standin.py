@@ -5,7 +5,7 @@ Outside servers cannot be had here, so this one program answers for them. It lis
 only and is used as the client's HTTP proxy (http_proxy=http://127.0.0.1:PORT), so the client and
 its config files keep their real URLs. It answers:
 - eBay's search result pages, computed from the item catalogue (stubs/catalogue.tsv) and the site
-  config files the client ships (003_CertesAuctionSearcherClient/config): the base URLs, query-string
+  config files the client ships (Certes.AuctionSearcher.Client/config): the base URLs, query-string
   names, page sizes, date format and time-left markers are read from those files. Title searches
   answer in the HTML layout, seller searches in the script layout.
 - the licence server (Authenticator.Authenticate): always refuses, with a Description saying why;
@@ -275,7 +275,7 @@ class Handler(BaseHTTPRequestHandler):
 if __name__ == '__main__':
     p = argparse.ArgumentParser(description='Stand-in for eBay and the vendor servers, used as an HTTP proxy.')
     p.add_argument('--port', type=int, default=8080)
-    p.add_argument('--config', default=os.path.join(HERE, '..', '003_CertesAuctionSearcherClient', 'config'))
+    p.add_argument('--config', default=os.path.join(HERE, '..', 'Certes.AuctionSearcher.Client', 'config'))
     p.add_argument('--reports', default=os.path.join(tempfile.gettempdir(), 'auctions-error-reports.txt'))
     ARGS = p.parse_args()
     server = ThreadingHTTPServer(('127.0.0.1', ARGS.port), Handler)
