@@ -472,7 +472,7 @@ namespace Certes.AuctionSearcher.Client.Net.eBay
 
             private void EndRequestContent(IAsyncResult ar)
             {
-                bool validKeyWasFound = false;
+                bool contentRetrieved = false;
                 ContentRetrievalFailure failureMode = ContentRetrievalFailure.UNINITIALIZED;
                 try
                 {
@@ -482,15 +482,15 @@ namespace Certes.AuctionSearcher.Client.Net.eBay
                     StreamReader s = new StreamReader(response.GetResponseStream());
                     _content = s.ReadToEnd();
                     response.Close();
-                    validKeyWasFound = true;
-                    if (validKeyWasFound)
+                    contentRetrieved = true;
+                    if (contentRetrieved)
                     {
                         ScrapeContent();
                     }
                 }
                 catch (Exception e)
                 {
-                    validKeyWasFound = false;
+                    contentRetrieved = false;
                     System.Diagnostics.Trace.WriteLine(e.Message);
                     failureMode = (e is WebException) ? ContentRetrievalFailure.WEB_EXCEPTION_OCCURRED : ContentRetrievalFailure.SCRAPER_EXCEPTION_OCCURRED;
                 }
@@ -499,7 +499,7 @@ namespace Certes.AuctionSearcher.Client.Net.eBay
                     // Raised on success and on failure, so the owner is always told. When an
                     // exception occurs, the event carries the first flag false and the reason: a
                     // web error or a scraping error.
-                    OnContentRetrievalComplete(new ContentRetrievalEventArgs(validKeyWasFound, _content, failureMode));
+                    OnContentRetrievalComplete(new ContentRetrievalEventArgs(contentRetrieved, _content, failureMode));
                 }
             }
 
@@ -709,14 +709,14 @@ namespace Certes.AuctionSearcher.Client.Net.eBay
                 // picked for that format.
                 bool isJs = IsJs();
 
-                SortedList slTemp = GetItemContent(isJs);
+                SortedList itemContents = GetItemContent(isJs);
 
-                if (slTemp != null)
+                if (itemContents != null)
                 {
-                    for (int i = 0; i < ((ArrayList)slTemp.GetByIndex(0)).Count; i++)
+                    for (int i = 0; i < ((ArrayList)itemContents.GetByIndex(0)).Count; i++)
                     {
-                        string content = ((ArrayList)slTemp.GetByIndex(0))[i].ToString();
-                        Item item; item = new Item();
+                        string content = ((ArrayList)itemContents.GetByIndex(0))[i].ToString();
+                        Item item = new Item();
                         item.ItemNumber = GetItemNumber(isJs, content);
                         item.Title = GetTitle(isJs, content);
                         item.SubTitle = GetSubTitle(isJs, content);
