@@ -758,17 +758,15 @@ namespace Certes.AuctionSearcher.Client.Net.eBay
                     {
                         if (value.ToLower().EndsWith(daysOfWeek))
                         {
-                            endDate = endDate.AddDays((double)ConvertEx.SafeToInt32(value.Substring(0, value.IndexOf(daysOfWeek))));
+                            endDate = endDate.AddDays(ConvertEx.SafeToInt32(value.Substring(0, value.IndexOf(daysOfWeek))));
                         }
                         else if (value.ToLower().EndsWith(hoursOfDay))
                         {
-                            endDate = endDate.AddHours((double)ConvertEx.SafeToInt32(value.Substring(0, value.IndexOf(hoursOfDay))));
+                            endDate = endDate.AddHours(ConvertEx.SafeToInt32(value.Substring(0, value.IndexOf(hoursOfDay))));
                         }
                         else if (value.ToLower().EndsWith(minsOfHour))
                         {
-                            string temp = value.Substring(0, value.IndexOf(minsOfHour));
-                            int iTemp = ConvertEx.SafeToInt32(temp);
-                            endDate = endDate.AddMinutes((double)iTemp);
+                            endDate = endDate.AddMinutes(ConvertEx.SafeToInt32(value.Substring(0, value.IndexOf(minsOfHour))));
                         }
                     }
 
