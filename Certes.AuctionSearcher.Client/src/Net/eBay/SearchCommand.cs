@@ -741,32 +741,32 @@ namespace Certes.AuctionSearcher.Client.Net.eBay
             /// </summary>
             private DateTime ConvertTimeRemainingToDateTime(string timeRemaining)
             {
-                string daysOfWeek = ((MetaConfig)_config.MetaConfigs[CONFIG_TIME_REMAINING_DAYS]).Value[0];
-                string hoursOfDay = ((MetaConfig)_config.MetaConfigs[CONFIG_TIME_REMAINING_HOURS]).Value[0];
-                string minsOfHour = ((MetaConfig)_config.MetaConfigs[CONFIG_TIME_REMAINING_MINS]).Value[0];
+                string dayMarker = ((MetaConfig)_config.MetaConfigs[CONFIG_TIME_REMAINING_DAYS]).Value[0];
+                string hourMarker = ((MetaConfig)_config.MetaConfigs[CONFIG_TIME_REMAINING_HOURS]).Value[0];
+                string minuteMarker = ((MetaConfig)_config.MetaConfigs[CONFIG_TIME_REMAINING_MINS]).Value[0];
 
                 DateTime endDate = DateTime.Now;
 
                 // edge-case - caused by anomalous formatting changes by ebay
-                timeRemaining = timeRemaining.Replace(daysOfWeek, daysOfWeek + " ");
-                timeRemaining = timeRemaining.Replace(hoursOfDay, hoursOfDay + " ");
-                timeRemaining = timeRemaining.Replace(minsOfHour, minsOfHour + " ");
+                timeRemaining = timeRemaining.Replace(dayMarker, dayMarker + " ");
+                timeRemaining = timeRemaining.Replace(hourMarker, hourMarker + " ");
+                timeRemaining = timeRemaining.Replace(minuteMarker, minuteMarker + " ");
 
                 try
                 {
                     foreach (string value in timeRemaining.ToLower().Split())
                     {
-                        if (value.ToLower().EndsWith(daysOfWeek))
+                        if (value.ToLower().EndsWith(dayMarker))
                         {
-                            endDate = endDate.AddDays(ConvertEx.SafeToInt32(value.Substring(0, value.IndexOf(daysOfWeek))));
+                            endDate = endDate.AddDays(ConvertEx.SafeToInt32(value.Substring(0, value.IndexOf(dayMarker))));
                         }
-                        else if (value.ToLower().EndsWith(hoursOfDay))
+                        else if (value.ToLower().EndsWith(hourMarker))
                         {
-                            endDate = endDate.AddHours(ConvertEx.SafeToInt32(value.Substring(0, value.IndexOf(hoursOfDay))));
+                            endDate = endDate.AddHours(ConvertEx.SafeToInt32(value.Substring(0, value.IndexOf(hourMarker))));
                         }
-                        else if (value.ToLower().EndsWith(minsOfHour))
+                        else if (value.ToLower().EndsWith(minuteMarker))
                         {
-                            endDate = endDate.AddMinutes(ConvertEx.SafeToInt32(value.Substring(0, value.IndexOf(minsOfHour))));
+                            endDate = endDate.AddMinutes(ConvertEx.SafeToInt32(value.Substring(0, value.IndexOf(minuteMarker))));
                         }
                     }
 
