@@ -129,8 +129,7 @@ namespace Certes.AuctionSearcher.Client.Net.eBay
 			{
 				if(dateFormats == null || dateFormats.Length < 1)
 				{
-					Exception ex = new ArgumentException("The DateTime format string must be set before getting a DateTime value.");
-					throw ex;
+					throw new ArgumentException("The DateTime format string must be set before getting a DateTime value.");
 				}
 			}
 
@@ -218,8 +217,7 @@ namespace Certes.AuctionSearcher.Client.Net.eBay
 			{
 				if(dateFormats == null || dateFormats.Length < 1)
 				{
-					Exception ex = new ArgumentException("The DateTime format string must be set before getting a DateTime value.");
-					throw ex;
+					throw new ArgumentException("The DateTime format string must be set before getting a DateTime value.");
 				}
 			}
 
@@ -299,8 +297,7 @@ namespace Certes.AuctionSearcher.Client.Net.eBay
 			// together below.
 			if (returnType.Length != namedCapture.Length || namedCapture.Length != dateFormats.Length)
 			{
-				Exception ex = new ArgumentException("The array's passed to this method must all be the same length");
-				throw ex;
+				throw new ArgumentException("The array's passed to this method must all be the same length");
 			}
 
 			for(int i = 0; i < returnType.Length; i++)
@@ -309,8 +306,7 @@ namespace Certes.AuctionSearcher.Client.Net.eBay
 				{
 					if(dateFormats[i] == null || ((string[]) dateFormats[i]).Length < 1)
 					{
-						Exception ex = new ArgumentException("The DateTime format string must be set before getting a DateTime value.");
-						throw ex;
+						throw new ArgumentException("The DateTime format string must be set before getting a DateTime value.");
 					}
 				}
 			}
