@@ -211,8 +211,8 @@ namespace Certes.AuctionSearcher.Client
                         logger.Level));
 
 
-                // The data manager presumably needs the user's data folder, so it is created
-                // first; CreateDirectory does nothing if it exists.
+                // The user's data folder is created before the data manager; CreateDirectory does
+                // nothing if it exists.
                 Directory.CreateDirectory(Application.UserAppDataPath);
 
                 XmlDataManager dataManager = new XmlDataManager();

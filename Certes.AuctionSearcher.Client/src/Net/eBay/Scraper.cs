@@ -54,7 +54,7 @@ namespace Certes.AuctionSearcher.Client.Net.eBay
 			ScraperConfig conf = new ScraperConfig(ScraperType.Cookies, site);
 
 			// If any of the three meta items is missing from the file, the cast of the null lookup
-			// yields null and reading .Value throws.
+			// to the MetaConfig struct throws.
 			string[] names = ((MetaConfig)conf.MetaConfigs[COOKIES_NAMES]).Value;
 			string[] values = ((MetaConfig)conf.MetaConfigs[COOKIES_VALUES]).Value;
 			string[] domains = ((MetaConfig)conf.MetaConfigs[COOKIES_DOMAINS]).Value;	
