@@ -164,10 +164,10 @@ namespace Certes.AuctionSearcher.Client.Net.eBay
 					valueStrings[i] = Convert.ToString(values[i].InnerText);
 				}
 
-				MetaConfig mcV = new MetaConfig();
-				mcV.Name = name;
-				mcV.Value = valueStrings;
-				_metaConfigs.Add(mcV.Name, mcV);
+				MetaConfig metaConfig = new MetaConfig();
+				metaConfig.Name = name;
+				metaConfig.Value = valueStrings;
+				_metaConfigs.Add(metaConfig.Name, metaConfig);
 
 				switch(name)
 				{
@@ -220,34 +220,34 @@ namespace Certes.AuctionSearcher.Client.Net.eBay
 
 		public MethodConfigValue LoadGetValueParameters(ScraperServices service)
 		{
-			MethodConfigValue _config = new MethodConfigValue();
+			MethodConfigValue config = new MethodConfigValue();
 			
 			// Compiled, Singleline and IgnoreCase apply to every pattern: "." also matches
 			// newlines, and a pattern cannot turn case matching back on.
-			_config.RegEx = new Regex(GetParameterValue(String.Format(CONFIG_PARAMETER_REGEX, service)), RegexOptions.Compiled | RegexOptions.Singleline | RegexOptions.IgnoreCase);
-			_config.NamedCapture = GetParameterValues(String.Format(CONFIG_PARAMETER_NAMEDCAPTURE, service));
+			config.RegEx = new Regex(GetParameterValue(String.Format(CONFIG_PARAMETER_REGEX, service)), RegexOptions.Compiled | RegexOptions.Singleline | RegexOptions.IgnoreCase);
+			config.NamedCapture = GetParameterValues(String.Format(CONFIG_PARAMETER_NAMEDCAPTURE, service));
 
-			return _config;
+			return config;
 		}
 
 		public MethodConfigValueExists LoadGetValueExistsParameters(ScraperServices service)
 		{
-			MethodConfigValueExists _config = new MethodConfigValueExists();
+			MethodConfigValueExists config = new MethodConfigValueExists();
 			
-			_config.RegEx = new Regex(GetParameterValue(String.Format(CONFIG_PARAMETER_REGEX, service)), RegexOptions.Compiled | RegexOptions.Singleline | RegexOptions.IgnoreCase);
-			_config.NamedCapture = GetParameterValues(String.Format(CONFIG_PARAMETER_NAMEDCAPTURE, service));
-			_config.CaptureValue = GetParameterValues(String.Format(CONFIG_PARAMETER_CAPTUREVALUE, service));
+			config.RegEx = new Regex(GetParameterValue(String.Format(CONFIG_PARAMETER_REGEX, service)), RegexOptions.Compiled | RegexOptions.Singleline | RegexOptions.IgnoreCase);
+			config.NamedCapture = GetParameterValues(String.Format(CONFIG_PARAMETER_NAMEDCAPTURE, service));
+			config.CaptureValue = GetParameterValues(String.Format(CONFIG_PARAMETER_CAPTUREVALUE, service));
 			string[] shouldExist = GetParameterValues(String.Format(CONFIG_PARAMETER_VALUESHOULDEXIST, service));
-			_config.CaptureValueShouldExist = new bool[shouldExist.Length];
+			config.CaptureValueShouldExist = new bool[shouldExist.Length];
 
 			// Only the exact text "true", in any case, counts as true. Any other text, including
 			// "yes" or "1", counts as false.
 			for(int i = 0; i < shouldExist.Length; i++)
 			{
-				_config.CaptureValueShouldExist[i] = (shouldExist[i].ToLower() == "true");
+				config.CaptureValueShouldExist[i] = (shouldExist[i].ToLower() == "true");
 			}
 
-			return _config;
+			return config;
 		}
 
 		/// <summary>
