@@ -612,10 +612,7 @@ namespace Certes.AuctionSearcher.Client.Data.Xml
         /// </summary>
         public Certes.AuctionSearcher.Client.Net.eBay.SearchCommand GetSearch(int id)
         {
-            Certes.AuctionSearcher.Client.Net.eBay.SearchCommand cmd = null;
-            cmd = (SearchCommand)_data[id];
-
-            return cmd;
+            return (SearchCommand)_data[id];
         }
     }
 
