@@ -54,7 +54,7 @@ namespace Certes.AuctionSearcher.Client.Net.eBay
 			ScraperConfig conf = new ScraperConfig(ScraperType.Cookies, site);
 
 			// If any of the three meta items is missing from the file, the cast of the null lookup
-			// yields null and reading .Value throws.
+			// to the MetaConfig struct throws.
 			string[] names = ((MetaConfig)conf.MetaConfigs[COOKIES_NAMES]).Value;
 			string[] values = ((MetaConfig)conf.MetaConfigs[COOKIES_VALUES]).Value;
 			string[] domains = ((MetaConfig)conf.MetaConfigs[COOKIES_DOMAINS]).Value;	
@@ -129,8 +129,7 @@ namespace Certes.AuctionSearcher.Client.Net.eBay
 			{
 				if(dateFormats == null || dateFormats.Length < 1)
 				{
-					Exception ex = new ArgumentException("The DateTime format string must be set before getting a DateTime value.");
-					throw ex;
+					throw new ArgumentException("The DateTime format string must be set before getting a DateTime value.");
 				}
 			}
 
@@ -218,8 +217,7 @@ namespace Certes.AuctionSearcher.Client.Net.eBay
 			{
 				if(dateFormats == null || dateFormats.Length < 1)
 				{
-					Exception ex = new ArgumentException("The DateTime format string must be set before getting a DateTime value.");
-					throw ex;
+					throw new ArgumentException("The DateTime format string must be set before getting a DateTime value.");
 				}
 			}
 
@@ -299,8 +297,7 @@ namespace Certes.AuctionSearcher.Client.Net.eBay
 			// together below.
 			if (returnType.Length != namedCapture.Length || namedCapture.Length != dateFormats.Length)
 			{
-				Exception ex = new ArgumentException("The array's passed to this method must all be the same length");
-				throw ex;
+				throw new ArgumentException("The array's passed to this method must all be the same length");
 			}
 
 			for(int i = 0; i < returnType.Length; i++)
@@ -309,8 +306,7 @@ namespace Certes.AuctionSearcher.Client.Net.eBay
 				{
 					if(dateFormats[i] == null || ((string[]) dateFormats[i]).Length < 1)
 					{
-						Exception ex = new ArgumentException("The DateTime format string must be set before getting a DateTime value.");
-						throw ex;
+						throw new ArgumentException("The DateTime format string must be set before getting a DateTime value.");
 					}
 				}
 			}
