@@ -97,14 +97,12 @@ namespace Certes.Windows.Forms
 					// the cell, so the tooltip is turned off instead.
 					try
 					{
-						// if undefined as a data binding context, this fails with an index-out-of-range
 						m_ToolTip.SetToolTip(this, Convert.ToString(this[m_HitRow, m_HitCol]));
 						m_ToolTip.Active = true;
 					}
-					catch (IndexOutOfRangeException ioorex)
+					catch (IndexOutOfRangeException)
 					{
 						m_ToolTip.Active = false;
-						ioorex = ioorex;
 					}
 				}
 			}
