@@ -142,8 +142,7 @@ namespace Certes.Windows.Forms
 		{
 			base.OnCurrentCellChanged(e);
 			// Keeps the whole row highlighted whenever the current cell moves.
-			int row = CurrentCell.RowNumber;
-			this.Select(row);
+			this.Select(CurrentCell.RowNumber);
 		}
 
 		protected override void OnDoubleClick(EventArgs e)
@@ -373,7 +372,6 @@ namespace Certes.Windows.Forms
 				if (currentList is Array)
 				{
 					listType = dataSource.GetType();
-					currentList = (Array)currentList;
 				}
 				if (currentList is IListSource)
 				{
