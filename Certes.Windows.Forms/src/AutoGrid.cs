@@ -446,7 +446,7 @@ namespace Certes.Windows.Forms
 							int minWidth = fullWidth / minTotal;
 							int remainderWidth = fullWidth % minTotal;
 
-							int columncount = 1;
+							int columnUnits = 1;
 							int i_min = 0;
 							bool widthsChanged = false;
 							for (int i = 0; i < tableStyle.GridColumnStyles.Count; i++)
@@ -454,11 +454,11 @@ namespace Certes.Windows.Forms
 								DataGridColumnStyle column = tableStyle.GridColumnStyles[i];
 								if (!(column is DataGridBoolColumn))
 								{
-									columncount = m_htColWidths[i] != null ? (int)m_htColWidths[i] : 1;
+									columnUnits = m_htColWidths[i] != null ? (int)m_htColWidths[i] : 1;
 
 									int newWidth = 0;
 
-									for (int j = 0; j < columncount; j++)
+									for (int j = 0; j < columnUnits; j++)
 									{
 										// Each unit of a weighted column gets minWidth or minWidth
 										// + 1, never below MinimumColumnWidth, so the total may
@@ -473,7 +473,7 @@ namespace Certes.Windows.Forms
 									}
 									// Advances the unit counter so the remainder pixels go to the
 									// earliest units across columns.
-									i_min += columncount;
+									i_min += columnUnits;
 								}
 							}
 
