@@ -191,18 +191,18 @@ namespace Certes.Windows.Forms
 			{
 				int offx = e.X;
 				int offy = e.Y;
-				bool h;
+				bool hot;
 
 				// Hot only while the pointer is inside the client bounds, which matters while the
 				// button is held and the mouse is captured.
 				if (offx >= 0 && offx < this.Width && offy >= 0 && offy < this.Height)
-					h = true;
+					hot = true;
 				else
-					h = false;
+					hot = false;
 
-				if (is_hot != h)
+				if (is_hot != hot)
 				{
-					is_hot = h;
+					is_hot = hot;
 					Invalidate();
 				}
 			}
@@ -265,15 +265,15 @@ namespace Certes.Windows.Forms
 
 			// The HDC must be released before DrawString uses the Graphics again, hence the
 			// finally.
-			IntPtr h = graphics.GetHdc();
+			IntPtr hdc = graphics.GetHdc();
 			try {
-				UXThemeWrapper.DrawThemeParentBackground(this.Handle, h, ox, oy, dx, dy);
+				UXThemeWrapper.DrawThemeParentBackground(this.Handle, hdc, ox, oy, dx, dy);
 				// The box glyph is drawn 14 pixels wide at the left and the caption text starts at
 				// x 14.
-				UXThemeWrapper.DrawBackground("BUTTON", "CHECKBOX", ModeName, h, 0, 0, 14, this.Height, ox, oy, dx, dy);
+				UXThemeWrapper.DrawBackground("BUTTON", "CHECKBOX", ModeName, hdc, 0, 0, 14, this.Height, ox, oy, dx, dy);
 			} catch {
 			} finally {
-				graphics.ReleaseHdc(h);
+				graphics.ReleaseHdc(hdc);
 			}
 
 			using (SolidBrush brush = new SolidBrush(TextColor))

@@ -149,17 +149,17 @@ namespace Certes.Windows.Forms
 			// The caption gap is two pixels wider than the measured text.
 			int text_width = this.GetCaptionWidth(graphics) + 2;
 
-			IntPtr h = graphics.GetHdc();
+			IntPtr hdc = graphics.GetHdc();
 			try {
 				// The frame starts half a text height down so its top edge runs through the
 				// caption.
-				UXThemeWrapper.DrawBackground("BUTTON", "GROUPBOX", "NORMAL", h, 0, text_height / 2, this.Width, this.Height - text_height / 2, ox, oy, dx, dy);
+				UXThemeWrapper.DrawBackground("BUTTON", "GROUPBOX", "NORMAL", hdc, 0, text_height / 2, this.Width, this.Height - text_height / 2, ox, oy, dx, dy);
 				// Repaints the parent background behind the caption, starting 7 pixels in, to
 				// clear the frame line under the text.
-				UXThemeWrapper.DrawThemeParentBackground(this.Handle, h, ox + 7, oy, text_width, text_height);
+				UXThemeWrapper.DrawThemeParentBackground(this.Handle, hdc, ox + 7, oy, text_width, text_height);
 			} catch {
 			} finally {
-				graphics.ReleaseHdc(h);
+				graphics.ReleaseHdc(hdc);
 			}
 			using (SolidBrush brush = new SolidBrush(this.TextColor))
 				graphics.DrawString(this.Text, this.Font, brush, 7, 0);

@@ -90,11 +90,11 @@ namespace Certes.Windows.Forms
 
 		private void ThemedPaintBackground(Graphics graphics, int ox, int oy, int dx, int dy, int ofx, int ofy)
 		{
-			IntPtr h = graphics.GetHdc();
+			IntPtr hdc = graphics.GetHdc();
 			// Drawn at the negative accumulated offset so a child's area shows the matching part
 			// of the page-sized tab body.
-			UXThemeWrapper.DrawBackground("TAB", "BODY", null, h, -ofx, -ofy, this.Width, this.Height, ox, oy, dx, dy);
-			graphics.ReleaseHdc(h);
+			UXThemeWrapper.DrawBackground("TAB", "BODY", null, hdc, -ofx, -ofy, this.Width, this.Height, ox, oy, dx, dy);
+			graphics.ReleaseHdc(hdc);
 		}
 
 
