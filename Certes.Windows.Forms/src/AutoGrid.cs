@@ -97,14 +97,12 @@ namespace Certes.Windows.Forms
 					// the cell, so the tooltip is turned off instead.
 					try
 					{
-						// if undefined as a data binding context, this fails with an index-out-of-range
 						m_ToolTip.SetToolTip(this, Convert.ToString(this[m_HitRow, m_HitCol]));
 						m_ToolTip.Active = true;
 					}
-					catch (IndexOutOfRangeException ioorex)
+					catch (IndexOutOfRangeException)
 					{
 						m_ToolTip.Active = false;
-						ioorex = ioorex;
 					}
 				}
 			}
@@ -144,8 +142,7 @@ namespace Certes.Windows.Forms
 		{
 			base.OnCurrentCellChanged(e);
 			// Keeps the whole row highlighted whenever the current cell moves.
-			int row = CurrentCell.RowNumber;
-			this.Select(row);
+			this.Select(CurrentCell.RowNumber);
 		}
 
 		protected override void OnDoubleClick(EventArgs e)
@@ -375,7 +372,6 @@ namespace Certes.Windows.Forms
 				if (currentList is Array)
 				{
 					listType = dataSource.GetType();
-					currentList = (Array)currentList;
 				}
 				if (currentList is IListSource)
 				{
@@ -450,7 +446,7 @@ namespace Certes.Windows.Forms
 							int minWidth = fullWidth / minTotal;
 							int remainderWidth = fullWidth % minTotal;
 
-							int columncount = 1;
+							int columnUnits = 1;
 							int i_min = 0;
 							bool widthsChanged = false;
 							for (int i = 0; i < tableStyle.GridColumnStyles.Count; i++)
@@ -458,11 +454,11 @@ namespace Certes.Windows.Forms
 								DataGridColumnStyle column = tableStyle.GridColumnStyles[i];
 								if (!(column is DataGridBoolColumn))
 								{
-									columncount = m_htColWidths[i] != null ? (int)m_htColWidths[i] : 1;
+									columnUnits = m_htColWidths[i] != null ? (int)m_htColWidths[i] : 1;
 
 									int newWidth = 0;
 
-									for (int j = 0; j < columncount; j++)
+									for (int j = 0; j < columnUnits; j++)
 									{
 										// Each unit of a weighted column gets minWidth or minWidth
 										// + 1, never below MinimumColumnWidth, so the total may
@@ -477,7 +473,7 @@ namespace Certes.Windows.Forms
 									}
 									// Advances the unit counter so the remainder pixels go to the
 									// earliest units across columns.
-									i_min += columncount;
+									i_min += columnUnits;
 								}
 							}
 
