@@ -777,11 +777,11 @@ namespace Certes.Diagnostics
 						{
 							value.Open();
 						}
-						catch (System.Exception e1)
+						catch (System.Exception e)
 						{
 							// The original exception type and message are kept in the text of the
 							// wrapping exception.
-							throw new System.ApplicationException("Could not open the exception handler: " + e1.GetType().FullName + ": " + e1.Message);
+							throw new System.ApplicationException("Could not open the exception handler: " + e.GetType().FullName + ": " + e.Message);
 						}
 					}
 					
@@ -2661,11 +2661,11 @@ namespace Certes.Diagnostics
 							// Flush the buffer, no matter empty or not.
 							logger.Flush();
 						}
-						catch (System.Exception e0)
+						catch (System.Exception e)
 						{
 							// A failing flush is only printed, so the thread keeps running and
 							// tries again at the next interval.
-							System.Console.Out.WriteLine(e0);
+							System.Console.Out.WriteLine(e);
 						}
 					}
 				}
@@ -2722,9 +2722,9 @@ namespace Certes.Diagnostics
 				{
 					Write(events[j]);
 				}
-				catch (System.Exception t)
+				catch (System.Exception e)
 				{
-					exceptionHandler.Handle(new LoggerException(this, events[j], t));
+					exceptionHandler.Handle(new LoggerException(this, events[j], e));
 				}
 			}
 		}
