@@ -385,19 +385,19 @@ namespace Certes.Diagnostics
 
 		private bool isIDGenerationEnabled = false;
 
-		// Used to generate IDs (1-nth private thread)
-		private System.Random random1 = new System.Random((int)(System.DateTime.Now.Ticks));
+		// Used to generate IDs of events that Log writes at once
+		private System.Random idRandom = new System.Random((int)(System.DateTime.Now.Ticks));
 		/// <summary>
-		/// Holds 16 random bytes; each byte becomes two characters in charArray1, which is why that
+		/// Holds 16 random bytes; each byte becomes two characters in idChars, which is why that
 		/// array is exactly twice as long.
 		/// </summary>
-		private byte[] byteArray1 = new byte[16];
-		private char[] charArray1 = new char[32];
+		private byte[] idBytes = new byte[16];
+		private char[] idChars = new char[32];
 
-		// Used to generate IDs (2-nd private thread)
-		private System.Random random2 = new System.Random((int)(System.DateTime.Now.Ticks - 371));
-		private byte[] byteArray2 = new byte[16];
-		private char[] charArray2 = new char[32];
+		// Used to generate IDs of events written by a flush
+		private System.Random flushIdRandom = new System.Random((int)(System.DateTime.Now.Ticks - 371));
+		private byte[] flushIdBytes = new byte[16];
+		private char[] flushIdChars = new char[32];
 
         protected System.Text.Encoding encoding = System.Text.Encoding.UTF8;
         /// <summary>
@@ -1643,77 +1643,77 @@ namespace Certes.Diagnostics
 						{
 							if (_event.ID == null)
 							{
-								    // random1 and its arrays are used only here, under monitor;
-								    // random2 and its arrays serve the flush path, so the two
+								    // idRandom and its arrays are used only here, under monitor;
+								    // flushIdRandom and its arrays serve the flush path, so the two
 								    // paths never share scratch arrays.
-								    random1.NextBytes(byteArray1);
+								    idRandom.NextBytes(idBytes);
 									// Inlining the converter: ~30% gain
 									
 									// 1 - octet
-									charArray1[0] = HEX_CHARS[byteArray1[0] & 0x0F];
-									charArray1[1] = HEX_CHARS[(byteArray1[0] >> 4) & 0x0F];
+									idChars[0] = HEX_CHARS[idBytes[0] & 0x0F];
+									idChars[1] = HEX_CHARS[(idBytes[0] >> 4) & 0x0F];
 									
 									// 2 - octet
-									charArray1[2] = HEX_CHARS[byteArray1[1] & 0x0F];
-									charArray1[3] = HEX_CHARS[(byteArray1[1] >> 4) & 0x0F];
+									idChars[2] = HEX_CHARS[idBytes[1] & 0x0F];
+									idChars[3] = HEX_CHARS[(idBytes[1] >> 4) & 0x0F];
 									
 									// 3 - octet
-									charArray1[4] = HEX_CHARS[byteArray1[2] & 0x0F];
-									charArray1[5] = HEX_CHARS[(byteArray1[2] >> 4) & 0x0F];
+									idChars[4] = HEX_CHARS[idBytes[2] & 0x0F];
+									idChars[5] = HEX_CHARS[(idBytes[2] >> 4) & 0x0F];
 									
 									// 4 - octet
-									charArray1[6] = HEX_CHARS[byteArray1[3] & 0x0F];
-									charArray1[7] = HEX_CHARS[(byteArray1[3] >> 4) & 0x0F];
+									idChars[6] = HEX_CHARS[idBytes[3] & 0x0F];
+									idChars[7] = HEX_CHARS[(idBytes[3] >> 4) & 0x0F];
 									
 									// 5 - octet
-									charArray1[8] = HEX_CHARS[byteArray1[4] & 0x0F];
-									charArray1[9] = HEX_CHARS[(byteArray1[4] >> 4) & 0x0F];
+									idChars[8] = HEX_CHARS[idBytes[4] & 0x0F];
+									idChars[9] = HEX_CHARS[(idBytes[4] >> 4) & 0x0F];
 									
 									// 6 - octet
-									charArray1[10] = HEX_CHARS[byteArray1[5] & 0x0F];
-									charArray1[11] = HEX_CHARS[(byteArray1[5] >> 4) & 0x0F];
+									idChars[10] = HEX_CHARS[idBytes[5] & 0x0F];
+									idChars[11] = HEX_CHARS[(idBytes[5] >> 4) & 0x0F];
 									
 									// 7 - octet
-									charArray1[12] = HEX_CHARS[byteArray1[6] & 0x0F];
-									charArray1[13] = HEX_CHARS[(byteArray1[6] >> 4) & 0x0F];
+									idChars[12] = HEX_CHARS[idBytes[6] & 0x0F];
+									idChars[13] = HEX_CHARS[(idBytes[6] >> 4) & 0x0F];
 									
 									// 8 - octet
-									charArray1[14] = HEX_CHARS[byteArray1[7] & 0x0F];
-									charArray1[15] = HEX_CHARS[(byteArray1[7] >> 4) & 0x0F];
+									idChars[14] = HEX_CHARS[idBytes[7] & 0x0F];
+									idChars[15] = HEX_CHARS[(idBytes[7] >> 4) & 0x0F];
 									
 									// 9 - octet
-									charArray1[16] = HEX_CHARS[byteArray1[8] & 0x0F];
-									charArray1[17] = HEX_CHARS[(byteArray1[8] >> 4) & 0x0F];
+									idChars[16] = HEX_CHARS[idBytes[8] & 0x0F];
+									idChars[17] = HEX_CHARS[(idBytes[8] >> 4) & 0x0F];
 									
 									// 10 - octet
-									charArray1[18] = HEX_CHARS[byteArray1[9] & 0x0F];
-									charArray1[19] = HEX_CHARS[(byteArray1[9] >> 4) & 0x0F];
+									idChars[18] = HEX_CHARS[idBytes[9] & 0x0F];
+									idChars[19] = HEX_CHARS[(idBytes[9] >> 4) & 0x0F];
 									
 									// 11 - octet
-									charArray1[20] = HEX_CHARS[byteArray1[10] & 0x0F];
-									charArray1[21] = HEX_CHARS[(byteArray1[10] >> 4) & 0x0F];
+									idChars[20] = HEX_CHARS[idBytes[10] & 0x0F];
+									idChars[21] = HEX_CHARS[(idBytes[10] >> 4) & 0x0F];
 
 									// 12 - octet
-									charArray1[22] = HEX_CHARS[byteArray1[11] & 0x0F];
-									charArray1[23] = HEX_CHARS[(byteArray1[11] >> 4) & 0x0F];
+									idChars[22] = HEX_CHARS[idBytes[11] & 0x0F];
+									idChars[23] = HEX_CHARS[(idBytes[11] >> 4) & 0x0F];
 									
 									// 13 - octet
-									charArray1[24] = HEX_CHARS[byteArray1[12] & 0x0F];
-									charArray1[25] = HEX_CHARS[(byteArray1[12] >> 4) & 0x0F];
+									idChars[24] = HEX_CHARS[idBytes[12] & 0x0F];
+									idChars[25] = HEX_CHARS[(idBytes[12] >> 4) & 0x0F];
 									
 									// 14 - octet
-									charArray1[26] = HEX_CHARS[byteArray1[13] & 0x0F];
-									charArray1[27] = HEX_CHARS[(byteArray1[13] >> 4) & 0x0F];
+									idChars[26] = HEX_CHARS[idBytes[13] & 0x0F];
+									idChars[27] = HEX_CHARS[(idBytes[13] >> 4) & 0x0F];
 									
 									// 15 - octet
-									charArray1[28] = HEX_CHARS[byteArray1[14] & 0x0F];
-									charArray1[29] = HEX_CHARS[(byteArray1[14] >> 4) & 0x0F];
+									idChars[28] = HEX_CHARS[idBytes[14] & 0x0F];
+									idChars[29] = HEX_CHARS[(idBytes[14] >> 4) & 0x0F];
 
 									// 16 - octet
-									charArray1[30] = HEX_CHARS[byteArray1[15] & 0x0F];
-									charArray1[31] = HEX_CHARS[(byteArray1[15] >> 4) & 0x0F];
+									idChars[30] = HEX_CHARS[idBytes[15] & 0x0F];
+									idChars[31] = HEX_CHARS[(idBytes[15] >> 4) & 0x0F];
 
-                                    _event.ID = (new string( charArray1 ));
+                                    _event.ID = (new string( idChars ));
 							}
 						}
 						
@@ -2169,73 +2169,73 @@ namespace Certes.Diagnostics
 								{
 									// IDs are only generated for events that arrive without one,
 									// so an ID passed by the caller is kept.
-									random2.NextBytes(byteArray2);
+									flushIdRandom.NextBytes(flushIdBytes);
 									// Inlining the converter: ~30% gain
 									// 1 - octet
-									charArray2[0] = HEX_CHARS[byteArray2[0] & 0x0F];
-									charArray2[1] = HEX_CHARS[(byteArray2[0] >> 4) & 0x0F];
+									flushIdChars[0] = HEX_CHARS[flushIdBytes[0] & 0x0F];
+									flushIdChars[1] = HEX_CHARS[(flushIdBytes[0] >> 4) & 0x0F];
 									
 									// 2 - octet
-									charArray2[2] = HEX_CHARS[byteArray2[1] & 0x0F];
-									charArray2[3] = HEX_CHARS[(byteArray2[1] >> 4) & 0x0F];
+									flushIdChars[2] = HEX_CHARS[flushIdBytes[1] & 0x0F];
+									flushIdChars[3] = HEX_CHARS[(flushIdBytes[1] >> 4) & 0x0F];
 									
 									// 3 - octet
-									charArray2[4] = HEX_CHARS[byteArray2[2] & 0x0F];
-									charArray2[5] = HEX_CHARS[(byteArray2[2] >> 4) & 0x0F];
+									flushIdChars[4] = HEX_CHARS[flushIdBytes[2] & 0x0F];
+									flushIdChars[5] = HEX_CHARS[(flushIdBytes[2] >> 4) & 0x0F];
 									
 									// 4 - octet
-									charArray2[6] = HEX_CHARS[byteArray2[3] & 0x0F];
-									charArray2[7] = HEX_CHARS[(byteArray2[3] >> 4) & 0x0F];
+									flushIdChars[6] = HEX_CHARS[flushIdBytes[3] & 0x0F];
+									flushIdChars[7] = HEX_CHARS[(flushIdBytes[3] >> 4) & 0x0F];
 									
 									// 5 - octet
-									charArray2[8] = HEX_CHARS[byteArray2[4] & 0x0F];
-									charArray2[9] = HEX_CHARS[(byteArray2[4] >> 4) & 0x0F];
+									flushIdChars[8] = HEX_CHARS[flushIdBytes[4] & 0x0F];
+									flushIdChars[9] = HEX_CHARS[(flushIdBytes[4] >> 4) & 0x0F];
 									
 									// 6 - octet
-									charArray2[10] = HEX_CHARS[byteArray2[5] & 0x0F];
-									charArray2[11] = HEX_CHARS[(byteArray2[5] >> 4) & 0x0F];
+									flushIdChars[10] = HEX_CHARS[flushIdBytes[5] & 0x0F];
+									flushIdChars[11] = HEX_CHARS[(flushIdBytes[5] >> 4) & 0x0F];
 									
 									// 7 - octet
-									charArray2[12] = HEX_CHARS[byteArray2[6] & 0x0F];
-									charArray2[13] = HEX_CHARS[(byteArray2[6] >> 4) & 0x0F];
+									flushIdChars[12] = HEX_CHARS[flushIdBytes[6] & 0x0F];
+									flushIdChars[13] = HEX_CHARS[(flushIdBytes[6] >> 4) & 0x0F];
 									
 									// 8 - octet
-									charArray2[14] = HEX_CHARS[byteArray2[7] & 0x0F];
-									charArray2[15] = HEX_CHARS[(byteArray2[7] >> 4) & 0x0F];
+									flushIdChars[14] = HEX_CHARS[flushIdBytes[7] & 0x0F];
+									flushIdChars[15] = HEX_CHARS[(flushIdBytes[7] >> 4) & 0x0F];
 									
 									// 9 - octet
-									charArray2[16] = HEX_CHARS[byteArray2[8] & 0x0F];
-									charArray2[17] = HEX_CHARS[(byteArray2[8] >> 4) & 0x0F];
+									flushIdChars[16] = HEX_CHARS[flushIdBytes[8] & 0x0F];
+									flushIdChars[17] = HEX_CHARS[(flushIdBytes[8] >> 4) & 0x0F];
 									
 									// 10 - octet
-									charArray2[18] = HEX_CHARS[byteArray2[9] & 0x0F];
-									charArray2[19] = HEX_CHARS[(byteArray2[9] >> 4) & 0x0F];
+									flushIdChars[18] = HEX_CHARS[flushIdBytes[9] & 0x0F];
+									flushIdChars[19] = HEX_CHARS[(flushIdBytes[9] >> 4) & 0x0F];
 									
 									// 11 - octet
-									charArray2[20] = HEX_CHARS[byteArray2[10] & 0x0F];
-									charArray2[21] = HEX_CHARS[(byteArray2[10] >> 4) & 0x0F];
+									flushIdChars[20] = HEX_CHARS[flushIdBytes[10] & 0x0F];
+									flushIdChars[21] = HEX_CHARS[(flushIdBytes[10] >> 4) & 0x0F];
 									
 									// 12 - octet
-									charArray2[22] = HEX_CHARS[byteArray2[11] & 0x0F];
-									charArray2[23] = HEX_CHARS[(byteArray2[11] >> 4) & 0x0F];
+									flushIdChars[22] = HEX_CHARS[flushIdBytes[11] & 0x0F];
+									flushIdChars[23] = HEX_CHARS[(flushIdBytes[11] >> 4) & 0x0F];
 									
 									// 13 - octet
-									charArray2[24] = HEX_CHARS[byteArray2[12] & 0x0F];
-									charArray2[25] = HEX_CHARS[(byteArray2[12] >> 4) & 0x0F];
+									flushIdChars[24] = HEX_CHARS[flushIdBytes[12] & 0x0F];
+									flushIdChars[25] = HEX_CHARS[(flushIdBytes[12] >> 4) & 0x0F];
 									
 									// 14 - octet
-									charArray2[26] = HEX_CHARS[byteArray2[13] & 0x0F];
-									charArray2[27] = HEX_CHARS[(byteArray2[13] >> 4) & 0x0F];
+									flushIdChars[26] = HEX_CHARS[flushIdBytes[13] & 0x0F];
+									flushIdChars[27] = HEX_CHARS[(flushIdBytes[13] >> 4) & 0x0F];
 									
 									// 15 - octet
-									charArray2[28] = HEX_CHARS[byteArray2[14] & 0x0F];
-									charArray2[29] = HEX_CHARS[(byteArray2[14] >> 4) & 0x0F];
+									flushIdChars[28] = HEX_CHARS[flushIdBytes[14] & 0x0F];
+									flushIdChars[29] = HEX_CHARS[(flushIdBytes[14] >> 4) & 0x0F];
 
 									// 16 - octet
-									charArray2[30] = HEX_CHARS[byteArray2[15] & 0x0F];
-									charArray2[31] = HEX_CHARS[(byteArray2[15] >> 4) & 0x0F];
+									flushIdChars[30] = HEX_CHARS[flushIdBytes[15] & 0x0F];
+									flushIdChars[31] = HEX_CHARS[(flushIdBytes[15] >> 4) & 0x0F];
 
-                                    _event.ID = (new string( charArray2 ));
+                                    _event.ID = (new string( flushIdChars ));
 								}
 							}
 						}
@@ -2307,73 +2307,73 @@ namespace Certes.Diagnostics
 							{
 								if (_event.ID == null)
 								{
-                                        random2.NextBytes( byteArray2 );
+                                        flushIdRandom.NextBytes( flushIdBytes );
 									// Inlining the converter: ~30% gain
 										// 1 - octet
-										charArray2[0] = HEX_CHARS[byteArray2[0] & 0x0F];
-										charArray2[1] = HEX_CHARS[(byteArray2[0] >> 4) & 0x0F];
+										flushIdChars[0] = HEX_CHARS[flushIdBytes[0] & 0x0F];
+										flushIdChars[1] = HEX_CHARS[(flushIdBytes[0] >> 4) & 0x0F];
 										
 										// 2 - octet
-										charArray2[2] = HEX_CHARS[byteArray2[1] & 0x0F];
-										charArray2[3] = HEX_CHARS[(byteArray2[1] >> 4) & 0x0F];
+										flushIdChars[2] = HEX_CHARS[flushIdBytes[1] & 0x0F];
+										flushIdChars[3] = HEX_CHARS[(flushIdBytes[1] >> 4) & 0x0F];
 										
 										// 3 - octet
-										charArray2[4] = HEX_CHARS[byteArray2[2] & 0x0F];
-										charArray2[5] = HEX_CHARS[(byteArray2[2] >> 4) & 0x0F];
+										flushIdChars[4] = HEX_CHARS[flushIdBytes[2] & 0x0F];
+										flushIdChars[5] = HEX_CHARS[(flushIdBytes[2] >> 4) & 0x0F];
 										
 										// 4 - octet
-										charArray2[6] = HEX_CHARS[byteArray2[3] & 0x0F];
-										charArray2[7] = HEX_CHARS[(byteArray2[3] >> 4) & 0x0F];
+										flushIdChars[6] = HEX_CHARS[flushIdBytes[3] & 0x0F];
+										flushIdChars[7] = HEX_CHARS[(flushIdBytes[3] >> 4) & 0x0F];
 										
 										// 5 - octet
-										charArray2[8] = HEX_CHARS[byteArray2[4] & 0x0F];
-										charArray2[9] = HEX_CHARS[(byteArray2[4] >> 4) & 0x0F];
+										flushIdChars[8] = HEX_CHARS[flushIdBytes[4] & 0x0F];
+										flushIdChars[9] = HEX_CHARS[(flushIdBytes[4] >> 4) & 0x0F];
 										
 										// 6 - octet
-										charArray2[10] = HEX_CHARS[byteArray2[5] & 0x0F];
-										charArray2[11] = HEX_CHARS[(byteArray2[5] >> 4) & 0x0F];
+										flushIdChars[10] = HEX_CHARS[flushIdBytes[5] & 0x0F];
+										flushIdChars[11] = HEX_CHARS[(flushIdBytes[5] >> 4) & 0x0F];
 										
 										// 7 - octet
-										charArray2[12] = HEX_CHARS[byteArray2[6] & 0x0F];
-										charArray2[13] = HEX_CHARS[(byteArray2[6] >> 4) & 0x0F];
+										flushIdChars[12] = HEX_CHARS[flushIdBytes[6] & 0x0F];
+										flushIdChars[13] = HEX_CHARS[(flushIdBytes[6] >> 4) & 0x0F];
 										
 										// 8 - octet
-										charArray2[14] = HEX_CHARS[byteArray2[7] & 0x0F];
-										charArray2[15] = HEX_CHARS[(byteArray2[7] >> 4) & 0x0F];
+										flushIdChars[14] = HEX_CHARS[flushIdBytes[7] & 0x0F];
+										flushIdChars[15] = HEX_CHARS[(flushIdBytes[7] >> 4) & 0x0F];
 										
 										// 9 - octet
-										charArray2[16] = HEX_CHARS[byteArray2[8] & 0x0F];
-										charArray2[17] = HEX_CHARS[(byteArray2[8] >> 4) & 0x0F];
+										flushIdChars[16] = HEX_CHARS[flushIdBytes[8] & 0x0F];
+										flushIdChars[17] = HEX_CHARS[(flushIdBytes[8] >> 4) & 0x0F];
 										
 										// 10 - octet
-										charArray2[18] = HEX_CHARS[byteArray2[9] & 0x0F];
-										charArray2[19] = HEX_CHARS[(byteArray2[9] >> 4) & 0x0F];
+										flushIdChars[18] = HEX_CHARS[flushIdBytes[9] & 0x0F];
+										flushIdChars[19] = HEX_CHARS[(flushIdBytes[9] >> 4) & 0x0F];
 										
 										// 11 - octet
-										charArray2[20] = HEX_CHARS[byteArray2[10] & 0x0F];
-										charArray2[21] = HEX_CHARS[(byteArray2[10] >> 4) & 0x0F];
+										flushIdChars[20] = HEX_CHARS[flushIdBytes[10] & 0x0F];
+										flushIdChars[21] = HEX_CHARS[(flushIdBytes[10] >> 4) & 0x0F];
 
 										// 12 - octet
-										charArray2[22] = HEX_CHARS[byteArray2[11] & 0x0F];
-										charArray2[23] = HEX_CHARS[(byteArray2[11] >> 4) & 0x0F];
+										flushIdChars[22] = HEX_CHARS[flushIdBytes[11] & 0x0F];
+										flushIdChars[23] = HEX_CHARS[(flushIdBytes[11] >> 4) & 0x0F];
 										
 										// 13 - octet
-										charArray2[24] = HEX_CHARS[byteArray2[12] & 0x0F];
-										charArray2[25] = HEX_CHARS[(byteArray2[12] >> 4) & 0x0F];
+										flushIdChars[24] = HEX_CHARS[flushIdBytes[12] & 0x0F];
+										flushIdChars[25] = HEX_CHARS[(flushIdBytes[12] >> 4) & 0x0F];
 										
 										// 14 - octet
-										charArray2[26] = HEX_CHARS[byteArray2[13] & 0x0F];
-										charArray2[27] = HEX_CHARS[(byteArray2[13] >> 4) & 0x0F];
+										flushIdChars[26] = HEX_CHARS[flushIdBytes[13] & 0x0F];
+										flushIdChars[27] = HEX_CHARS[(flushIdBytes[13] >> 4) & 0x0F];
 										
 										// 15 - octet
-										charArray2[28] = HEX_CHARS[byteArray2[14] & 0x0F];
-										charArray2[29] = HEX_CHARS[(byteArray2[14] >> 4) & 0x0F];
+										flushIdChars[28] = HEX_CHARS[flushIdBytes[14] & 0x0F];
+										flushIdChars[29] = HEX_CHARS[(flushIdBytes[14] >> 4) & 0x0F];
 
 										// 16 - octet
-										charArray2[30] = HEX_CHARS[byteArray2[15] & 0x0F];
-										charArray2[31] = HEX_CHARS[(byteArray2[15] >> 4) & 0x0F];
+										flushIdChars[30] = HEX_CHARS[flushIdBytes[15] & 0x0F];
+										flushIdChars[31] = HEX_CHARS[(flushIdBytes[15] >> 4) & 0x0F];
 
-                                        _event.ID = (new string(charArray2));
+                                        _event.ID = (new string(flushIdChars));
 								}
 								
 								accepted[index++] = _event;
@@ -2390,73 +2390,73 @@ namespace Certes.Diagnostics
 							{
 								if (_event.ID == null)
 								{
-                                    random2.NextBytes(byteArray2);
+                                    flushIdRandom.NextBytes(flushIdBytes);
 									// Inlining the converter: ~30% gain
 									// 1 - octet
-									charArray2[0] = HEX_CHARS[byteArray2[0] & 0x0F];
-									charArray2[1] = HEX_CHARS[(byteArray2[0] >> 4) & 0x0F];
+									flushIdChars[0] = HEX_CHARS[flushIdBytes[0] & 0x0F];
+									flushIdChars[1] = HEX_CHARS[(flushIdBytes[0] >> 4) & 0x0F];
 									
 									// 2 - octet
-									charArray2[2] = HEX_CHARS[byteArray2[1] & 0x0F];
-									charArray2[3] = HEX_CHARS[(byteArray2[1] >> 4) & 0x0F];
+									flushIdChars[2] = HEX_CHARS[flushIdBytes[1] & 0x0F];
+									flushIdChars[3] = HEX_CHARS[(flushIdBytes[1] >> 4) & 0x0F];
 									
 									// 3 - octet
-									charArray2[4] = HEX_CHARS[byteArray2[2] & 0x0F];
-									charArray2[5] = HEX_CHARS[(byteArray2[2] >> 4) & 0x0F];
+									flushIdChars[4] = HEX_CHARS[flushIdBytes[2] & 0x0F];
+									flushIdChars[5] = HEX_CHARS[(flushIdBytes[2] >> 4) & 0x0F];
 									
 									// 4 - octet
-									charArray2[6] = HEX_CHARS[byteArray2[3] & 0x0F];
-									charArray2[7] = HEX_CHARS[(byteArray2[3] >> 4) & 0x0F];
+									flushIdChars[6] = HEX_CHARS[flushIdBytes[3] & 0x0F];
+									flushIdChars[7] = HEX_CHARS[(flushIdBytes[3] >> 4) & 0x0F];
 									
 									// 5 - octet
-									charArray2[8] = HEX_CHARS[byteArray2[4] & 0x0F];
-									charArray2[9] = HEX_CHARS[(byteArray2[4] >> 4) & 0x0F];
+									flushIdChars[8] = HEX_CHARS[flushIdBytes[4] & 0x0F];
+									flushIdChars[9] = HEX_CHARS[(flushIdBytes[4] >> 4) & 0x0F];
 									
 									// 6 - octet
-									charArray2[10] = HEX_CHARS[byteArray2[5] & 0x0F];
-									charArray2[11] = HEX_CHARS[(byteArray2[5] >> 4) & 0x0F];
+									flushIdChars[10] = HEX_CHARS[flushIdBytes[5] & 0x0F];
+									flushIdChars[11] = HEX_CHARS[(flushIdBytes[5] >> 4) & 0x0F];
 									
 									// 7 - octet
-									charArray2[12] = HEX_CHARS[byteArray2[6] & 0x0F];
-									charArray2[13] = HEX_CHARS[(byteArray2[6] >> 4) & 0x0F];
+									flushIdChars[12] = HEX_CHARS[flushIdBytes[6] & 0x0F];
+									flushIdChars[13] = HEX_CHARS[(flushIdBytes[6] >> 4) & 0x0F];
 									
 									// 8 - octet
-									charArray2[14] = HEX_CHARS[byteArray2[7] & 0x0F];
-									charArray2[15] = HEX_CHARS[(byteArray2[7] >> 4) & 0x0F];
+									flushIdChars[14] = HEX_CHARS[flushIdBytes[7] & 0x0F];
+									flushIdChars[15] = HEX_CHARS[(flushIdBytes[7] >> 4) & 0x0F];
 									
 									// 9 - octet
-									charArray2[16] = HEX_CHARS[byteArray2[8] & 0x0F];
-									charArray2[17] = HEX_CHARS[(byteArray2[8] >> 4) & 0x0F];
+									flushIdChars[16] = HEX_CHARS[flushIdBytes[8] & 0x0F];
+									flushIdChars[17] = HEX_CHARS[(flushIdBytes[8] >> 4) & 0x0F];
 									
 									// 10 - octet
-									charArray2[18] = HEX_CHARS[byteArray2[9] & 0x0F];
-									charArray2[19] = HEX_CHARS[(byteArray2[9] >> 4) & 0x0F];
+									flushIdChars[18] = HEX_CHARS[flushIdBytes[9] & 0x0F];
+									flushIdChars[19] = HEX_CHARS[(flushIdBytes[9] >> 4) & 0x0F];
 									
 									// 11 - octet
-									charArray2[20] = HEX_CHARS[byteArray2[10] & 0x0F];
-									charArray2[21] = HEX_CHARS[(byteArray2[10] >> 4) & 0x0F];
+									flushIdChars[20] = HEX_CHARS[flushIdBytes[10] & 0x0F];
+									flushIdChars[21] = HEX_CHARS[(flushIdBytes[10] >> 4) & 0x0F];
 
 									// 12 - octet
-									charArray2[22] = HEX_CHARS[byteArray2[11] & 0x0F];
-									charArray2[23] = HEX_CHARS[(byteArray2[11] >> 4) & 0x0F];
+									flushIdChars[22] = HEX_CHARS[flushIdBytes[11] & 0x0F];
+									flushIdChars[23] = HEX_CHARS[(flushIdBytes[11] >> 4) & 0x0F];
 									
 									// 13 - octet
-									charArray2[24] = HEX_CHARS[byteArray2[12] & 0x0F];
-									charArray2[25] = HEX_CHARS[(byteArray2[12] >> 4) & 0x0F];
+									flushIdChars[24] = HEX_CHARS[flushIdBytes[12] & 0x0F];
+									flushIdChars[25] = HEX_CHARS[(flushIdBytes[12] >> 4) & 0x0F];
 									
 									// 14 - octet
-									charArray2[26] = HEX_CHARS[byteArray2[13] & 0x0F];
-									charArray2[27] = HEX_CHARS[(byteArray2[13] >> 4) & 0x0F];
+									flushIdChars[26] = HEX_CHARS[flushIdBytes[13] & 0x0F];
+									flushIdChars[27] = HEX_CHARS[(flushIdBytes[13] >> 4) & 0x0F];
 									
 									// 15 - octet
-									charArray2[28] = HEX_CHARS[byteArray2[14] & 0x0F];
-									charArray2[29] = HEX_CHARS[(byteArray2[14] >> 4) & 0x0F];
+									flushIdChars[28] = HEX_CHARS[flushIdBytes[14] & 0x0F];
+									flushIdChars[29] = HEX_CHARS[(flushIdBytes[14] >> 4) & 0x0F];
 
 									// 16 - octet
-									charArray2[30] = HEX_CHARS[byteArray2[15] & 0x0F];
-									charArray2[31] = HEX_CHARS[(byteArray2[15] >> 4) & 0x0F];
+									flushIdChars[30] = HEX_CHARS[flushIdBytes[15] & 0x0F];
+									flushIdChars[31] = HEX_CHARS[(flushIdBytes[15] >> 4) & 0x0F];
 
-                                    _event.ID = (new string(charArray2));
+                                    _event.ID = (new string(flushIdChars));
 								}
 								
 								try
