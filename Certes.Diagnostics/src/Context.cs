@@ -430,10 +430,10 @@ namespace Certes.Diagnostics
 					}
 				
 					// We need to only return the valid property names (indexes 0 through propertyCount - 1).
-					string [] names2 = new string [propertyCount] ;
-					Array.Copy (propertyNames, 0, names2, 0, propertyCount) ;
+					string [] result = new string [propertyCount] ;
+					Array.Copy (propertyNames, 0, result, 0, propertyCount) ;
 				
-					return names2 ;
+					return result ;
 				}
 			}
 		

@@ -133,9 +133,9 @@ namespace Certes.Diagnostics
 		/// <summary>Copies the formats, texts and type formatters into a new formatter (used by Copy).</summary>
 		protected void CopySettings( DataFormatter copy )
 		{
-			TypeFormatter[] c = TypeFormatters;
-			for( int i = 0; i < c.Length; i++ )
-				copy.AddTypeFormatter( c[i].Copy() );
+			TypeFormatter[] formatters = TypeFormatters;
+			for( int i = 0; i < formatters.Length; i++ )
+				copy.AddTypeFormatter( formatters[i].Copy() );
 			copy.dateTimeFormat = dateTimeFormat;
 			copy.decimalFormat = decimalFormat;
 			copy.doubleFormat = doubleFormat;

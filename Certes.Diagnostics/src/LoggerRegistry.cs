@@ -195,19 +195,19 @@ namespace Certes.Diagnostics
 				name = name.ToLower () ;
 			}
 
-			Logger l ;
+			Logger logger ;
 		
 			lock (monitor) 
 			{
-				l = (Logger) loggers [name] ;
+				logger = (Logger) loggers [name] ;
 			}
 			// A missing name throws rather than returning null.
-			if (l == null) 
+			if (logger == null) 
 			{
 				throw new ApplicationException ("No logger is registered with the name '" + name + '\'') ;
 			}
 		
-			return l ;
+			return logger ;
 		}
 
 		/// <summary>
@@ -226,9 +226,9 @@ namespace Certes.Diagnostics
 						loggers.Values.CopyTo (loggersArray, 0) ;
 					}
 					// Callers get a copy so they cannot change the cached array.
-					Logger[] loggers2 = new Logger [loggersArray.Length] ;
-					Array.Copy (loggersArray, 0, loggers2, 0, loggersArray.Length) ;
-					return loggers2 ;
+					Logger[] result = new Logger [loggersArray.Length] ;
+					Array.Copy (loggersArray, 0, result, 0, loggersArray.Length) ;
+					return result ;
 				}
 			}
 		}
@@ -250,9 +250,9 @@ namespace Certes.Diagnostics
 						// Names are sorted once when the cache is built.
 						Array.Sort (loggerNamesArray) ;
 					}
-					string[] loggerNames2 = new string [loggerNamesArray.Length] ;
-					Array.Copy (loggerNamesArray, 0, loggerNames2, 0, loggerNamesArray.Length) ;
-					return loggerNames2 ;
+					string[] result = new string [loggerNamesArray.Length] ;
+					Array.Copy (loggerNamesArray, 0, result, 0, loggerNamesArray.Length) ;
+					return result ;
 				}
 			}
 		}
@@ -281,10 +281,10 @@ namespace Certes.Diagnostics
 				IEnumerator allLoggers = new ArrayList (loggers.Values).GetEnumerator() ;
 				while (allLoggers.MoveNext()) 
 				{
-					Logger l = (Logger) allLoggers.Current ;
+					Logger logger = (Logger) allLoggers.Current ;
 					try 
 					{
-						l.Close() ;
+						logger.Close() ;
 					} 
 					catch (Exception) 
 					{

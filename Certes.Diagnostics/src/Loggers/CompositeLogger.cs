@@ -200,11 +200,11 @@ namespace Certes.Diagnostics.Loggers {
 
             // Children are added in array order, which is the order the fixed-count overloads pass
             // them in.
-            foreach (Logger l in children) {
+            foreach (Logger child in children) {
                 // Null entries are skipped without error, so any of the fixed-count overloads may
                 // be passed nulls.
-                if (l != null) {
-                    AddChild(l);
+                if (child != null) {
+                    AddChild(child);
                 }
             }
             // The defaults are applied after the children are added, and they are the same as in
