@@ -61,7 +61,7 @@ namespace Certes.Diagnostics
       			throw new ArgumentNullException();
             
 			// The value is copied first, so the caller cannot later change the formatter in use.
-			DataFormatter newDataFormatter = ( (DataFormatter) value.Copy() );
+			DataFormatter newDataFormatter = value.Copy();
 
 			lock( monitor )
 			{
