@@ -366,7 +366,7 @@ namespace Certes.Diagnostics.Loggers
 				pathBuilder = new StringBuilder( directoryPath.Length + fileName.Length + 21 );
 				pathBuilder.Append( directoryPath );
 				pathBuilder.Append( fileName );
-				pathBuilder.Append( '.' );
+				pathBuilder.Append( PERIOD_CHAR );
 				pathBuilder.Append( FileLogger.yearStrings[ timestamp.Year ] );
 				pathBuilder.Append( FileLogger.dateStrings[ timestamp.Month ] );
 				pathBuilder.Append( FileLogger.dateStrings[ timestamp.Day ] );
@@ -383,7 +383,7 @@ namespace Certes.Diagnostics.Loggers
 					this.archiveFileExtension.Length );
 				pathBuilder.Append( directoryPath );
 				pathBuilder.Append( fileName );
-				pathBuilder.Append( '.' );
+				pathBuilder.Append( PERIOD_CHAR );
 				pathBuilder.Append( FileLogger.yearStrings[ timestamp.Year ] );
 				pathBuilder.Append( FileLogger.dateStrings[ timestamp.Month ] );
 				pathBuilder.Append( FileLogger.dateStrings[ timestamp.Day ] );
