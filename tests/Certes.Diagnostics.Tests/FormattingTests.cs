@@ -95,6 +95,25 @@ namespace Certes.Diagnostics.Tests
 		}
 
 		[Fact]
+		public void ZoneTokenWritesTheOffsetInForceAtThatTimeOfYear()
+		{
+			// The offsets differ only where the local zone keeps daylight-saving time.
+			string january = new DateTime(2000, 1, 1).ToString("zzz");
+			string july = new DateTime(2000, 7, 1).ToString("zzz");
+			var formatter = new PatternEventFormatter("{z}");
+			var template = new EmailTemplate("a@example.com", "b@example.com", null, null, "{zone}", "x");
+			int[,] days = { { 1, 15 }, { 4, 2 }, { 4, 3 }, { 7, 1 }, { 10, 29 }, { 10, 30 }, { 12, 31 } };
+			string[] expected = { january, january, july, july, july, january, january };
+			for (int i = 0; i < expected.Length; i++)
+			{
+				Event e = new Event(new DateTime(2020, days[i, 0], days[i, 1], 12, 0, 0), Level.Info, "m", null, null, null);
+				Assert.Equal(expected[i], formatter.Format(e));
+				// The subject goes through the token's StringBuilder overload.
+				Assert.Equal(expected[i], template.CreateMessage(e, formatter).Subject);
+			}
+		}
+
+		[Fact]
 		public void ContextClearsMoreThanFiftyProperties()
 		{
 			Context context = Context.CurrentContext;
