@@ -167,8 +167,8 @@ namespace Certes.Diagnostics
          }
       }
 
-      private static string timeZone = Constants.ISO_8601_TIME_ZONE;
-      private static string daylightSavingsTimeZone = Constants.ISO_8601_DAYLIGHT_SAVINGS_TIME_ZONE; 
+      private static string timeZone = Constants.ISO_8601_JULY_TIME_ZONE;
+      private static string daylightSavingsTimeZone = Constants.ISO_8601_JANUARY_TIME_ZONE; 
    
       private Logger logger = null;
       /// <summary>

@@ -5,12 +5,12 @@ namespace Certes.Diagnostics.Common
 	internal sealed class Constants
 	{
 		/// <summary>
-		/// The offset is taken on 1 July, while the daylight-saving name uses 1 January; which date
-		/// falls in daylight time depends on the local hemisphere.
+		/// The local offsets in force on 1 July and on 1 January; which of them is daylight-saving
+		/// time depends on the local hemisphere.
 		/// </summary>
-		internal static readonly string ISO_8601_TIME_ZONE = new DateTime(2000, 7, 1).ToString("zzz");
+		internal static readonly string ISO_8601_JULY_TIME_ZONE = new DateTime(2000, 7, 1).ToString("zzz");
 
-		internal static readonly string ISO_8601_DAYLIGHT_SAVINGS_TIME_ZONE = new DateTime(2000, 1, 1).ToString("zzz");
+		internal static readonly string ISO_8601_JANUARY_TIME_ZONE = new DateTime(2000, 1, 1).ToString("zzz");
 
 		internal static readonly Version VERSION = new Version(1, 0);
 

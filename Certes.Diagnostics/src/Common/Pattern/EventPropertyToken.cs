@@ -26,8 +26,8 @@ namespace Certes.Diagnostics.Common.Pattern {
 		/// Lookup tables are shared by all tokens and indexed directly by date parts, such as month
 		/// 1–12 and millisecond 0–999.
 		/// </summary>
-		static string			timeZone				= Constants.ISO_8601_TIME_ZONE;
-		static string			daylightSavingsTimeZone	= Constants.ISO_8601_DAYLIGHT_SAVINGS_TIME_ZONE;
+		static string			julyTimeZone			= Constants.ISO_8601_JULY_TIME_ZONE;
+		static string			januaryTimeZone			= Constants.ISO_8601_JANUARY_TIME_ZONE;
 		static string[]				monthNames				= Constants.MonthNames;
 		static string[]				monthShortNames			= Constants.MonthShortNames;
 		static string[]				weekdayNames			= Constants.WeekdayNames;
@@ -247,32 +247,32 @@ namespace Certes.Diagnostics.Common.Pattern {
 					switch (localTimeZoneHour) {
 						//Jan, Feb, Mar ==> Winter
 						case 1:		case 2:		case 3:
-							return daylightSavingsTimeZone;
+							return januaryTimeZone;
 
 						//Apr ==> Depends
 						case 4:
 							if (e.Timestamp.Day > 2)
-								return timeZone;
+								return julyTimeZone;
 							else
-								return daylightSavingsTimeZone;
+								return januaryTimeZone;
 
 						//May, Jun, Jul, Aug, Sep ==> Summer
 						case 5:		case 6:		case 7:		case 8:		case 9:
-							return timeZone;
+							return julyTimeZone;
 
 						//Oct ==> Depends
 						case 10:
 							if (e.Timestamp.Day < 30)
-								return timeZone;
+								return julyTimeZone;
 							else
-								return daylightSavingsTimeZone;
+								return januaryTimeZone;
 
 						//Nov, Dec ==> Winter
 						case 11:	case 12:
-							return daylightSavingsTimeZone;
+							return januaryTimeZone;
 
 						default:
-							return timeZone;
+							return julyTimeZone;
 					
 					}
 
@@ -476,39 +476,39 @@ namespace Certes.Diagnostics.Common.Pattern {
 					switch (e.Timestamp.Month) {
 						//Jan, Feb, Mar ==> Winter
 						case 1:		case 2:		case 3:
-							sb.Append(daylightSavingsTimeZone);
+							sb.Append(januaryTimeZone);
 							return;
 
 						//Apr ==> Depends
 						case 4:
 							if (e.Timestamp.Day > 2)
-								sb.Append(timeZone);
+								sb.Append(julyTimeZone);
 							else
-								sb.Append(daylightSavingsTimeZone);
+								sb.Append(januaryTimeZone);
 
 							return;
 
 						//May, Jun, Jul, Aug, Sep ==> Summer
 						case 5:		case 6:		case 7:		case 8:		case 9:
-							sb.Append(timeZone);
+							sb.Append(julyTimeZone);
 							return;
 
 						//Oct ==> Depends
 						case 10:
 							if (e.Timestamp.Day < 30)
-								sb.Append(timeZone);
+								sb.Append(julyTimeZone);
 							else
-								sb.Append(daylightSavingsTimeZone);
+								sb.Append(januaryTimeZone);
 
 							return;
 
 						//Nov, Dec ==> Winter
 						case 11:	case 12:
-							sb.Append(daylightSavingsTimeZone);
+							sb.Append(januaryTimeZone);
 							return;
 
 						default:
-							sb.Append(timeZone);
+							sb.Append(julyTimeZone);
 							return;
 					
 					}
@@ -618,32 +618,32 @@ namespace Certes.Diagnostics.Common.Pattern {
 			switch (month) {
 				//Jan, Feb, Mar ==> Winter
 				case 1:		case 2:		case 3:
-					return daylightSavingsTimeZone;
+					return januaryTimeZone;
 
 				//Apr ==> Depends
 				case 4:
 					if (day > 2)
-						return timeZone;
+						return julyTimeZone;
 					else
-						return daylightSavingsTimeZone;
+						return januaryTimeZone;
 
 				//May, Jun, Jul, Aug, Sep ==> Summer
 				case 5:		case 6:		case 7:		case 8:		case 9:
-					return timeZone;
+					return julyTimeZone;
 
 				//Oct ==> Depends
 				case 10:
 					if (day < 30)
-						return timeZone;
+						return julyTimeZone;
 					else
-						return daylightSavingsTimeZone;
+						return januaryTimeZone;
 
 				//Nov, Dec ==> Winter
 				case 11:	case 12:
-					return daylightSavingsTimeZone;
+					return januaryTimeZone;
 
 				default:
-					return timeZone;
+					return julyTimeZone;
 			}
 		}
 	}
