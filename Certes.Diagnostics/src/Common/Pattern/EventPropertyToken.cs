@@ -17,7 +17,6 @@ namespace Certes.Diagnostics.Common.Pattern {
 		const char	SPACE_CHAR	= ' ';
 
 		const string	BLANK_STRING = "";
-		const char		SPACE = ' ';
 		#endregion
 
 		#region Class Fields
@@ -143,7 +142,7 @@ namespace Certes.Diagnostics.Common.Pattern {
 
 			StringBuilder	timestampStringBuilder;
 			int		timestampYear;
-			int		localTimeZoneHour;
+			int		datePart;
 
 			// Only the cases that assign val get padding, truncation and case conversion. Cases
 			// that return early, such as date and time parts, are emitted exactly as built.
@@ -241,10 +240,9 @@ namespace Certes.Diagnostics.Common.Pattern {
 					return timestampStringBuilder.ToString();
 
 				case EventPropertyType.TimeZone:
-					// The month is read into this variable. April switches after day 2, and
-					// October switches from day 30.
-					localTimeZoneHour = e.Timestamp.Month;
-					switch (localTimeZoneHour) {
+					// April switches after day 2, and October switches from day 30.
+					datePart = e.Timestamp.Month;
+					switch (datePart) {
 						//Jan, Feb, Mar ==> Winter
 						case 1:		case 2:		case 3:
 							return januaryTimeZone;
@@ -287,8 +285,8 @@ namespace Certes.Diagnostics.Common.Pattern {
 				case EventPropertyType.Weekday:
 					// DayOfWeek counts Sunday as 0, so the result runs from 1 for Sunday to 7 for
 					// Saturday.
-					localTimeZoneHour = (int)e.Timestamp.DayOfWeek + 1;
-					return localTimeZoneHour.ToString();
+					datePart = (int)e.Timestamp.DayOfWeek + 1;
+					return datePart.ToString();
 
 				case EventPropertyType.WeekdayName:
 					val = weekdayNames[(int)e.Timestamp.DayOfWeek];
@@ -304,8 +302,8 @@ namespace Certes.Diagnostics.Common.Pattern {
 
 				case EventPropertyType.WeekOfMonth:
 					// Integer division, so days 1–6 give 1, day 7 gives 2 and day 31 gives 5.
-					localTimeZoneHour = e.Timestamp.Day / 7 + 1;
-					return localTimeZoneHour.ToString();
+					datePart = e.Timestamp.Day / 7 + 1;
+					return datePart.ToString();
 
 				case EventPropertyType.WeekOfYear:
 					// For example, day 1 gives 1 and day 366 gives 53.
@@ -331,21 +329,21 @@ namespace Certes.Diagnostics.Common.Pattern {
 							// with minimum 5 gives " ab  ".
 							int	leftLen = (minimumWidth - val.Length) / 2;
 							if (leftLen > 0)
-								val = val.PadLeft(val.Length + leftLen, SPACE);
+								val = val.PadLeft(val.Length + leftLen, SPACE_CHAR);
 
-							val = val.PadRight(minimumWidth, SPACE);
+							val = val.PadRight(minimumWidth, SPACE_CHAR);
 							break;
 
 						case Alignment.Left:
-							val = val.PadRight(minimumWidth, SPACE);
+							val = val.PadRight(minimumWidth, SPACE_CHAR);
 							break;
 
 						case Alignment.Right:
-							val = val.PadLeft(minimumWidth, SPACE);
+							val = val.PadLeft(minimumWidth, SPACE_CHAR);
 							break;
 
 						case Alignment.Default:
-							val = val.PadRight(minimumWidth, SPACE);
+							val = val.PadRight(minimumWidth, SPACE_CHAR);
 							break;
 					}
 				}
@@ -568,21 +566,21 @@ namespace Certes.Diagnostics.Common.Pattern {
 							// on the right.
 							int	leftLen = (minimumWidth - valueLen) / 2;
 							if (leftLen > 0)
-								val = val.PadLeft(valueLen + leftLen, SPACE);
+								val = val.PadLeft(valueLen + leftLen, SPACE_CHAR);
 
-							val = val.PadRight(minimumWidth, SPACE);
+							val = val.PadRight(minimumWidth, SPACE_CHAR);
 							break;
 
 						case Alignment.Left:
-							val = val.PadRight(minimumWidth, SPACE);
+							val = val.PadRight(minimumWidth, SPACE_CHAR);
 							break;
 
 						case Alignment.Right:
-							val = val.PadLeft(minimumWidth, SPACE);
+							val = val.PadLeft(minimumWidth, SPACE_CHAR);
 							break;
 
 						case Alignment.Default:
-							val = val.PadRight(minimumWidth, SPACE);
+							val = val.PadRight(minimumWidth, SPACE_CHAR);
 							break;
 					}
 				}
