@@ -274,7 +274,7 @@ namespace Certes.Diagnostics.Common.Pattern
 			/// The maximum width defaults to int.MaxValue, which means no truncation unless a hint
 			/// sets a smaller value.
 			/// </summary>
-			public static readonly FormattingHints DefaultFormattingHints = new FormattingHints(0, 2147483647, Alignment.Left, Case.Default);
+			public static readonly FormattingHints DefaultFormattingHints = new FormattingHints(0, int.MaxValue, Alignment.Left, Case.Default);
 
 			public ContextPropertyType PropertyType;
 
@@ -293,7 +293,7 @@ namespace Certes.Diagnostics.Common.Pattern
 
 		private sealed class EventPropertyTokenInfo : TokenInfo
 		{
-			public static readonly FormattingHints DefaultFormattingHints = new FormattingHints(0, 2147483647, Alignment.Left, Case.Default);
+			public static readonly FormattingHints DefaultFormattingHints = new FormattingHints(0, int.MaxValue, Alignment.Left, Case.Default);
 
 			public EventPropertyType PropertyType;
 
@@ -326,7 +326,7 @@ namespace Certes.Diagnostics.Common.Pattern
 
 		private sealed class MessageTokenInfo : TokenInfo
 		{
-			public static readonly FormattingHints DefaultFormattingHints = new FormattingHints(0, 2147483647, Alignment.Left, Case.Default);
+			public static readonly FormattingHints DefaultFormattingHints = new FormattingHints(0, int.MaxValue, Alignment.Left, Case.Default);
 
 			private MessageTokenInfo()
 			{
