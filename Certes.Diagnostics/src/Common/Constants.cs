@@ -53,10 +53,9 @@ namespace Certes.Diagnostics.Common
 		{
 			get
 			{
-				string[] array = monthNames;
-				string[] array2 = new string[array.Length];
-				Array.Copy(array, 0, array2, 0, array2.Length);
-				return array2;
+				string[] copy = new string[monthNames.Length];
+				Array.Copy(monthNames, 0, copy, 0, copy.Length);
+				return copy;
 			}
 		}
 
@@ -64,10 +63,9 @@ namespace Certes.Diagnostics.Common
 		{
 			get
 			{
-				string[] array = monthShortNames;
-				string[] array2 = new string[array.Length];
-				Array.Copy(array, 0, array2, 0, array2.Length);
-				return array2;
+				string[] copy = new string[monthShortNames.Length];
+				Array.Copy(monthShortNames, 0, copy, 0, copy.Length);
+				return copy;
 			}
 		}
 
@@ -75,10 +73,9 @@ namespace Certes.Diagnostics.Common
 		{
 			get
 			{
-				string[] array = weekdayNames;
-				string[] array2 = new string[array.Length];
-				Array.Copy(array, 0, array2, 0, array2.Length);
-				return array2;
+				string[] copy = new string[weekdayNames.Length];
+				Array.Copy(weekdayNames, 0, copy, 0, copy.Length);
+				return copy;
 			}
 		}
 
@@ -86,10 +83,9 @@ namespace Certes.Diagnostics.Common
 		{
 			get
 			{
-				string[] array = weekdayShortNames;
-				string[] array2 = new string[array.Length];
-				Array.Copy(array, 0, array2, 0, array2.Length);
-				return array2;
+				string[] copy = new string[weekdayShortNames.Length];
+				Array.Copy(weekdayShortNames, 0, copy, 0, copy.Length);
+				return copy;
 			}
 		}
 
