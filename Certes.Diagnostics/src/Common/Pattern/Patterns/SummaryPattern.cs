@@ -57,7 +57,7 @@ namespace Certes.Diagnostics.Common.Pattern.Patterns {
 						break;
 
 					case TokenType.Message:
-						((MessageToken)token).Format(e, sb);
+						token.Format(e, sb);
 						break;
 				}
 			}
@@ -92,7 +92,7 @@ namespace Certes.Diagnostics.Common.Pattern.Patterns {
 						break;
 
 					case TokenType.Message:
-						((MessageToken)token).Format(e, sb);
+						token.Format(e, sb);
 						break;
 				}
 			}
