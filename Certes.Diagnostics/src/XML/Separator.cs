@@ -12,11 +12,6 @@ namespace Certes.Diagnostics.XML
 		Hyphen = 0, 
 	
 		/// <summary>
-		/// Hyphen, the name XMLFormatOptions reads
-		/// </summary>
-		HyphenSeparator = Hyphen, 
-	
-		/// <summary>
 		/// None (i.e. testseparator)
 		/// </summary>
 		None = 1, 

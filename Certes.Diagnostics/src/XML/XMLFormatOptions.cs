@@ -270,7 +270,7 @@ namespace Certes.Diagnostics.XML
 			
 			// Any separator value other than hyphen or underscore means parts are joined with
 			// nothing between them.
-			if( this.attributeSeparator == Certes.Diagnostics.XML.Separator.HyphenSeparator )
+			if( this.attributeSeparator == Certes.Diagnostics.XML.Separator.Hyphen )
 			{
 				separator = XMLFormatOptions.HYPHEN;
 			}
@@ -371,7 +371,7 @@ namespace Certes.Diagnostics.XML
 		{
 			string separator;
 			
-			if( this.elementSeparator == Certes.Diagnostics.XML.Separator.HyphenSeparator )
+			if( this.elementSeparator == Certes.Diagnostics.XML.Separator.Hyphen )
 			{
 				separator = XMLFormatOptions.HYPHEN;
 			}
