@@ -202,8 +202,7 @@ namespace Certes.Diagnostics.Filters
 			// A null array gives a composite with no children rather than an exception.
 			if (filters == null)
 			{
-				Filter[] dummy = new Filter[] {};
-				filters = dummy;
+				filters = new Filter[] {};
 			}
 			filterList = new ArrayList(filters.Length + 5);
 			Filter filter;
@@ -324,7 +323,7 @@ namespace Certes.Diagnostics.Filters
 				// The field is read once so the length and the copy come from the same array even
 				// if a writer swaps it meanwhile.
 				Filter[] filterArrayCopy = filterArray;
-				Filter[] ret = new Filter[unchecked(filterArrayCopy.Length)];
+				Filter[] ret = new Filter[filterArrayCopy.Length];
 				Array.Copy(filterArrayCopy, 0, ret, 0, filterArrayCopy.Length);
 				return ret;
 			}

@@ -362,7 +362,7 @@ namespace Certes.Diagnostics.Filters
 				// levels.
 				// The field is read once, so an AddLevel in between cannot change the length.
 				Level[] levelsArrayCopy = levelsArray;
-				Level[] ret = new Level[unchecked(levelsArrayCopy.Length)];
+				Level[] ret = new Level[levelsArrayCopy.Length];
 				Array.Copy(levelsArrayCopy, 0, ret, 0, levelsArrayCopy.Length);
 				return ret;
 			}
@@ -383,9 +383,9 @@ namespace Certes.Diagnostics.Filters
 				Level[] levelsArrayCopy = levelsArray;
 				for(int i=0; i<levelsArrayCopy.Length; i++)
 				{
-					// The cast to object forces reference comparison, so an equal but distinct
-					// non-predefined level does not match.
-					if ((object)levelsArrayCopy[i] == (object)level)
+					// Levels are compared by reference, so an equal but distinct non-predefined
+					// level does not match.
+					if (levelsArrayCopy[i] == level)
 						return true;
 				}
 			}
