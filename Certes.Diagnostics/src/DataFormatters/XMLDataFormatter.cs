@@ -536,12 +536,12 @@ public sealed class XMLDataFormatter : DataFormatter
                   }
 
                   sb.Append( entryStartTag );
-                  Object k = enumerator.Current;
+                  Object key = enumerator.Current;
 
-                  FormatData( k, sb, nextDepth, keyStartTag, keyEndTag );
+                  FormatData( key, sb, nextDepth, keyStartTag, keyEndTag );
                   // Each key is looked up again, so the output follows the dictionary's key
                   // enumeration order.
-                  FormatData( dictionary[k], sb, nextDepth, valueStartTag, valueEndTag );
+                  FormatData( dictionary[key], sb, nextDepth, valueStartTag, valueEndTag );
                    
                   //format indentation
                   if( xmlFormatOptions.IsIndentationEnabled ) 
@@ -674,11 +674,11 @@ public sealed class XMLDataFormatter : DataFormatter
       // The setter copies the options and rebuilds the tags for the new formatter.
       formatter.XMLFormatOptions = xmlFormatOptions.Copy();
 
-      TypeFormatter[] c = TypeFormatters;
+      TypeFormatter[] typeFormatters = TypeFormatters;
       // Type formatters are copied one by one, so the two formatters do not share mutable
       // formatter state.
-      for ( int i = 0; i < c.Length; i++ )
-         formatter.AddTypeFormatter( c[i].Copy() );
+      for ( int i = 0; i < typeFormatters.Length; i++ )
+         formatter.AddTypeFormatter( typeFormatters[i].Copy() );
 
       formatter.dateTimeFormat = dateTimeFormat;
       formatter.decimalFormat = decimalFormat;

@@ -57,20 +57,20 @@ namespace Certes.Diagnostics.EventFormatters
       {
          lock( monitor )
          {
-            XMLFormatOptions o = xmlFormatOptions.Copy();
-            eventTag = o.GetFormattedElementName( "event" );
-            messageTag = o.GetFormattedElementName( "message" );
-            contextTag = o.GetFormattedElementName( "context" );
-            listTag = o.GetFormattedElementName( "events" );
-            idAttribute = " " + o.GetFormattedAttributeName( "id" ) + "=\"";
-            timeAttribute = " " + o.GetFormattedAttributeName( "time" ) + "=\"";
-            levelAttribute = " " + o.GetFormattedAttributeName( "level" ) + "=\"";
-            categoryAttribute = " " + o.GetFormattedAttributeName( "category" ) + "=\"";
-            codeAttribute = " " + o.GetFormattedAttributeName( "code" ) + "=\"";
-            applicationAttribute = " " + o.GetFormattedAttributeName( "application name" ) + "=\"";
-            systemAttribute = " " + o.GetFormattedAttributeName( "system name" ) + "=\"";
-            userAttribute = " " + o.GetFormattedAttributeName( "user name" ) + "=\"";
-            threadAttribute = " " + o.GetFormattedAttributeName( "thread name" ) + "=\"";
+            XMLFormatOptions options = xmlFormatOptions.Copy();
+            eventTag = options.GetFormattedElementName( "event" );
+            messageTag = options.GetFormattedElementName( "message" );
+            contextTag = options.GetFormattedElementName( "context" );
+            listTag = options.GetFormattedElementName( "events" );
+            idAttribute = " " + options.GetFormattedAttributeName( "id" ) + "=\"";
+            timeAttribute = " " + options.GetFormattedAttributeName( "time" ) + "=\"";
+            levelAttribute = " " + options.GetFormattedAttributeName( "level" ) + "=\"";
+            categoryAttribute = " " + options.GetFormattedAttributeName( "category" ) + "=\"";
+            codeAttribute = " " + options.GetFormattedAttributeName( "code" ) + "=\"";
+            applicationAttribute = " " + options.GetFormattedAttributeName( "application name" ) + "=\"";
+            systemAttribute = " " + options.GetFormattedAttributeName( "system name" ) + "=\"";
+            userAttribute = " " + options.GetFormattedAttributeName( "user name" ) + "=\"";
+            threadAttribute = " " + options.GetFormattedAttributeName( "thread name" ) + "=\"";
          }
       }
 

@@ -321,37 +321,37 @@ namespace Certes.Diagnostics.Exceptions
 				// make a copy to prevent deadlock
 				XMLFormatOptions copiedXmlFormatOptions = xmlFormatOptions.Copy();
 
-                string temp;
+                string tagName;
 
                 // The following is used to build the exception list element
-                temp = copiedXmlFormatOptions.GetFormattedElementName(exceptionListElementName);                
+                tagName = copiedXmlFormatOptions.GetFormattedElementName(exceptionListElementName);                
                 // The list element wraps all exceptions written between one Open and Close of the
                 // handler.
-                exceptionListStartTag = "<" + temp + ">";
-                exceptionListEndTag = "</" + temp + ">";
+                exceptionListStartTag = "<" + tagName + ">";
+                exceptionListEndTag = "</" + tagName + ">";
 
                 // The following is used to build the exception element
-                temp = copiedXmlFormatOptions.GetFormattedElementName(exceptionElementName);
+                tagName = copiedXmlFormatOptions.GetFormattedElementName(exceptionElementName);
 				// The exception start tag is left open so that the attributes can be appended
 				// after it.
-				exceptionStartTag = "<" + temp;
-				exceptionEndTag = "</" + temp + ">";
+				exceptionStartTag = "<" + tagName;
+				exceptionEndTag = "</" + tagName + ">";
 
                 // The following is used to build the logger element
-                temp = copiedXmlFormatOptions.GetFormattedElementName(loggerElementName);
+                tagName = copiedXmlFormatOptions.GetFormattedElementName(loggerElementName);
 				// The logger tag is closed by LOGGER_START_TAG_END as a self-closing element.
-				loggerStartTag = "<" + temp;
+				loggerStartTag = "<" + tagName;
 
                 // The following is used to build the text element
-                temp = copiedXmlFormatOptions.GetFormattedElementName(messageElementName);
-				messageStartTag = "<" + temp + ">";
-				messageEndTag = "</" + temp + ">";
-				messageEmptyTag = "<" + temp + "/>";
+                tagName = copiedXmlFormatOptions.GetFormattedElementName(messageElementName);
+				messageStartTag = "<" + tagName + ">";
+				messageEndTag = "</" + tagName + ">";
+				messageEmptyTag = "<" + tagName + "/>";
 
                 // The following is used to build the trace element
-                temp = copiedXmlFormatOptions.GetFormattedElementName(stackTraceElementName);
-				stackTraceStartTag = "<" + temp + ">";
-				stackTraceEndTag = "</" + temp + ">";
+                tagName = copiedXmlFormatOptions.GetFormattedElementName(stackTraceElementName);
+				stackTraceStartTag = "<" + tagName + ">";
+				stackTraceEndTag = "</" + tagName + ">";
 
                 // The following is used to build the attributes of different elements
 				timestampAttribute = " " + copiedXmlFormatOptions.GetFormattedAttributeName(timestampAttributeName) + "=\"";
