@@ -5,12 +5,12 @@ namespace Certes.Diagnostics.Common
 	internal sealed class Constants
 	{
 		/// <summary>
-		/// The offset is taken on 1 July, while the daylight-saving name uses 1 January; which date
-		/// falls in daylight time depends on the local hemisphere.
+		/// The local offsets in force on 1 July and on 1 January; which of them is daylight-saving
+		/// time depends on the local hemisphere.
 		/// </summary>
-		internal static readonly string ISO_8601_TIME_ZONE = new DateTime(2000, 7, 1).ToString("zzz");
+		internal static readonly string ISO_8601_JULY_TIME_ZONE = new DateTime(2000, 7, 1).ToString("zzz");
 
-		internal static readonly string ISO_8601_DAYLIGHT_SAVINGS_TIME_ZONE = new DateTime(2000, 1, 1).ToString("zzz");
+		internal static readonly string ISO_8601_JANUARY_TIME_ZONE = new DateTime(2000, 1, 1).ToString("zzz");
 
 		internal static readonly Version VERSION = new Version(1, 0);
 
@@ -53,10 +53,9 @@ namespace Certes.Diagnostics.Common
 		{
 			get
 			{
-				string[] array = monthNames;
-				string[] array2 = new string[array.Length];
-				Array.Copy(array, 0, array2, 0, array2.Length);
-				return array2;
+				string[] copy = new string[monthNames.Length];
+				Array.Copy(monthNames, 0, copy, 0, copy.Length);
+				return copy;
 			}
 		}
 
@@ -64,10 +63,9 @@ namespace Certes.Diagnostics.Common
 		{
 			get
 			{
-				string[] array = monthShortNames;
-				string[] array2 = new string[array.Length];
-				Array.Copy(array, 0, array2, 0, array2.Length);
-				return array2;
+				string[] copy = new string[monthShortNames.Length];
+				Array.Copy(monthShortNames, 0, copy, 0, copy.Length);
+				return copy;
 			}
 		}
 
@@ -75,10 +73,9 @@ namespace Certes.Diagnostics.Common
 		{
 			get
 			{
-				string[] array = weekdayNames;
-				string[] array2 = new string[array.Length];
-				Array.Copy(array, 0, array2, 0, array2.Length);
-				return array2;
+				string[] copy = new string[weekdayNames.Length];
+				Array.Copy(weekdayNames, 0, copy, 0, copy.Length);
+				return copy;
 			}
 		}
 
@@ -86,10 +83,9 @@ namespace Certes.Diagnostics.Common
 		{
 			get
 			{
-				string[] array = weekdayShortNames;
-				string[] array2 = new string[array.Length];
-				Array.Copy(array, 0, array2, 0, array2.Length);
-				return array2;
+				string[] copy = new string[weekdayShortNames.Length];
+				Array.Copy(weekdayShortNames, 0, copy, 0, copy.Length);
+				return copy;
 			}
 		}
 

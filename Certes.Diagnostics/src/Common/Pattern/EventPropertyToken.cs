@@ -17,7 +17,6 @@ namespace Certes.Diagnostics.Common.Pattern {
 		const char	SPACE_CHAR	= ' ';
 
 		const string	BLANK_STRING = "";
-		const char		SPACE = ' ';
 		#endregion
 
 		#region Class Fields
@@ -26,8 +25,8 @@ namespace Certes.Diagnostics.Common.Pattern {
 		/// Lookup tables are shared by all tokens and indexed directly by date parts, such as month
 		/// 1–12 and millisecond 0–999.
 		/// </summary>
-		static string			timeZone				= Constants.ISO_8601_TIME_ZONE;
-		static string			daylightSavingsTimeZone	= Constants.ISO_8601_DAYLIGHT_SAVINGS_TIME_ZONE;
+		static string			julyTimeZone			= Constants.ISO_8601_JULY_TIME_ZONE;
+		static string			januaryTimeZone			= Constants.ISO_8601_JANUARY_TIME_ZONE;
 		static string[]				monthNames				= Constants.MonthNames;
 		static string[]				monthShortNames			= Constants.MonthShortNames;
 		static string[]				weekdayNames			= Constants.WeekdayNames;
@@ -143,7 +142,7 @@ namespace Certes.Diagnostics.Common.Pattern {
 
 			StringBuilder	timestampStringBuilder;
 			int		timestampYear;
-			int		localTimeZoneHour;
+			int		datePart;
 
 			// Only the cases that assign val get padding, truncation and case conversion. Cases
 			// that return early, such as date and time parts, are emitted exactly as built.
@@ -241,38 +240,37 @@ namespace Certes.Diagnostics.Common.Pattern {
 					return timestampStringBuilder.ToString();
 
 				case EventPropertyType.TimeZone:
-					// The month is read into this variable. April switches after day 2, and
-					// October switches from day 30.
-					localTimeZoneHour = e.Timestamp.Month;
-					switch (localTimeZoneHour) {
+					// April switches after day 2, and October switches from day 30.
+					datePart = e.Timestamp.Month;
+					switch (datePart) {
 						//Jan, Feb, Mar ==> Winter
 						case 1:		case 2:		case 3:
-							return daylightSavingsTimeZone;
+							return januaryTimeZone;
 
 						//Apr ==> Depends
 						case 4:
 							if (e.Timestamp.Day > 2)
-								return timeZone;
+								return julyTimeZone;
 							else
-								return daylightSavingsTimeZone;
+								return januaryTimeZone;
 
 						//May, Jun, Jul, Aug, Sep ==> Summer
 						case 5:		case 6:		case 7:		case 8:		case 9:
-							return timeZone;
+							return julyTimeZone;
 
 						//Oct ==> Depends
 						case 10:
 							if (e.Timestamp.Day < 30)
-								return timeZone;
+								return julyTimeZone;
 							else
-								return daylightSavingsTimeZone;
+								return januaryTimeZone;
 
 						//Nov, Dec ==> Winter
 						case 11:	case 12:
-							return daylightSavingsTimeZone;
+							return januaryTimeZone;
 
 						default:
-							return timeZone;
+							return julyTimeZone;
 					
 					}
 
@@ -287,8 +285,8 @@ namespace Certes.Diagnostics.Common.Pattern {
 				case EventPropertyType.Weekday:
 					// DayOfWeek counts Sunday as 0, so the result runs from 1 for Sunday to 7 for
 					// Saturday.
-					localTimeZoneHour = (int)e.Timestamp.DayOfWeek + 1;
-					return localTimeZoneHour.ToString();
+					datePart = (int)e.Timestamp.DayOfWeek + 1;
+					return datePart.ToString();
 
 				case EventPropertyType.WeekdayName:
 					val = weekdayNames[(int)e.Timestamp.DayOfWeek];
@@ -304,8 +302,8 @@ namespace Certes.Diagnostics.Common.Pattern {
 
 				case EventPropertyType.WeekOfMonth:
 					// Integer division, so days 1–6 give 1, day 7 gives 2 and day 31 gives 5.
-					localTimeZoneHour = e.Timestamp.Day / 7 + 1;
-					return localTimeZoneHour.ToString();
+					datePart = e.Timestamp.Day / 7 + 1;
+					return datePart.ToString();
 
 				case EventPropertyType.WeekOfYear:
 					// For example, day 1 gives 1 and day 366 gives 53.
@@ -331,21 +329,21 @@ namespace Certes.Diagnostics.Common.Pattern {
 							// with minimum 5 gives " ab  ".
 							int	leftLen = (minimumWidth - val.Length) / 2;
 							if (leftLen > 0)
-								val = val.PadLeft(val.Length + leftLen, SPACE);
+								val = val.PadLeft(val.Length + leftLen, SPACE_CHAR);
 
-							val = val.PadRight(minimumWidth, SPACE);
+							val = val.PadRight(minimumWidth, SPACE_CHAR);
 							break;
 
 						case Alignment.Left:
-							val = val.PadRight(minimumWidth, SPACE);
+							val = val.PadRight(minimumWidth, SPACE_CHAR);
 							break;
 
 						case Alignment.Right:
-							val = val.PadLeft(minimumWidth, SPACE);
+							val = val.PadLeft(minimumWidth, SPACE_CHAR);
 							break;
 
 						case Alignment.Default:
-							val = val.PadRight(minimumWidth, SPACE);
+							val = val.PadRight(minimumWidth, SPACE_CHAR);
 							break;
 					}
 				}
@@ -476,39 +474,39 @@ namespace Certes.Diagnostics.Common.Pattern {
 					switch (e.Timestamp.Month) {
 						//Jan, Feb, Mar ==> Winter
 						case 1:		case 2:		case 3:
-							sb.Append(daylightSavingsTimeZone);
+							sb.Append(januaryTimeZone);
 							return;
 
 						//Apr ==> Depends
 						case 4:
 							if (e.Timestamp.Day > 2)
-								sb.Append(timeZone);
+								sb.Append(julyTimeZone);
 							else
-								sb.Append(daylightSavingsTimeZone);
+								sb.Append(januaryTimeZone);
 
 							return;
 
 						//May, Jun, Jul, Aug, Sep ==> Summer
 						case 5:		case 6:		case 7:		case 8:		case 9:
-							sb.Append(timeZone);
+							sb.Append(julyTimeZone);
 							return;
 
 						//Oct ==> Depends
 						case 10:
 							if (e.Timestamp.Day < 30)
-								sb.Append(timeZone);
+								sb.Append(julyTimeZone);
 							else
-								sb.Append(daylightSavingsTimeZone);
+								sb.Append(januaryTimeZone);
 
 							return;
 
 						//Nov, Dec ==> Winter
 						case 11:	case 12:
-							sb.Append(daylightSavingsTimeZone);
+							sb.Append(januaryTimeZone);
 							return;
 
 						default:
-							sb.Append(timeZone);
+							sb.Append(julyTimeZone);
 							return;
 					
 					}
@@ -568,21 +566,21 @@ namespace Certes.Diagnostics.Common.Pattern {
 							// on the right.
 							int	leftLen = (minimumWidth - valueLen) / 2;
 							if (leftLen > 0)
-								val = val.PadLeft(valueLen + leftLen, SPACE);
+								val = val.PadLeft(valueLen + leftLen, SPACE_CHAR);
 
-							val = val.PadRight(minimumWidth, SPACE);
+							val = val.PadRight(minimumWidth, SPACE_CHAR);
 							break;
 
 						case Alignment.Left:
-							val = val.PadRight(minimumWidth, SPACE);
+							val = val.PadRight(minimumWidth, SPACE_CHAR);
 							break;
 
 						case Alignment.Right:
-							val = val.PadLeft(minimumWidth, SPACE);
+							val = val.PadLeft(minimumWidth, SPACE_CHAR);
 							break;
 
 						case Alignment.Default:
-							val = val.PadRight(minimumWidth, SPACE);
+							val = val.PadRight(minimumWidth, SPACE_CHAR);
 							break;
 					}
 				}
@@ -618,32 +616,32 @@ namespace Certes.Diagnostics.Common.Pattern {
 			switch (month) {
 				//Jan, Feb, Mar ==> Winter
 				case 1:		case 2:		case 3:
-					return daylightSavingsTimeZone;
+					return januaryTimeZone;
 
 				//Apr ==> Depends
 				case 4:
 					if (day > 2)
-						return timeZone;
+						return julyTimeZone;
 					else
-						return daylightSavingsTimeZone;
+						return januaryTimeZone;
 
 				//May, Jun, Jul, Aug, Sep ==> Summer
 				case 5:		case 6:		case 7:		case 8:		case 9:
-					return timeZone;
+					return julyTimeZone;
 
 				//Oct ==> Depends
 				case 10:
 					if (day < 30)
-						return timeZone;
+						return julyTimeZone;
 					else
-						return daylightSavingsTimeZone;
+						return januaryTimeZone;
 
 				//Nov, Dec ==> Winter
 				case 11:	case 12:
-					return daylightSavingsTimeZone;
+					return januaryTimeZone;
 
 				default:
-					return timeZone;
+					return julyTimeZone;
 			}
 		}
 	}
