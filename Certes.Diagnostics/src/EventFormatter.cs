@@ -144,31 +144,31 @@ namespace Certes.Diagnostics
       protected static string GetLocalTimeZone( int month, int day )
       {
          // The result depends only on the month and day, using the fixed day thresholds below, not
-         // on the actual local time zone rules. For example, April 3 gives timeZone, while October
-         // 30 gives daylightSavingsTimeZone.
+         // on the actual local time zone rules. For example, April 3 gives julyTimeZone, while October
+         // 30 gives januaryTimeZone.
          switch( month )
          {
             case 1: case 2: case 3:
-               return daylightSavingsTimeZone;
+               return januaryTimeZone;
             case 4:
                if( day > 2 )
-                  return timeZone;
-               return daylightSavingsTimeZone; 
+                  return julyTimeZone;
+               return januaryTimeZone; 
             case 5: case 6: case 7: case 8: case 9:
-               return timeZone;
+               return julyTimeZone;
             case 10:
                if( day < 30 )
-                  return timeZone;
-               return daylightSavingsTimeZone;
+                  return julyTimeZone;
+               return januaryTimeZone;
             case 11: case 12:
-               return daylightSavingsTimeZone;
+               return januaryTimeZone;
             default:
-               return timeZone;
+               return julyTimeZone;
          }
       }
 
-      private static string timeZone = Constants.ISO_8601_JULY_TIME_ZONE;
-      private static string daylightSavingsTimeZone = Constants.ISO_8601_JANUARY_TIME_ZONE; 
+      private static string julyTimeZone = Constants.ISO_8601_JULY_TIME_ZONE;
+      private static string januaryTimeZone = Constants.ISO_8601_JANUARY_TIME_ZONE; 
    
       private Logger logger = null;
       /// <summary>
