@@ -685,7 +685,7 @@ namespace Certes.AuctionSearcher.Client.UI
 			MainMenu.AddMenuItem(
 				new MenuItem(_rmIntlResources.GetString("MainFormMenu.FileClose"), new EventHandler(FileClose_Click))
 				, _rmResources.GetString("MainFormMenu.FileClose.Id")
-				, MainFormMenuMenuBar.FILE, REQUEST_COMPLETE_INTERVAL);
+				, MainFormMenuMenuBar.FILE, 10);
 
 			//Open datafile sub-menu
 			MenuItem miOpen = new MenuItem(_rmIntlResources.GetString("MainFormMenu.FileOpen"));
@@ -1174,7 +1174,7 @@ namespace Certes.AuctionSearcher.Client.UI
 		{
 			if (_navPanel.Width == 0)
 			{
-				_navPanel.Width = MainForm.REQUEST_COMPLETE_INTERVAL;
+				_navPanel.Width = 10;
 				_navPanel.Visible = true;
 			}
 			else if (_navPanel.Width < 150)
@@ -1192,7 +1192,7 @@ namespace Certes.AuctionSearcher.Client.UI
 
 		private void HideNavBar(object sender, EventArgs e)
 		{ 
-			if (_navPanel.Width > MainForm.REQUEST_COMPLETE_INTERVAL)
+			if (_navPanel.Width > 10)
 			{
 				_navPanel.Width -= (int)(0.25 * _navPanel.Width);
 			}
