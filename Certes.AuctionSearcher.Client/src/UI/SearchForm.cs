@@ -33,7 +33,7 @@ namespace Certes.AuctionSearcher.Client.UI
 		#region Constants
 
 		/// <summary>
-		/// Used both as the progress unit and as the search tab's dock padding in pixels.
+		/// The progress unit, in percent.
 		/// </summary>
 		private const int               CONST_PROGRESS_STEP = 10;				
 		/// <summary>
@@ -283,7 +283,7 @@ namespace Certes.AuctionSearcher.Client.UI
 			_tabCtrl.TabIndex = 100;
 			_tabCtrl.SelectedIndexChanged += new EventHandler(TabCtrl_SelectedIndexChanged);
 			_tabSearchForm.Text = _rmIntlResources.GetString("SearchForm.SearchTab");
-			_tabSearchForm.DockPadding.All = CONST_PROGRESS_STEP;
+			_tabSearchForm.DockPadding.All = 10;
 			_tabPreview.Text = _rmIntlResources.GetString("SearchForm.PreviewTab");
 			_tabData.Text = _rmIntlResources.GetString("SearchForm.DataTab");			
 			ClientSize = new System.Drawing.Size(580, 539);
