@@ -497,7 +497,7 @@ namespace Certes.AuctionSearcher.Client.UI
                 
 
 				this.Cursor = Cursors.WaitCursor;
-				_statusBar.Panels[3].Text = _rmIntlResources.GetString("MainForm.StatusCreatingDatafile");
+				_statusBar.Panels[(int)MainFormStatusBarPanels.StatusMessage].Text = _rmIntlResources.GetString("MainForm.StatusCreatingDatafile");
 				_dataManager.Close();
                 
 				// Sleeping 2 second is to prevent "Cannot access BasePath" exception?
@@ -515,8 +515,8 @@ namespace Certes.AuctionSearcher.Client.UI
 					_dataManager.Open();
 				}
 				this.Cursor = Cursors.Default;
-				_statusBar.Panels[3].Text = string.Empty;
-				_statusBar.Panels[2].Text = _rmIntlResources.GetString("MainForm.StatusDone");;
+				_statusBar.Panels[(int)MainFormStatusBarPanels.StatusMessage].Text = string.Empty;
+				_statusBar.Panels[(int)MainFormStatusBarPanels.PercentComplete].Text = _rmIntlResources.GetString("MainForm.StatusDone");
 			}
 		}
 
@@ -809,7 +809,7 @@ namespace Certes.AuctionSearcher.Client.UI
 			try
 			{
 				this.Cursor = Cursors.WaitCursor;
-				_statusBar.Panels[0].Text = _rmIntlResources.GetString("MainForm.Authenticating");
+				_statusBar.Panels[(int)MainFormStatusBarPanels.RunningSearch].Text = _rmIntlResources.GetString("MainForm.Authenticating");
 				bool retVal = this.PerformAuthentication();
 				if(retVal)
 				{
@@ -830,7 +830,7 @@ namespace Certes.AuctionSearcher.Client.UI
 			}
 			finally
 			{
-				_statusBar.Panels[0].Text = string.Empty;
+				_statusBar.Panels[(int)MainFormStatusBarPanels.RunningSearch].Text = string.Empty;
 				this.Cursor = Cursors.Default;
 			}
 		}
@@ -880,7 +880,7 @@ namespace Certes.AuctionSearcher.Client.UI
 			try
 			{
 				this.Cursor = Cursors.WaitCursor;
-				_statusBar.Panels[0].Text = _rmIntlResources.GetString("MainForm.UpdatingAuctionSearcher");
+				_statusBar.Panels[(int)MainFormStatusBarPanels.RunningSearch].Text = _rmIntlResources.GetString("MainForm.UpdatingAuctionSearcher");
 				bool updatedConfigFiles = PerformConfigFileUpdate(true);
 				if(updatedConfigFiles)
 				{
@@ -898,7 +898,7 @@ namespace Certes.AuctionSearcher.Client.UI
 			}
 			finally
 			{
-				_statusBar.Panels[0].Text = string.Empty;
+				_statusBar.Panels[(int)MainFormStatusBarPanels.RunningSearch].Text = string.Empty;
 				this.Cursor = Cursors.Default;
 			}
 		}
@@ -926,7 +926,7 @@ namespace Certes.AuctionSearcher.Client.UI
 				try
 				{
 					this.Cursor = Cursors.WaitCursor;
-					_statusBar.Panels[0].Text = _rmIntlResources.GetString("MainForm.UpdatingAuctionSearcher");
+					_statusBar.Panels[(int)MainFormStatusBarPanels.RunningSearch].Text = _rmIntlResources.GetString("MainForm.UpdatingAuctionSearcher");
 					DataSet ds = services.GetConfigFilenames();
 			
 					if(ds != null)
@@ -981,7 +981,7 @@ namespace Certes.AuctionSearcher.Client.UI
 				}
 				finally
 				{
-					_statusBar.Panels[0].Text = string.Empty;
+					_statusBar.Panels[(int)MainFormStatusBarPanels.RunningSearch].Text = string.Empty;
 					this.Cursor = Cursors.Default;
 				}
 			}
@@ -1235,10 +1235,10 @@ namespace Certes.AuctionSearcher.Client.UI
 				this.Cursor = System.Windows.Forms.Cursors.WaitCursor;
 				this.PerformAuthentication();
 				this.PerformConfigFileUpdate(false);
-				_statusBar.Panels[0].Text = _rmIntlResources.GetString("MainForm.EbayLogin");
+				_statusBar.Panels[(int)MainFormStatusBarPanels.RunningSearch].Text = _rmIntlResources.GetString("MainForm.EbayLogin");
 				SearchCommand searchCommand = ((SearchForm)this.ActiveMdiChild).Command;
 				
-				_statusBar.Panels[0].Text = string.Empty;
+				_statusBar.Panels[(int)MainFormStatusBarPanels.RunningSearch].Text = string.Empty;
 				_runningSearchForm = (SearchForm)this.ActiveMdiChild;
 				_runningSearchForm.StopSearch = false; 
 				_runningSearchForm.BeginRunSearch(this.AuthenticationInformation ,SearchLocation.Online);
@@ -1349,7 +1349,7 @@ namespace Certes.AuctionSearcher.Client.UI
 				if(_runningSearchForm != null)
 				{
 					_runningSearchForm.StopSearch = true;
-					_statusBar.Panels[0].Text = _rmIntlResources.GetString("MainForm.StatusStoppingSearch") + " - " + _statusBar.Panels[0].Text;
+					_statusBar.Panels[(int)MainFormStatusBarPanels.RunningSearch].Text = _rmIntlResources.GetString("MainForm.StatusStoppingSearch") + " - " + _statusBar.Panels[(int)MainFormStatusBarPanels.RunningSearch].Text;
 					MainToolbar.DisableToolBarButton(_rmResources.GetString("MainForm.ToolBar.StopSearch.Id"));
 				}
 			}
@@ -1363,9 +1363,9 @@ namespace Certes.AuctionSearcher.Client.UI
 		{
 			if(_searchList.Count > 0 && !_runningSearchForm.StopSearch)
 			{
-				_statusBar.Panels[0].Text = _rmIntlResources.GetString("MainForm.EbayLogin");
+				_statusBar.Panels[(int)MainFormStatusBarPanels.RunningSearch].Text = _rmIntlResources.GetString("MainForm.EbayLogin");
 				SearchCommand searchCommand = (SearchCommand)_searchList[0];
-				_statusBar.Panels[0].Text = string.Empty;
+				_statusBar.Panels[(int)MainFormStatusBarPanels.RunningSearch].Text = string.Empty;
 				
 				
 				_runningSearchForm.Command = (SearchCommand)_searchList[0];
@@ -1422,31 +1422,31 @@ namespace Certes.AuctionSearcher.Client.UI
 		{
 			SearchRunning = true;
 			_progressBar.Value = e.PercentComplete;
-			this._statusBar.Panels[0].Text = e.SearchName;
-			this._statusBar.Panels[2].Text = string.Format(_rmIntlResources.GetString("MainForm.StatusPercent"), e.PercentComplete );
-			_statusBar.Panels[3].Text = e.Message;
+			this._statusBar.Panels[(int)MainFormStatusBarPanels.RunningSearch].Text = e.SearchName;
+			this._statusBar.Panels[(int)MainFormStatusBarPanels.PercentComplete].Text = string.Format(_rmIntlResources.GetString("MainForm.StatusPercent"), e.PercentComplete );
+			_statusBar.Panels[(int)MainFormStatusBarPanels.StatusMessage].Text = e.Message;
 
 		}
 
 		private void SearchForm_SearchRetrievalProgress(object sender, SearchRetrievalEventArgs e)
 		{
 			_progressBar.Value = e.PercentComplete;
-			this._statusBar.Panels[2].Text = string.Format(_rmIntlResources.GetString("MainForm.StatusPercent"), e.PercentComplete );
-			_statusBar.Panels[3].Text = e.Message;
+			this._statusBar.Panels[(int)MainFormStatusBarPanels.PercentComplete].Text = string.Format(_rmIntlResources.GetString("MainForm.StatusPercent"), e.PercentComplete );
+			_statusBar.Panels[(int)MainFormStatusBarPanels.StatusMessage].Text = e.Message;
 		}
 
 		private void SearchForm_SearchRetrievalComplete(object sender, SearchRetrievalEventArgs e)
 		{
 			_logger.Log(Level.Info, string.Format(_rmResources.GetString("Logging.SearchComplete"), e.SearchName, e.SearchId));
 			_progressBar.Value = e.PercentComplete;
-			_statusBar.Panels[0].Text = e.SearchName;
-			this._statusBar.Panels[2].Text = string.Format(_rmIntlResources.GetString("MainForm.StatusPercent"), e.PercentComplete );
-			_statusBar.Panels[3].Text = e.Message;
+			_statusBar.Panels[(int)MainFormStatusBarPanels.RunningSearch].Text = e.SearchName;
+			this._statusBar.Panels[(int)MainFormStatusBarPanels.PercentComplete].Text = string.Format(_rmIntlResources.GetString("MainForm.StatusPercent"), e.PercentComplete );
+			_statusBar.Panels[(int)MainFormStatusBarPanels.StatusMessage].Text = e.Message;
 
 			_progressBar.Value = 0;
-			_statusBar.Panels[0].Text = string.Empty;
-			_statusBar.Panels[2].Text = _rmIntlResources.GetString("MainForm.StatusDone");
-			_statusBar.Panels[3].Text = string.Empty;
+			_statusBar.Panels[(int)MainFormStatusBarPanels.RunningSearch].Text = string.Empty;
+			_statusBar.Panels[(int)MainFormStatusBarPanels.PercentComplete].Text = _rmIntlResources.GetString("MainForm.StatusDone");
+			_statusBar.Panels[(int)MainFormStatusBarPanels.StatusMessage].Text = string.Empty;
 			SearchRunning = false;
 		}
 
