@@ -285,11 +285,11 @@ namespace Certes.AuctionSearcher.Client.UI
 
 		public void ApplicationClosing_Tick(object sender, EventArgs e)
 		{
-			int i = _exitingForm.SecondsToExit;
-			i--;
-			if(i > 0)
+			int secondsLeft = _exitingForm.SecondsToExit;
+			secondsLeft--;
+			if(secondsLeft > 0)
 			{
-				_exitingForm.SecondsToExit = i;
+				_exitingForm.SecondsToExit = secondsLeft;
 				return;
 			}
 			if (sender is Timer)
@@ -628,10 +628,10 @@ namespace Certes.AuctionSearcher.Client.UI
 
 		private void InitializeStatusBar()
 		{
-			int panelWidth1 = 200;
-			int panelWidth2 = 150;
-			int panelWidth3 = 50;
-			int panelWidth4 = 300;
+			int runningSearchWidth = 200;
+			int progressBarWidth = 150;
+			int percentCompleteWidth = 50;
+			int statusMessageWidth = 300;
 			int panelPad = 4;
 
 			_statusBar = new StatusBar();
@@ -639,30 +639,30 @@ namespace Certes.AuctionSearcher.Client.UI
 			_statusBar.ShowPanels = true;
 
 			_progressBar = new ProgressBar();
-			_progressBar.Location = new Point(panelWidth1 + panelPad, panelPad);
-			_progressBar.Size = new Size(panelWidth2, _statusBar.Height - (2 * panelPad));
+			_progressBar.Location = new Point(runningSearchWidth + panelPad, panelPad);
+			_progressBar.Size = new Size(progressBarWidth, _statusBar.Height - (2 * panelPad));
 			_progressBar.Visible = false;
 
-			StatusBarPanel sbPanel1 = new StatusBarPanel();
-			sbPanel1.Alignment = HorizontalAlignment.Left;
-			sbPanel1.Width = panelWidth1;
+			StatusBarPanel runningSearchPanel = new StatusBarPanel();
+			runningSearchPanel.Alignment = HorizontalAlignment.Left;
+			runningSearchPanel.Width = runningSearchWidth;
 
-			StatusBarPanel sbPanel2 = new StatusBarPanel();
-			sbPanel2.Alignment = HorizontalAlignment.Center;
-			sbPanel2.Width = panelWidth2 + (2 * panelPad);
+			StatusBarPanel progressBarPanel = new StatusBarPanel();
+			progressBarPanel.Alignment = HorizontalAlignment.Center;
+			progressBarPanel.Width = progressBarWidth + (2 * panelPad);
 
-			StatusBarPanel sbPanel3 = new StatusBarPanel();
-			sbPanel3.Alignment = HorizontalAlignment.Right;
-			sbPanel3.Width = panelWidth3;
+			StatusBarPanel percentCompletePanel = new StatusBarPanel();
+			percentCompletePanel.Alignment = HorizontalAlignment.Right;
+			percentCompletePanel.Width = percentCompleteWidth;
 
-			StatusBarPanel sbPanel4 = new StatusBarPanel();
-			sbPanel4.Alignment = HorizontalAlignment.Left;
-			sbPanel4.Width = panelWidth4;
+			StatusBarPanel statusMessagePanel = new StatusBarPanel();
+			statusMessagePanel.Alignment = HorizontalAlignment.Left;
+			statusMessagePanel.Width = statusMessageWidth;
 
 			_statusPanel = new ThemedPanel();
 			_statusPanel.Dock = DockStyle.Bottom;
 			_statusPanel.Height = _statusBar.Height;
-			_statusBar.Panels.AddRange(new StatusBarPanel[]{sbPanel1, sbPanel2, sbPanel3, sbPanel4});
+			_statusBar.Panels.AddRange(new StatusBarPanel[]{runningSearchPanel, progressBarPanel, percentCompletePanel, statusMessagePanel});
 
 			_statusPanel.Controls.AddRange(new System.Windows.Forms.Control[] {_progressBar, _statusBar});
 		}
