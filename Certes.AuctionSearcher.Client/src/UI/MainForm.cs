@@ -253,7 +253,7 @@ namespace Certes.AuctionSearcher.Client.UI
 			this.Controls.AddRange(new System.Windows.Forms.Control[] { _navPanel, _toolBar, _statusPanel});
 
 
-			((ToolBar)this.MainToolbar).ButtonClick +=new ToolBarButtonClickEventHandler(MainForm_ToolBarButtonClick);
+			this.MainToolbar.ButtonClick +=new ToolBarButtonClickEventHandler(MainForm_ToolBarButtonClick);
 			_searchView.SelectedIndexChanged += new EventHandler(SearchView_SelectedIndexChanged);
 
 			this.UpdateToolBar();
@@ -444,7 +444,7 @@ namespace Certes.AuctionSearcher.Client.UI
 					// An id that is not in the list runs nothing.
 					if(retSearchItem != null && retSearchItem.ItemType == SearchListViewItemType.Search)
 					{
-						((MainForm)this.FindForm()).ShowNewSearchDialog(retSearchItem.SearchCommand);
+						this.ShowNewSearchDialog(retSearchItem.SearchCommand);
 						this.RunActiveMdiChildSearch(this, new EventArgs());
 					}
 					break;
@@ -1076,7 +1076,7 @@ namespace Certes.AuctionSearcher.Client.UI
 			base.OnLoad (e);
 			Timer t = new Timer();
 			t.Tick += new EventHandler(this.FirstLoad);
-			t.Interval = Convert.ToInt32(1000.0);
+			t.Interval = 1000;
 			t.Start();
 		}
 		private void FirstLoad(object sender, EventArgs e)
@@ -1368,7 +1368,7 @@ namespace Certes.AuctionSearcher.Client.UI
 				_statusBar.Panels[(int)MainFormStatusBarPanels.RunningSearch].Text = string.Empty;
 				
 				
-				_runningSearchForm.Command = (SearchCommand)_searchList[0];
+				_runningSearchForm.Command = searchCommand;
 				
 				_searchList.RemoveAt(0);
 				_runningSearchForm.BeginRunSearch(this.AuthenticationInformation, SearchLocation.Online);
