@@ -42,13 +42,13 @@ namespace Certes.AuctionSearcher.Client.UI
 
 			// Setup button panel
 			_cmdViewItem.Dock			= DockStyle.Right;
-			_cmdViewItem.Width			= 75;
+			_cmdViewItem.Width			= Constants.BUTTON_SMALL_WIDTH;
 			_cmdViewItem.Text			= _rmIntlResources.GetString( "AuctionResultsPanel.ViewItem" );
 			_cmdViewItem.Click			+= new EventHandler(this.ViewItem_Click);
 			_cmdViewItem.Enabled		= false;
 			
 			_cmdRefreshData.Dock		= DockStyle.Right;
-			_cmdRefreshData.Width		= 75;
+			_cmdRefreshData.Width		= Constants.BUTTON_SMALL_WIDTH;
 			_cmdRefreshData.Text		= "Refresh";
 			_cmdRefreshData.Click		+= new EventHandler(this.Refresh_Click);
 
