@@ -127,11 +127,11 @@ namespace Certes.AuctionSearcher.Client.UI
 		private void StatusBar_MouseMove(object sender, MouseEventArgs e)
 		{
 			int start                  = 0;
-			int end1                   = start + _sbpShowing.Width;
-			int end2                   = end1 + _sbpNewDataExists.Width;
-			int end3                   = end2 + _sbpRegister.Width;
+			int showingEnd             = start + _sbpShowing.Width;
+			int newDataExistsEnd       = showingEnd + _sbpNewDataExists.Width;
+			int registerEnd            = newDataExistsEnd + _sbpRegister.Width;
 
-			if (e.X > (end2) && e.X < (end3))
+			if (e.X > (newDataExistsEnd) && e.X < (registerEnd))
 			{
 				Cursor                 = Cursors.Hand;
 			}
