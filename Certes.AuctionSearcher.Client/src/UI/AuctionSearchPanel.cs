@@ -187,7 +187,7 @@ namespace Certes.AuctionSearcher.Client.UI
 		/// <returns></returns>
 		public bool ValidateInput()
 		{
-			bool _isValid = false;
+			bool isValid = false;
 
 			if(_rdoTitle.Checked == true)
 			{
@@ -201,7 +201,7 @@ namespace Certes.AuctionSearcher.Client.UI
 					&& (ConvertEx.IsNumeric(_txtMaxPrice.Text) == true || _txtMaxPrice.Text == string.Empty)
 					)
 				{
-					_isValid = true;
+					isValid = true;
 				}
 			}
 			else if(_rdoSeller.Checked == true)
@@ -216,11 +216,11 @@ namespace Certes.AuctionSearcher.Client.UI
 					&& (ConvertEx.IsNumeric(_txtMaxPrice.Text) == true || _txtMaxPrice.Text == string.Empty)
 					)
 				{
-					_isValid = true;
+					isValid = true;
 				}
 			}
 
-			return _isValid;
+			return isValid;
 		}
 
 		/// <summary>
@@ -232,7 +232,7 @@ namespace Certes.AuctionSearcher.Client.UI
 		/// <returns></returns>
 		public bool SetSearchCommand(Certes.AuctionSearcher.Client.Net.eBay.SearchCommand command)
 		{
-			bool _success = false;
+			bool success = false;
 
 			try
 			{
@@ -260,11 +260,11 @@ namespace Certes.AuctionSearcher.Client.UI
 				// Setting the Text properties above fires the change handlers that mark the panel
 				// dirty, so the flag is cleared only after every field is loaded.
 				_isDirty = false;
-				_success = true;
+				success = true;
 			}
-			catch(Exception) { _success = false; }
+			catch(Exception) { success = false; }
 
-			return _success;
+			return success;
 		}
 
 		/// <summary>
@@ -274,7 +274,7 @@ namespace Certes.AuctionSearcher.Client.UI
 		/// <returns></returns>
 		public bool GetSearchCommand(ref Certes.AuctionSearcher.Client.Net.eBay.SearchCommand command)
 		{
-			bool _success = false;
+			bool success = false;
 
 			// The command is only changed when the input is valid; otherwise it is left untouched
 			// and false is returned.
@@ -302,10 +302,10 @@ namespace Certes.AuctionSearcher.Client.UI
 				// Values are written into the command passed in, so a successful copy counts as a
 				// save point for the dirty flag.
 				_isDirty = false;
-				_success = true;
+				success = true;
 			}
 
-			return _success;
+			return success;
 		} 
 		#endregion // Public methods	
 	}
