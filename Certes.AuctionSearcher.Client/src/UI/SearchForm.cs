@@ -574,12 +574,12 @@ namespace Certes.AuctionSearcher.Client.UI
 					  {
 
               _logger.Log(Level.Info, String.Format(_rmResources.GetString("Logging.SearchStart"), _searchCommand.Name, _searchCommand.Id, location));            
-              IDictionaryEnumerator i = _searchCommand.Parameters.GetEnumerator();
-              while(i.MoveNext() == true)
+              IDictionaryEnumerator enumerator = _searchCommand.Parameters.GetEnumerator();
+              while(enumerator.MoveNext() == true)
               {
-                DictionaryEntry d = (DictionaryEntry)i.Current;
-                SearchParameter p = (SearchParameter)d.Value;
-                _logger.Log(Level.Info, String.Format(_rmResources.GetString("Logging.SearchParameter"), p.Property.ToString(), p.Value));
+                DictionaryEntry entry = (DictionaryEntry)enumerator.Current;
+                SearchParameter parameter = (SearchParameter)entry.Value;
+                _logger.Log(Level.Info, String.Format(_rmResources.GetString("Logging.SearchParameter"), parameter.Property.ToString(), parameter.Value));
               }
               
               // Build the scraper configuration and begin content retrieval.
