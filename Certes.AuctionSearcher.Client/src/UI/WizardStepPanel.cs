@@ -59,10 +59,9 @@ namespace Certes.AuctionSearcher.Client.UI
 		#region Event Declarations
 
 		/// <summary>
-		/// Declared new because it shares a name with a member of the base panel; subscribers must
-		/// hold a WizardStepPanel reference to receive it.
+		/// Raised when the step's action link is clicked.
 		/// </summary>
-		public new event EventHandler ActionLinkClick;
+		public event EventHandler ActionLinkClick;
 
 		protected virtual void OnActionLinkClick(EventArgs e)
 		{
