@@ -66,24 +66,19 @@ namespace Certes.AuctionSearcher.Client.UI.ToolsOptions
 		/// </summary>
 		public bool SaveOptions()
 		{
-			bool retVal = true;
 			this._isDirty = false;
 
-			return retVal;
+			return true;
 		}
 
 		public bool LoadOptions()
 		{
-			bool retVal = true;
-
-			return retVal;
+			return true;
 		}
 
 		public bool LoadOptionDefaults(bool isFirstLoad)
 		{
-			bool retVal = true;
-
-			return retVal;
+			return true;
 		}
 
 		public string HelpTopicToDisplay

@@ -100,7 +100,6 @@ namespace Certes.AuctionSearcher.Client.UI.ToolsOptions
 		/// </summary>
 		public bool LoadOptions()
 		{
-			bool retVal = false;
 			this._isLoading = true;
 
 			using (RegistryKey key = Registry.CurrentUser.OpenSubKey(Client.Constants.CLIENT_REGISTRY_OPTIONS__ROOT))
@@ -115,7 +114,7 @@ namespace Certes.AuctionSearcher.Client.UI.ToolsOptions
 
 			this._isLoading = false;
 
-			return retVal;
+			return false;
 		}
 
 		/// <summary>
@@ -124,14 +123,13 @@ namespace Certes.AuctionSearcher.Client.UI.ToolsOptions
 		/// </summary>
 		public bool LoadOptionDefaults(bool isFirstLoad)
 		{
-			bool retVal = false;
 			this._isLoading = isFirstLoad;
 
 			this._cmbRequests.Text						= PerformanceOptions.DEFAULT_CONCURRENT_REQUESTS;
 
 			this._isLoading = false;
 
-			return retVal;
+			return false;
 		}
 
 		public string HelpTopicToDisplay

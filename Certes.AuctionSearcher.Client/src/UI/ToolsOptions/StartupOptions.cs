@@ -180,7 +180,6 @@ namespace Certes.AuctionSearcher.Client.UI.ToolsOptions
 		/// </summary>
 		public bool LoadOptions()
 		{
-			bool retVal = false;
 			this._isLoading = true;
 
 			using (RegistryKey key = Registry.CurrentUser.OpenSubKey(Client.Constants.CLIENT_REGISTRY_OPTIONS__ROOT))
@@ -205,7 +204,7 @@ namespace Certes.AuctionSearcher.Client.UI.ToolsOptions
 
 			this._isLoading = false;
 
-			return retVal;
+			return false;
 		}
 
 		/// <summary>
@@ -214,7 +213,6 @@ namespace Certes.AuctionSearcher.Client.UI.ToolsOptions
 		/// </summary>
 		public bool LoadOptionDefaults(bool isFirstLoad)
 		{
-			bool retVal = false;
 			this._isLoading = isFirstLoad;
 
 			this._cbxGettingStartedWizard.Checked	= ConvertEx.SafeToBoolean(StartupOptions.DEFAULT_HIDE_GETTING_STARTED_WIZARD);
@@ -224,7 +222,7 @@ namespace Certes.AuctionSearcher.Client.UI.ToolsOptions
 
 			this._isLoading = false;
 
-			return retVal;
+			return false;
 		}
 
 		public string HelpTopicToDisplay
