@@ -47,15 +47,15 @@ namespace Certes.AuctionSearcher.Client.UI.ToolsOptions
 			get
 			{
 				// default initialization
-				int cncrntReqs = ConvertEx.SafeToInt32(PerformanceOptions.DEFAULT_CONCURRENT_REQUESTS);
+				int concurrentRequests = ConvertEx.SafeToInt32(PerformanceOptions.DEFAULT_CONCURRENT_REQUESTS);
 
 				using (RegistryKey key = Registry.CurrentUser.OpenSubKey(Client.Constants.CLIENT_REGISTRY_OPTIONS__ROOT))
 				{
 					if (key != null)
-						cncrntReqs = ConvertEx.SafeToInt32(key.GetValue(Client.Constants.CLIENT_REGISTRY_OPTIONS_CONCURRENT_REQUESTS, PerformanceOptions.DEFAULT_CONCURRENT_REQUESTS));
+						concurrentRequests = ConvertEx.SafeToInt32(key.GetValue(Client.Constants.CLIENT_REGISTRY_OPTIONS_CONCURRENT_REQUESTS, PerformanceOptions.DEFAULT_CONCURRENT_REQUESTS));
 				}
 
-				return cncrntReqs;
+				return concurrentRequests;
 			}
 		}
 
