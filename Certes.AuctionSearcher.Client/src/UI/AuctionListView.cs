@@ -132,8 +132,7 @@ namespace Certes.AuctionSearcher.Client.UI
 						{
 							base.Items.Remove(item);
 
-							ListViewContentChangedEventArgs content = new ListViewContentChangedEventArgs( ListViewContentUpdateType.Remove );
-							this.OnListViewContentChanged( content );
+							this.OnListViewContentChanged( new ListViewContentChangedEventArgs( ListViewContentUpdateType.Remove ) );
 
 							updated      = false;
 						}
@@ -168,8 +167,7 @@ namespace Certes.AuctionSearcher.Client.UI
 		{
 			// Clear the control
 			base.Items.Clear();
-			ListViewContentChangedEventArgs clear = new ListViewContentChangedEventArgs( ListViewContentUpdateType.Clear );
-			this.OnListViewContentChanged( clear );
+			this.OnListViewContentChanged( new ListViewContentChangedEventArgs( ListViewContentUpdateType.Clear ) );
 					
 			// Redisplay based on current display options
 			if (this.Data != null && this.Data.Rows.Count > 0)
@@ -199,8 +197,7 @@ namespace Certes.AuctionSearcher.Client.UI
 																			  string.Empty } );
 			base.Items.Add( item );
 
-			ListViewContentChangedEventArgs content = new ListViewContentChangedEventArgs( ListViewContentUpdateType.Add );
-			this.OnListViewContentChanged( content );
+			this.OnListViewContentChanged( new ListViewContentChangedEventArgs( ListViewContentUpdateType.Add ) );
 
 			foreach (ColumnHeader col in this.Columns)
 			{
@@ -237,8 +234,7 @@ namespace Certes.AuctionSearcher.Client.UI
 					base.Items.Add( item );
 					nItems++;
 
-					ListViewContentChangedEventArgs content = new ListViewContentChangedEventArgs( ListViewContentUpdateType.Add );
-					this.OnListViewContentChanged( content );
+					this.OnListViewContentChanged( new ListViewContentChangedEventArgs( ListViewContentUpdateType.Add ) );
 				}
 				foreach (ColumnHeader col in this.Columns)
 				{
