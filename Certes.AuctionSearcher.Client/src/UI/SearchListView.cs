@@ -221,8 +221,7 @@ namespace Certes.AuctionSearcher.Client.UI
 		/// </summary>
 		public void AddAllListItems()
 		{
-			ArrayList		searches = new ArrayList();
-            searches = _dataManager.GetSearchCommands(); 
+			ArrayList		searches = _dataManager.GetSearchCommands();
 			this.Items.Clear();
 			SearchListItem	sli;
 
