@@ -42,13 +42,13 @@ namespace Certes.AuctionSearcher.Client.UI
 
 			// Setup button panel
 			_cmdViewItem.Dock			= DockStyle.Right;
-			_cmdViewItem.Width			= 75;
+			_cmdViewItem.Width			= Constants.BUTTON_SMALL_WIDTH;
 			_cmdViewItem.Text			= _rmIntlResources.GetString( "AuctionResultsPanel.ViewItem" );
 			_cmdViewItem.Click			+= new EventHandler(this.ViewItem_Click);
 			_cmdViewItem.Enabled		= false;
 			
 			_cmdRefreshData.Dock		= DockStyle.Right;
-			_cmdRefreshData.Width		= 75;
+			_cmdRefreshData.Width		= Constants.BUTTON_SMALL_WIDTH;
 			_cmdRefreshData.Text		= "Refresh";
 			_cmdRefreshData.Click		+= new EventHandler(this.Refresh_Click);
 
@@ -127,11 +127,11 @@ namespace Certes.AuctionSearcher.Client.UI
 		private void StatusBar_MouseMove(object sender, MouseEventArgs e)
 		{
 			int start                  = 0;
-			int end1                   = start + _sbpShowing.Width;
-			int end2                   = end1 + _sbpNewDataExists.Width;
-			int end3                   = end2 + _sbpRegister.Width;
+			int showingEnd             = start + _sbpShowing.Width;
+			int newDataExistsEnd       = showingEnd + _sbpNewDataExists.Width;
+			int registerEnd            = newDataExistsEnd + _sbpRegister.Width;
 
-			if (e.X > (end2) && e.X < (end3))
+			if (e.X > (newDataExistsEnd) && e.X < (registerEnd))
 			{
 				Cursor                 = Cursors.Hand;
 			}

@@ -253,7 +253,7 @@ namespace Certes.AuctionSearcher.Client.UI
 			this.Controls.AddRange(new System.Windows.Forms.Control[] { _navPanel, _toolBar, _statusPanel});
 
 
-			((ToolBar)this.MainToolbar).ButtonClick +=new ToolBarButtonClickEventHandler(MainForm_ToolBarButtonClick);
+			this.MainToolbar.ButtonClick +=new ToolBarButtonClickEventHandler(MainForm_ToolBarButtonClick);
 			_searchView.SelectedIndexChanged += new EventHandler(SearchView_SelectedIndexChanged);
 
 			this.UpdateToolBar();
@@ -285,11 +285,11 @@ namespace Certes.AuctionSearcher.Client.UI
 
 		public void ApplicationClosing_Tick(object sender, EventArgs e)
 		{
-			int i = _exitingForm.SecondsToExit;
-			i--;
-			if(i > 0)
+			int secondsLeft = _exitingForm.SecondsToExit;
+			secondsLeft--;
+			if(secondsLeft > 0)
 			{
-				_exitingForm.SecondsToExit = i;
+				_exitingForm.SecondsToExit = secondsLeft;
 				return;
 			}
 			if (sender is Timer)
@@ -444,7 +444,7 @@ namespace Certes.AuctionSearcher.Client.UI
 					// An id that is not in the list runs nothing.
 					if(retSearchItem != null && retSearchItem.ItemType == SearchListViewItemType.Search)
 					{
-						((MainForm)this.FindForm()).ShowNewSearchDialog(retSearchItem.SearchCommand);
+						this.ShowNewSearchDialog(retSearchItem.SearchCommand);
 						this.RunActiveMdiChildSearch(this, new EventArgs());
 					}
 					break;
@@ -497,7 +497,7 @@ namespace Certes.AuctionSearcher.Client.UI
                 
 
 				this.Cursor = Cursors.WaitCursor;
-				_statusBar.Panels[3].Text = _rmIntlResources.GetString("MainForm.StatusCreatingDatafile");
+				_statusBar.Panels[(int)MainFormStatusBarPanels.StatusMessage].Text = _rmIntlResources.GetString("MainForm.StatusCreatingDatafile");
 				_dataManager.Close();
                 
 				// Sleeping 2 second is to prevent "Cannot access BasePath" exception?
@@ -515,8 +515,8 @@ namespace Certes.AuctionSearcher.Client.UI
 					_dataManager.Open();
 				}
 				this.Cursor = Cursors.Default;
-				_statusBar.Panels[3].Text = string.Empty;
-				_statusBar.Panels[2].Text = _rmIntlResources.GetString("MainForm.StatusDone");;
+				_statusBar.Panels[(int)MainFormStatusBarPanels.StatusMessage].Text = string.Empty;
+				_statusBar.Panels[(int)MainFormStatusBarPanels.PercentComplete].Text = _rmIntlResources.GetString("MainForm.StatusDone");
 			}
 		}
 
@@ -628,10 +628,10 @@ namespace Certes.AuctionSearcher.Client.UI
 
 		private void InitializeStatusBar()
 		{
-			int panelWidth1 = 200;
-			int panelWidth2 = 150;
-			int panelWidth3 = 50;
-			int panelWidth4 = 300;
+			int runningSearchWidth = 200;
+			int progressBarWidth = 150;
+			int percentCompleteWidth = 50;
+			int statusMessageWidth = 300;
 			int panelPad = 4;
 
 			_statusBar = new StatusBar();
@@ -639,30 +639,30 @@ namespace Certes.AuctionSearcher.Client.UI
 			_statusBar.ShowPanels = true;
 
 			_progressBar = new ProgressBar();
-			_progressBar.Location = new Point(panelWidth1 + panelPad, panelPad);
-			_progressBar.Size = new Size(panelWidth2, _statusBar.Height - (2 * panelPad));
+			_progressBar.Location = new Point(runningSearchWidth + panelPad, panelPad);
+			_progressBar.Size = new Size(progressBarWidth, _statusBar.Height - (2 * panelPad));
 			_progressBar.Visible = false;
 
-			StatusBarPanel sbPanel1 = new StatusBarPanel();
-			sbPanel1.Alignment = HorizontalAlignment.Left;
-			sbPanel1.Width = panelWidth1;
+			StatusBarPanel runningSearchPanel = new StatusBarPanel();
+			runningSearchPanel.Alignment = HorizontalAlignment.Left;
+			runningSearchPanel.Width = runningSearchWidth;
 
-			StatusBarPanel sbPanel2 = new StatusBarPanel();
-			sbPanel2.Alignment = HorizontalAlignment.Center;
-			sbPanel2.Width = panelWidth2 + (2 * panelPad);
+			StatusBarPanel progressBarPanel = new StatusBarPanel();
+			progressBarPanel.Alignment = HorizontalAlignment.Center;
+			progressBarPanel.Width = progressBarWidth + (2 * panelPad);
 
-			StatusBarPanel sbPanel3 = new StatusBarPanel();
-			sbPanel3.Alignment = HorizontalAlignment.Right;
-			sbPanel3.Width = panelWidth3;
+			StatusBarPanel percentCompletePanel = new StatusBarPanel();
+			percentCompletePanel.Alignment = HorizontalAlignment.Right;
+			percentCompletePanel.Width = percentCompleteWidth;
 
-			StatusBarPanel sbPanel4 = new StatusBarPanel();
-			sbPanel4.Alignment = HorizontalAlignment.Left;
-			sbPanel4.Width = panelWidth4;
+			StatusBarPanel statusMessagePanel = new StatusBarPanel();
+			statusMessagePanel.Alignment = HorizontalAlignment.Left;
+			statusMessagePanel.Width = statusMessageWidth;
 
 			_statusPanel = new ThemedPanel();
 			_statusPanel.Dock = DockStyle.Bottom;
 			_statusPanel.Height = _statusBar.Height;
-			_statusBar.Panels.AddRange(new StatusBarPanel[]{sbPanel1, sbPanel2, sbPanel3, sbPanel4});
+			_statusBar.Panels.AddRange(new StatusBarPanel[]{runningSearchPanel, progressBarPanel, percentCompletePanel, statusMessagePanel});
 
 			_statusPanel.Controls.AddRange(new System.Windows.Forms.Control[] {_progressBar, _statusBar});
 		}
@@ -685,7 +685,7 @@ namespace Certes.AuctionSearcher.Client.UI
 			MainMenu.AddMenuItem(
 				new MenuItem(_rmIntlResources.GetString("MainFormMenu.FileClose"), new EventHandler(FileClose_Click))
 				, _rmResources.GetString("MainFormMenu.FileClose.Id")
-				, MainFormMenuMenuBar.FILE, REQUEST_COMPLETE_INTERVAL);
+				, MainFormMenuMenuBar.FILE, 10);
 
 			//Open datafile sub-menu
 			MenuItem miOpen = new MenuItem(_rmIntlResources.GetString("MainFormMenu.FileOpen"));
@@ -809,7 +809,7 @@ namespace Certes.AuctionSearcher.Client.UI
 			try
 			{
 				this.Cursor = Cursors.WaitCursor;
-				_statusBar.Panels[0].Text = _rmIntlResources.GetString("MainForm.Authenticating");
+				_statusBar.Panels[(int)MainFormStatusBarPanels.RunningSearch].Text = _rmIntlResources.GetString("MainForm.Authenticating");
 				bool retVal = this.PerformAuthentication();
 				if(retVal)
 				{
@@ -830,7 +830,7 @@ namespace Certes.AuctionSearcher.Client.UI
 			}
 			finally
 			{
-				_statusBar.Panels[0].Text = string.Empty;
+				_statusBar.Panels[(int)MainFormStatusBarPanels.RunningSearch].Text = string.Empty;
 				this.Cursor = Cursors.Default;
 			}
 		}
@@ -880,7 +880,7 @@ namespace Certes.AuctionSearcher.Client.UI
 			try
 			{
 				this.Cursor = Cursors.WaitCursor;
-				_statusBar.Panels[0].Text = _rmIntlResources.GetString("MainForm.UpdatingAuctionSearcher");
+				_statusBar.Panels[(int)MainFormStatusBarPanels.RunningSearch].Text = _rmIntlResources.GetString("MainForm.UpdatingAuctionSearcher");
 				bool updatedConfigFiles = PerformConfigFileUpdate(true);
 				if(updatedConfigFiles)
 				{
@@ -898,7 +898,7 @@ namespace Certes.AuctionSearcher.Client.UI
 			}
 			finally
 			{
-				_statusBar.Panels[0].Text = string.Empty;
+				_statusBar.Panels[(int)MainFormStatusBarPanels.RunningSearch].Text = string.Empty;
 				this.Cursor = Cursors.Default;
 			}
 		}
@@ -926,7 +926,7 @@ namespace Certes.AuctionSearcher.Client.UI
 				try
 				{
 					this.Cursor = Cursors.WaitCursor;
-					_statusBar.Panels[0].Text = _rmIntlResources.GetString("MainForm.UpdatingAuctionSearcher");
+					_statusBar.Panels[(int)MainFormStatusBarPanels.RunningSearch].Text = _rmIntlResources.GetString("MainForm.UpdatingAuctionSearcher");
 					DataSet ds = services.GetConfigFilenames();
 			
 					if(ds != null)
@@ -981,7 +981,7 @@ namespace Certes.AuctionSearcher.Client.UI
 				}
 				finally
 				{
-					_statusBar.Panels[0].Text = string.Empty;
+					_statusBar.Panels[(int)MainFormStatusBarPanels.RunningSearch].Text = string.Empty;
 					this.Cursor = Cursors.Default;
 				}
 			}
@@ -1076,7 +1076,7 @@ namespace Certes.AuctionSearcher.Client.UI
 			base.OnLoad (e);
 			Timer t = new Timer();
 			t.Tick += new EventHandler(this.FirstLoad);
-			t.Interval = Convert.ToInt32(1000.0);
+			t.Interval = 1000;
 			t.Start();
 		}
 		private void FirstLoad(object sender, EventArgs e)
@@ -1174,7 +1174,7 @@ namespace Certes.AuctionSearcher.Client.UI
 		{
 			if (_navPanel.Width == 0)
 			{
-				_navPanel.Width = MainForm.REQUEST_COMPLETE_INTERVAL;
+				_navPanel.Width = 10;
 				_navPanel.Visible = true;
 			}
 			else if (_navPanel.Width < 150)
@@ -1192,7 +1192,7 @@ namespace Certes.AuctionSearcher.Client.UI
 
 		private void HideNavBar(object sender, EventArgs e)
 		{ 
-			if (_navPanel.Width > MainForm.REQUEST_COMPLETE_INTERVAL)
+			if (_navPanel.Width > 10)
 			{
 				_navPanel.Width -= (int)(0.25 * _navPanel.Width);
 			}
@@ -1235,10 +1235,10 @@ namespace Certes.AuctionSearcher.Client.UI
 				this.Cursor = System.Windows.Forms.Cursors.WaitCursor;
 				this.PerformAuthentication();
 				this.PerformConfigFileUpdate(false);
-				_statusBar.Panels[0].Text = _rmIntlResources.GetString("MainForm.EbayLogin");
+				_statusBar.Panels[(int)MainFormStatusBarPanels.RunningSearch].Text = _rmIntlResources.GetString("MainForm.EbayLogin");
 				SearchCommand searchCommand = ((SearchForm)this.ActiveMdiChild).Command;
 				
-				_statusBar.Panels[0].Text = string.Empty;
+				_statusBar.Panels[(int)MainFormStatusBarPanels.RunningSearch].Text = string.Empty;
 				_runningSearchForm = (SearchForm)this.ActiveMdiChild;
 				_runningSearchForm.StopSearch = false; 
 				_runningSearchForm.BeginRunSearch(this.AuthenticationInformation ,SearchLocation.Online);
@@ -1349,7 +1349,7 @@ namespace Certes.AuctionSearcher.Client.UI
 				if(_runningSearchForm != null)
 				{
 					_runningSearchForm.StopSearch = true;
-					_statusBar.Panels[0].Text = _rmIntlResources.GetString("MainForm.StatusStoppingSearch") + " - " + _statusBar.Panels[0].Text;
+					_statusBar.Panels[(int)MainFormStatusBarPanels.RunningSearch].Text = _rmIntlResources.GetString("MainForm.StatusStoppingSearch") + " - " + _statusBar.Panels[(int)MainFormStatusBarPanels.RunningSearch].Text;
 					MainToolbar.DisableToolBarButton(_rmResources.GetString("MainForm.ToolBar.StopSearch.Id"));
 				}
 			}
@@ -1363,12 +1363,12 @@ namespace Certes.AuctionSearcher.Client.UI
 		{
 			if(_searchList.Count > 0 && !_runningSearchForm.StopSearch)
 			{
-				_statusBar.Panels[0].Text = _rmIntlResources.GetString("MainForm.EbayLogin");
+				_statusBar.Panels[(int)MainFormStatusBarPanels.RunningSearch].Text = _rmIntlResources.GetString("MainForm.EbayLogin");
 				SearchCommand searchCommand = (SearchCommand)_searchList[0];
-				_statusBar.Panels[0].Text = string.Empty;
+				_statusBar.Panels[(int)MainFormStatusBarPanels.RunningSearch].Text = string.Empty;
 				
 				
-				_runningSearchForm.Command = (SearchCommand)_searchList[0];
+				_runningSearchForm.Command = searchCommand;
 				
 				_searchList.RemoveAt(0);
 				_runningSearchForm.BeginRunSearch(this.AuthenticationInformation, SearchLocation.Online);
@@ -1422,31 +1422,31 @@ namespace Certes.AuctionSearcher.Client.UI
 		{
 			SearchRunning = true;
 			_progressBar.Value = e.PercentComplete;
-			this._statusBar.Panels[0].Text = e.SearchName;
-			this._statusBar.Panels[2].Text = string.Format(_rmIntlResources.GetString("MainForm.StatusPercent"), e.PercentComplete );
-			_statusBar.Panels[3].Text = e.Message;
+			this._statusBar.Panels[(int)MainFormStatusBarPanels.RunningSearch].Text = e.SearchName;
+			this._statusBar.Panels[(int)MainFormStatusBarPanels.PercentComplete].Text = string.Format(_rmIntlResources.GetString("MainForm.StatusPercent"), e.PercentComplete );
+			_statusBar.Panels[(int)MainFormStatusBarPanels.StatusMessage].Text = e.Message;
 
 		}
 
 		private void SearchForm_SearchRetrievalProgress(object sender, SearchRetrievalEventArgs e)
 		{
 			_progressBar.Value = e.PercentComplete;
-			this._statusBar.Panels[2].Text = string.Format(_rmIntlResources.GetString("MainForm.StatusPercent"), e.PercentComplete );
-			_statusBar.Panels[3].Text = e.Message;
+			this._statusBar.Panels[(int)MainFormStatusBarPanels.PercentComplete].Text = string.Format(_rmIntlResources.GetString("MainForm.StatusPercent"), e.PercentComplete );
+			_statusBar.Panels[(int)MainFormStatusBarPanels.StatusMessage].Text = e.Message;
 		}
 
 		private void SearchForm_SearchRetrievalComplete(object sender, SearchRetrievalEventArgs e)
 		{
 			_logger.Log(Level.Info, string.Format(_rmResources.GetString("Logging.SearchComplete"), e.SearchName, e.SearchId));
 			_progressBar.Value = e.PercentComplete;
-			_statusBar.Panels[0].Text = e.SearchName;
-			this._statusBar.Panels[2].Text = string.Format(_rmIntlResources.GetString("MainForm.StatusPercent"), e.PercentComplete );
-			_statusBar.Panels[3].Text = e.Message;
+			_statusBar.Panels[(int)MainFormStatusBarPanels.RunningSearch].Text = e.SearchName;
+			this._statusBar.Panels[(int)MainFormStatusBarPanels.PercentComplete].Text = string.Format(_rmIntlResources.GetString("MainForm.StatusPercent"), e.PercentComplete );
+			_statusBar.Panels[(int)MainFormStatusBarPanels.StatusMessage].Text = e.Message;
 
 			_progressBar.Value = 0;
-			_statusBar.Panels[0].Text = string.Empty;
-			_statusBar.Panels[2].Text = _rmIntlResources.GetString("MainForm.StatusDone");
-			_statusBar.Panels[3].Text = string.Empty;
+			_statusBar.Panels[(int)MainFormStatusBarPanels.RunningSearch].Text = string.Empty;
+			_statusBar.Panels[(int)MainFormStatusBarPanels.PercentComplete].Text = _rmIntlResources.GetString("MainForm.StatusDone");
+			_statusBar.Panels[(int)MainFormStatusBarPanels.StatusMessage].Text = string.Empty;
 			SearchRunning = false;
 		}
 
